@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class LookAtCam : MonoBehaviour {
+
+    Camera mainCamera;
+    
+    void Start() {
+        mainCamera = Camera.main;
+    }
+
+    void Update() {
+        transform.LookAt(transform.position - Camera.main.transform.position);
+    }
+}
