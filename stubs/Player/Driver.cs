@@ -1,0 +1,240 @@
+// The player's commands: each acts on the scene through the stand-in, as a touch, a scene's button or the
+// Unity player would. Tests call the same methods.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using PelmeLix;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+namespace Player
+{
+    public static class Driver
+    {
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>A fresh player in <paramref name="scene"/> (the launcher when null), run past its first frames.</summary>
+        public static bool Start(string scene, SimulationType mode = PelmeLix.SimulationType.NonGuided)
+        {
+            Engine.Reset();
+            Scenes.Install();
+            Scenes.Mode = mode;
+            Application.ResetQuit();
+            bool ok = Scenes.Load(scene ?? Scenes.Launcher);
+            if (ok) Wait(0.5f);
+            return ok;
+        }
+
+        public static void Wait(float seconds) => Engine.Run(seconds);
+        static void Frame() => Engine.Step();
+
+        static ParameterData Parameters => UIManager.GetParameterData();
+
+        public static void Slider(string key, float value)
+        {
+            var s = Parameters.slider[key];
+            ((Slider)typeof(Sliders).GetField("slider", Any).GetValue(s)).value = value;
+            Frame();
+        }
+
+        public static void Toggle(string key, bool on)
+        {
+            ToggleOf(Parameters.toggle[key]).isOn = on;
+            Frame();
+        }
+
+        public static void Group(string key, int index)
+        {
+            var group = Parameters.toggleGroup[key];
+            ToggleOf(group.toggles.Values.ElementAt(index)).isOn = true;
+            Frame();
+        }
+
+        static Toggle ToggleOf(Toggles t) => typeof(Toggles).GetFields(Any).Select(f => f.GetValue(t)).OfType<Toggle>().First();
+
+        public static void Press(string key)
+        {
+            var b = Parameters.worldSpaceButton[key];
+            var button = typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Button>().FirstOrDefault()
+                ?? typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Transform>().First().GetComponent<Button>();
+            button.onClick.Invoke();
+            Frame();
+        }
+
+        /// <summary>Presses the UI mode's button for tab <paramref name="n"/> (1 is the first tab), as a touch would.</summary>
+        public static void Tab(int n)
+        {
+            var canvas = UIManager.go_UICanvas.transform;
+            if (MasterScript.instance.simulationType == PelmeLix.SimulationType.Guided)
+                canvas.Find("Procced").GetComponent<Button>().onClick.Invoke();
+            else
+                canvas.Find("Footer/Buttons Scroll View/Viewport/ButtonsHolder").GetChild(n).GetComponent<Button>().onClick.Invoke();
+            Wait(1f);
+        }
+
+        public static void Labels(bool on)
+        {
+            UIManager.ShowLabel(on);
+            Frame();
+        }
+
+        /// <summary>What a scene's UI button does: calls a public method of the simulation.</summary>
+        public static object Call(string method, string arg = null)
+        {
+            var sim = Simulation();
+            var m = sim.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                .Where(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1)).FirstOrDefault()
+                ?? throw new ArgumentException("no public method " + method + " on " + sim.GetType().Name);
+            object[] args = arg == null ? null : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
+            var result = m.Invoke(sim, args);
+            Frame();
+            return result;
+        }
+
+        static object Convert(string s, Type t)
+        {
+            if (t == typeof(bool)) return s == "on" || s == "true" || s == "1";
+            if (t.IsEnum) return Enum.Parse(t, s, true);
+            if (t == typeof(string)) return s;
+            return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The simulation's component in the open scene.</summary>
+        public static MonoBehaviour Simulation()
+        {
+            var type = Scenes.SimulationType(Engine.ActiveScene) ?? throw new InvalidOperationException("no simulation is open");
+            return (MonoBehaviour)UnityEngine.Object.FindObjectOfType(type);
+        }
+
+        public static GameObject Find(string name) =>
+            Engine.FindGameObject(name) ?? Engine.AllGameObjects().FirstOrDefault(g => g.name == name)
+            ?? throw new ArgumentException("no object named " + name);
+
+        static Vector3 ScreenPoint(GameObject go)
+        {
+            var p = Camera.main.WorldToScreenPoint(go.transform.position);
+            return new Vector3(p.x, p.y, 0);
+        }
+
+        /// <summary>Mouse input: press on the object, move by (dx, dy) pixels over several frames, release.</summary>
+        public static void Drag(string name, float dx, float dy)
+        {
+            var p = ScreenPoint(Find(name));
+            const int steps = 10;
+            Input.Enqueue(new Input.Frame { mousePosition = p, held = new[] { true, false, false } });
+            for (int i = 1; i <= steps; i++)
+                Input.Enqueue(new Input.Frame { mousePosition = p + new Vector3(dx, dy) * i / steps, held = new[] { true, false, false } });
+            Input.Enqueue(new Input.Frame { mousePosition = p + new Vector3(dx, dy) });
+            while (Input.PendingFrames > 0) Frame();
+            Frame();
+        }
+
+        public static void Tap(string name)
+        {
+            var p = ScreenPoint(Find(name));
+            Input.Enqueue(new Input.Frame { mousePosition = p, held = new[] { true, false, false } });
+            Input.Enqueue(new Input.Frame { mousePosition = p });
+            while (Input.PendingFrames > 0) Frame();
+            Frame();
+        }
+
+        public static void Key(KeyCode key)
+        {
+            Input.Enqueue(new Input.Frame { key = key });
+            while (Input.PendingFrames > 0) Frame();
+            Frame();
+        }
+
+        /// <summary>Puts a project component on a scene object, as a scene would (its fields filled).</summary>
+        public static Component Add(string name, string component)
+        {
+            var type = typeof(MasterScript).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t))
+                ?? throw new ArgumentException("no component " + component);
+            var go = Engine.FindGameObject(name) ?? GameObject.Find(name);
+            var c = SceneFill.AddFilled(go, type);
+            Frame();
+            return c;
+        }
+
+        public static void Language(string name)
+        {
+            LanguageManager.LoadLanguage(name);
+            Frame();
+        }
+
+        /// <summary>Every active text in the scene, with its words.</summary>
+        public static List<(string path, string text)> Texts()
+        {
+            var list = new List<(string, string)>();
+            foreach (var go in Engine.AllGameObjects().Where(g => g.activeInHierarchy))
+                foreach (var c in go.GetComponents<Component>())
+                {
+                    string text = c switch
+                    {
+                        TMPro.TMP_Text t when t.enabled => t.text,
+                        Text t when t.enabled => t.text,
+                        TextMesh t => t.text,
+                        _ => null
+                    };
+                    if (!string.IsNullOrEmpty(text)) list.Add((Path(go.transform), text));
+                }
+            return list;
+        }
+
+        public static string Path(Transform t) => t.parentTransform == null ? t.name : Path(t.parentTransform) + "/" + t.name;
+
+        public static string Show()
+        {
+            var sb = new StringBuilder();
+            foreach (var (path, text) in Texts()) sb.AppendLine(path + ": " + text);
+            return sb.ToString();
+        }
+
+        public static string Show(string name)
+        {
+            var go = Find(name);
+            var t = go.transform;
+            var sb = new StringBuilder();
+            sb.AppendLine(Path(t) + ": active " + go.activeSelf + " (in hierarchy " + go.activeInHierarchy + ")");
+            sb.AppendLine("  position " + t.position + ", local " + t.localPosition);
+            sb.AppendLine("  rotation " + t.eulerAngles + ", scale " + t.localScale + " (lossy " + t.lossyScale + ")");
+            var color = Colour(go);
+            if (color.HasValue) sb.AppendLine("  colour " + color.Value);
+            return sb.ToString();
+        }
+
+        public static Color? Colour(GameObject go)
+        {
+            var g = go.GetComponents<Graphic>().FirstOrDefault();
+            if (g != null) return g.color;
+            var sr = go.GetComponents<SpriteRenderer>().FirstOrDefault();
+            if (sr != null) return sr.color;
+            var tmp = go.GetComponents<TMPro.TMP_Text>().FirstOrDefault();
+            if (tmp != null) return tmp.color;
+            var r = go.GetComponents<Renderer>().FirstOrDefault();
+            if (r != null && r.sharedMaterial != null) return r.sharedMaterial.color;
+            return null;
+        }
+    }
+}
+
+namespace Player
+{
+    /// <summary>The launcher's own controls: its scene-name field and Open button.</summary>
+    public static class Launcher
+    {
+        public static void Open(string name)
+        {
+            var type = Scenes.ProjectType("AssetBundleTrial");
+            var trial = UnityEngine.Object.FindObjectOfType(type);
+            var field = (UnityEngine.UI.InputField)type.GetField("input_sceneName", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(trial);
+            field.text = name;
+            type.GetMethod("OnOpenClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(trial, null);
+            Driver.Wait(0.1f);
+        }
+    }
+}

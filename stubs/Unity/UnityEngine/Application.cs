@@ -1,0 +1,105 @@
+// Stand-in for UnityEngine.Application, Screen, PlayerPrefs and Resources (Unity is not rebuilt here).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { WindowsPlayer = 2, OSXPlayer = 1, LinuxPlayer = 13, Android = 11, IPhonePlayer = 8, WindowsEditor = 7, OSXEditor = 0, LinuxEditor = 16, WebGLPlayer = 17 }
+    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum SystemLanguage { English = 10, Hindi = 43, Unknown = 42 }
+    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
+    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+
+    public static class Application
+    {
+        public static bool isPlaying => true;
+        public static bool isEditor => false;
+        public static bool isMobilePlatform => false;
+        public static bool isFocused => true;
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static int targetFrameRate { get; set; } = 50;
+        public static bool runInBackground { get; set; }
+        public static string version => "1.0";
+        public static string productName => "Program";
+        public static string companyName => "PelmeLix";
+        public static string identifier => "com.pelmelix.program";
+        public static SystemLanguage systemLanguage => SystemLanguage.English;
+        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static string persistentDataPath => Dir("persistent");
+        public static string temporaryCachePath => Dir("cache");
+        public static string streamingAssetsPath => Path.Combine(Paths.Source, "StreamingAssets");
+        public static string dataPath => Paths.Source;
+        public static bool QuitRequested { get; private set; }
+        public static event Action quitting;
+
+        static string Dir(string kind)
+        {
+            var d = Path.Combine(Environment.GetEnvironmentVariable("PROGRAM_DATA") ?? Path.Combine(Path.GetTempPath(), "program-player"), kind);
+            Directory.CreateDirectory(d);
+            return d;
+        }
+        public static void Quit() { QuitRequested = true; Engine.Log("log: Application.Quit"); quitting?.Invoke(); }
+        public static void Quit(int exitCode) => Quit();
+        public static void OpenURL(string url) => Engine.Log("log: OpenURL " + url);
+        internal static void ResetQuit() => QuitRequested = false;
+    }
+
+    public struct Resolution { public int width, height, refreshRate; }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1920;
+        public static int height { get; set; } = 1080;
+        public static float dpi => 320f;
+        public static bool fullScreen { get; set; } = true;
+        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+        public static int sleepTimeout { get; set; }
+        public static bool autorotateToPortrait { get; set; }
+        public static bool autorotateToPortraitUpsideDown { get; set; }
+        public static bool autorotateToLandscapeLeft { get; set; }
+        public static bool autorotateToLandscapeRight { get; set; }
+        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+        public static Rect safeArea => new Rect(0, 0, width, height);
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
+    }
+
+    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+    public static class PlayerPrefs
+    {
+        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        public static void SetInt(string key, int value) => values[key] = value;
+        public static void SetFloat(string key, float value) => values[key] = value;
+        public static void SetString(string key, string value) => values[key] = value;
+        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+        public static bool HasKey(string key) => values.ContainsKey(key);
+        public static void DeleteKey(string key) => values.Remove(key);
+        public static void DeleteAll() => values.Clear();
+        public static void Save() { }
+    }
+}
+
+namespace UnityEngine.StandIn
+{
+    /// <summary>Where the project's files are: the src/ folder of the checkout.</summary>
+    public static class Paths
+    {
+        static string source;
+        public static string Source
+        {
+            get
+            {
+                if (source != null) return source;
+                var env = Environment.GetEnvironmentVariable("PROGRAM_SRC");
+                if (!string.IsNullOrEmpty(env)) return source = env;
+                for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+                    if (File.Exists(Path.Combine(d.FullName, "Program.csproj"))) return source = Path.Combine(d.FullName, "src");
+                return source = Path.Combine(Directory.GetCurrentDirectory(), "src");
+            }
+        }
+    }
+}

@@ -1,0 +1,155 @@
+// Stand-in for UnityEngine.GameObject (Unity is not rebuilt here): components, tags, active state and the
+// scene rule (a scene object's GetComponent adds what is missing), written from the project's callers.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.StandIn;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool activeSelfFlag = true;
+        internal bool isSceneObject;
+        internal bool dontDestroyOnLoad;
+        internal bool madeParent;
+        Transform tr;
+
+        public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
+        public bool isStatic { get; set; }
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, new Type[0]) { }
+        public GameObject(string name, params Type[] components)
+        {
+            this.name = name;
+            tr = new RectTransform();
+            tr.attachedGameObject = this;
+            this.components.Add(tr);
+            Engine.Register(this);
+            foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+        }
+
+        public Transform transform => tr;
+        public GameObject gameObject => this;
+        public bool activeSelf => activeSelfFlag;
+        public bool activeInHierarchy => activeSelfFlag && (tr.parentTransform == null || tr.parentTransform.gameObject.activeInHierarchy);
+        public bool active { get => activeInHierarchy; set => SetActive(value); }
+        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
+
+        public void SetActive(bool value)
+        {
+            if (activeSelfFlag == value) return;
+            bool was = activeInHierarchy;
+            activeSelfFlag = value;
+            bool now = activeInHierarchy;
+            if (was != now) Engine.ActiveChanged(this, now);
+        }
+
+        public bool CompareTag(string t) => tag == t;
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type type)
+        {
+            if (typeof(Transform).IsAssignableFrom(type)) return tr;
+            if (type.IsAbstract) type = SceneFill.Concrete(type) ?? type;
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    if (r != null && GetComponentNoAdd(r) == null) AddComponent(r);
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.attachedGameObject = this;
+            components.Add(c);
+            Engine.ComponentAdded(c);
+            return c;
+        }
+
+        internal Component GetComponentNoAdd(Type type)
+        {
+            foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
+            return null;
+        }
+
+        internal Component GetOrAdd(Type type)
+        {
+            var c = GetComponentNoAdd(type);
+            if (c == null && isSceneObject && SceneFill.CanAdd(type)) c = SceneFill.AddFilled(this, type);
+            return c;
+        }
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(Type type) => GetOrAdd(type);
+        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
+        public bool TryGetComponent<T>(out T component) { component = (T)(object)GetComponentNoAdd(typeof(T)); return component != null; }
+        public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+        public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        public Component GetComponentInChildren(Type type, bool includeInactive = false)
+        {
+            foreach (var t in tr.SelfAndDescendants())
+                if (includeInactive || t.gameObject.activeInHierarchy)
+                {
+                    var c = t.gameObject.GetComponentNoAdd(type);
+                    if (c != null) return c;
+                }
+            return GetOrAdd(type);
+        }
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) =>
+            tr.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
+              .SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
+        public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
+        public Component GetComponentInParent(Type type)
+        {
+            for (var t = tr; t != null; t = t.parentTransform)
+            {
+                var c = t.gameObject.GetComponentNoAdd(type);
+                if (c != null) return c;
+            }
+            return GetOrAdd(type);
+        }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        {
+            var list = new List<T>();
+            for (var t = tr; t != null; t = t.parentTransform) list.AddRange(t.gameObject.GetComponents<T>());
+            return list.ToArray();
+        }
+
+        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            foreach (var c in components.ToArray()) if (c is MonoBehaviour mb) Lifecycle.CallByName(mb, methodName, value);
+        }
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            foreach (var t in tr.SelfAndDescendants().ToArray()) t.gameObject.SendMessage(methodName, parameter, options);
+        }
+
+        public static GameObject Find(string name)
+        {
+            var found = Engine.FindGameObject(name);
+            if (found != null) return found;
+            var parts = name.TrimStart('/').Split('/');
+            var root = new GameObject(parts[0]) { isSceneObject = true };
+            return parts.Length == 1 ? root : root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
+        }
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+        public static GameObject FindGameObjectWithTag(string tag) => Engine.AllGameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllGameObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
+
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>();
+            go.AddComponent<MeshRenderer>();
+            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>(); else go.AddComponent<BoxCollider>();
+            return go;
+        }
+    }
+}
