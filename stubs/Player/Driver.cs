@@ -162,7 +162,7 @@ namespace Player
 
         public static void Language(string name)
         {
-            LanguageManager.LoadLanguage(name);
+            LanguageManager.LoadLanguage(Enum.Parse<PelmeLix.Language>(name, true));
             Frame();
         }
 

@@ -11,7 +11,7 @@ namespace Player
     public static class Scenes
     {
         public const string Launcher = "SceneManager";
-        public static SimulationType Mode = SimulationType.NonGuided;
+        public static PelmeLix.SimulationType Mode = PelmeLix.SimulationType.NonGuided;
 
         static readonly Type[] projectTypes = typeof(MasterScript).Assembly.GetTypes();
 
@@ -24,13 +24,6 @@ namespace Player
         public static void Install()
         {
             Engine.SceneBuilder = Build;
-            Engine.TweenTick = DG.Tweening.TweenRunner.Tick;
-            Engine.PhysicsTick = PhysicsStep.Tick;
-            SceneFill.Concretes[typeof(Renderer)] = typeof(MeshRenderer);
-            SceneFill.Concretes[typeof(Collider)] = typeof(BoxCollider);
-            SceneFill.Concretes[typeof(UnityEngine.UI.Graphic)] = typeof(UnityEngine.UI.Image);
-            SceneFill.Concretes[typeof(UnityEngine.UI.Selectable)] = typeof(UnityEngine.UI.Button);
-            SceneFill.Concretes[typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI);
         }
 
         /// <summary>Loads a scene by name, as the player's first scene or SceneManager.LoadScene.</summary>

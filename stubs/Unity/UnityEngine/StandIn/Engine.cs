@@ -24,9 +24,9 @@ namespace UnityEngine.StandIn
         /// <summary>Called each frame before FixedUpdate: the player's simulated input.</summary>
         public static Action BeforeFrame;
         /// <summary>Called once per frame after Update (DOTween's tweens).</summary>
-        public static Action<float> TweenTick;
+        public static Action<float> TweenTick = DG.Tweening.TweenRunner.Tick;
         /// <summary>Called each fixed step (Rigidbody integration).</summary>
-        public static Action<float> PhysicsTick;
+        public static Action<float> PhysicsTick = PhysicsStep.Tick;
         /// <summary>Every log line and exception, as printed.</summary>
         public static Action<string> LogSink = Console.WriteLine;
         public static readonly List<Exception> Exceptions = new List<Exception>();
@@ -317,7 +317,7 @@ namespace UnityEngine.StandIn
             foreach (var g in RootObjects().ToList()) DestroyNow(g);
             gameObjects.Clear(); coroutines.Clear(); afterFrame.Clear(); invokes.Clear(); destroys.Clear(); pendingStart.Clear();
             logs.Clear(); Exceptions.Clear();
-            Time.Reset(); Input.Reset();
+            Time.Reset(); Input.Reset(); DG.Tweening.TweenRunner.Reset();
             ActiveScene = "";
         }
     }

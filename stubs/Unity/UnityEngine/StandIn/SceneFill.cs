@@ -18,7 +18,21 @@ namespace UnityEngine.StandIn
         /// <summary>Objects that the scene's recipe holds (MasterScript, InputManager, the main camera): a field of their type points at them.</summary>
         public static readonly List<Component> SceneSingletons = new List<Component>();
         /// <summary>Abstract stand-in types and the concrete one a scene would hold.</summary>
-        public static readonly Dictionary<Type, Type> Concretes = new Dictionary<Type, Type>();
+        public static readonly Dictionary<Type, Type> Concretes = new Dictionary<Type, Type>
+        {
+            [typeof(Renderer)] = typeof(MeshRenderer),
+            [typeof(Collider)] = typeof(BoxCollider),
+            [typeof(UI.Graphic)] = typeof(UI.Image),
+            [typeof(UI.MaskableGraphic)] = typeof(UI.Image),
+            [typeof(TMPro.TMP_Text)] = typeof(TMPro.TextMeshProUGUI),
+            [typeof(TMPro.TMP_Asset)] = typeof(TMPro.TMP_FontAsset),
+            [typeof(UI.LayoutGroup)] = typeof(UI.HorizontalLayoutGroup),
+            [typeof(UI.HorizontalOrVerticalLayoutGroup)] = typeof(UI.HorizontalLayoutGroup),
+            [typeof(EventSystems.BaseRaycaster)] = typeof(UI.GraphicRaycaster),
+            [typeof(EventSystems.BaseInputModule)] = typeof(EventSystems.StandaloneInputModule),
+            [typeof(EventSystems.PointerInputModule)] = typeof(EventSystems.StandaloneInputModule),
+            [typeof(UI.BaseMeshEffect)] = typeof(UI.Shadow),
+        };
 
         public static Type Concrete(Type type)
         {

@@ -1,0 +1,110 @@
+// Stand-in for DOTween's DOTween and DOVirtual classes (Unity is not rebuilt here): the defaults, generic tweens,
+// sequences and the operations on every tween; and TweenRunner, which the engine's frame loop ticks.
+using System;
+using System.Collections.Generic;
+using DG.Tweening.Core;
+using UnityEngine;
+
+namespace DG.Tweening
+{
+    public static class DOTween
+    {
+        // The project's DOTween settings (its DOTweenSettings asset is not in the first commit): its code makes
+        // its tweens in Start and plays them later with Restart or Play, and rewinds them after they complete,
+        // so tweens are made paused and are not killed when they complete.
+        internal const AutoPlay ProjectAutoPlay = AutoPlay.None;
+        internal const bool ProjectAutoKill = false;
+
+        public static AutoPlay defaultAutoPlay = ProjectAutoPlay;
+        public static bool defaultAutoKill = ProjectAutoKill;
+        public static Ease defaultEaseType = Ease.OutQuad;
+        public static LoopType defaultLoopType = LoopType.Restart;
+        public static float timeScale = 1f;
+
+        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) => new TweenerCore<float>(() => getter(), v => setter(v), endValue, duration, null);
+        public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) => new TweenerCore<int>(() => getter(), v => setter(v), endValue, duration, null);
+        public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) => new TweenerCore<Vector2>(() => getter(), v => setter(v), endValue, duration, null);
+        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) => new TweenerCore<Vector3>(() => getter(), v => setter(v), endValue, duration, null);
+        public static Tweener To(DOGetter<Vector4> getter, DOSetter<Vector4> setter, Vector4 endValue, float duration) => new TweenerCore<Vector4>(() => getter(), v => setter(v), endValue, duration, null);
+        public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) => new TweenerCore<Color>(() => getter(), v => setter(v), endValue, duration, null);
+
+        public static Sequence Sequence() => new Sequence();
+
+        public static int KillAll(bool complete = false) => ForEach(null, t => { if (complete) t.DoComplete(false); t.DoKill(); });
+        public static int PauseAll() => ForEach(null, t => t.isPlaying = false);
+        public static int PlayAll() => ForEach(null, t => t.DoPlay());
+        public static int RestartAll(bool includeDelay = true) => ForEach(null, t => t.DoRestart(includeDelay, -1));
+        public static int RewindAll(bool includeDelay = true) => ForEach(null, t => t.DoRewind(includeDelay));
+        public static int CompleteAll(bool withCallbacks = false) => ForEach(null, t => t.DoComplete(withCallbacks));
+        public static int Kill(object targetOrId, bool complete = false) => ForEach(targetOrId, t => { if (complete) t.DoComplete(false); t.DoKill(); });
+
+        /// <summary>Runs <paramref name="op"/> on every active tween (of that target or id), the latest first, as DOTween does.</summary>
+        static int ForEach(object targetOrId, Action<Tween> op)
+        {
+            var all = TweenRunner.Active.ToArray();
+            int n = 0;
+            for (int i = all.Length - 1; i >= 0; i--)
+            {
+                var t = all[i];
+                if (!t.active || (targetOrId != null && !Equals(t.target, targetOrId) && !Equals(t.id, targetOrId))) continue;
+                op(t);
+                n++;
+            }
+            return n;
+        }
+    }
+
+    public static class DOVirtual
+    {
+        public static Tweener Float(float from, float to, float duration, TweenCallback<float> onVirtualUpdate)
+        {
+            float value = from;
+            var t = DOTween.To(() => value, v => value = v, to, duration);
+            t.onUpdate = () => onVirtualUpdate?.Invoke(value);
+            return t;
+        }
+
+        public static Sequence DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
+        {
+            var s = DOTween.Sequence();
+            s.AddInterval(delay);
+            s.onStepComplete = callback;
+            s.isIndependentUpdate = ignoreTimeScale;
+            s.autoKill = true;
+            return s;
+        }
+    }
+
+    /// <summary>The stand-in's tween manager: every live tween, ticked once a frame by the engine.</summary>
+    public static class TweenRunner
+    {
+        internal static readonly List<Tween> Active = new List<Tween>();
+
+        internal static void Add(Tween t) => Active.Add(t);
+        internal static void Remove(Tween t) => Active.Remove(t);
+
+        /// <summary>Advances every playing tween by <paramref name="dt"/> (unscaled time for SetUpdate(true)); kills those whose target was destroyed.</summary>
+        public static void Tick(float dt)
+        {
+            if (Active.Count == 0) return;
+            foreach (var t in Active.ToArray())
+            {
+                if (!t.active) continue;
+                if (!t.TargetAlive()) { t.DoKill(); continue; }
+                if (t.isPlaying) t.Update((t.isIndependentUpdate ? Time.unscaledDeltaTime : dt) * DOTween.timeScale);
+            }
+        }
+
+        /// <summary>Kills every tween without callbacks and restores the defaults: a fresh player.</summary>
+        public static void Reset()
+        {
+            foreach (var t in Active.ToArray()) { t.active = false; t.isPlaying = false; (t as Sequence)?.KillChildren(true); }
+            Active.Clear();
+            DOTween.defaultAutoPlay = DOTween.ProjectAutoPlay;
+            DOTween.defaultAutoKill = DOTween.ProjectAutoKill;
+            DOTween.defaultEaseType = Ease.OutQuad;
+            DOTween.defaultLoopType = LoopType.Restart;
+            DOTween.timeScale = 1f;
+        }
+    }
+}

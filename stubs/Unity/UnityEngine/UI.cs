@@ -1,0 +1,133 @@
+// Stand-in for the UI parts of UnityEngine itself (Unity is not rebuilt here): Canvas, CanvasGroup,
+// CanvasRenderer, RectTransformUtility, fonts and the text enums. Nothing is drawn; components hold their values,
+// a canvas's scale factor comes from its CanvasScaler, and screen points map onto rects with real maths.
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum HorizontalWrapMode { Wrap, Overflow }
+    public enum VerticalWrapMode { Truncate, Overflow }
+
+    public sealed class Canvas : Behaviour
+    {
+        float ownScaleFactor = 1f;
+
+        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
+        public Camera worldCamera { get; set; }
+        public float planeDistance { get; set; } = 100f;
+        public bool pixelPerfect { get; set; }
+        public bool overrideSorting { get; set; }
+        public int sortingOrder { get; set; }
+        public int sortingLayerID { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int targetDisplay { get; set; }
+        public float referencePixelsPerUnit { get; set; } = 100f;
+
+        /// <summary>The nearest enabled canvas above this one, if any.</summary>
+        Canvas ParentCanvas()
+        {
+            for (var t = transform?.parentTransform; t != null; t = t.parentTransform)
+                foreach (var c in t.gameObject.components.OfType<Canvas>()) if (!c.destroyed && c.enabled) return c;
+            return null;
+        }
+        public bool isRootCanvas => ParentCanvas() == null;
+        public Canvas rootCanvas { get { var c = this; for (var p = ParentCanvas(); p != null; p = p.ParentCanvas()) c = p; return c; } }
+
+        /// <summary>A nested canvas takes its root's; a root canvas with a CanvasScaler takes the scaler's.</summary>
+        public float scaleFactor
+        {
+            get
+            {
+                if (!isRootCanvas) return rootCanvas.scaleFactor;
+                var scaler = gameObject?.components.OfType<UI.CanvasScaler>().FirstOrDefault(s => !s.destroyed && s.enabled);
+                return scaler != null && renderMode != RenderMode.WorldSpace ? scaler.ComputeScaleFactor() : ownScaleFactor;
+            }
+            set => ownScaleFactor = value;
+        }
+        public Rect pixelRect => renderMode == RenderMode.ScreenSpaceCamera && worldCamera != null ? worldCamera.pixelRect : new Rect(0, 0, Screen.width, Screen.height);
+        public static void ForceUpdateCanvases() { }
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        public float alpha { get; set; } = 1f;
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+        public bool ignoreParentGroups { get; set; }
+        public bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera) => blocksRaycasts;
+    }
+
+    public sealed class CanvasRenderer : Component
+    {
+        Color color = Color.white;
+        public bool cull { get; set; }
+        public bool cullTransparentMesh { get; set; }
+        public int absoluteDepth => -1;
+        public void SetColor(Color c) => color = c;
+        public Color GetColor() => color;
+        public void SetAlpha(float a) { var c = color; c.a = a; color = c; }
+        public float GetAlpha() => color.a;
+        public void Clear() { }
+    }
+
+    public class Font : Object
+    {
+        public Font() { }
+        public Font(string name) { this.name = name; }
+        public int fontSize { get; set; }
+        public bool dynamic => true;
+        public Material material { get; set; }
+        public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname) { fontSize = size };
+        public static string[] GetOSInstalledFontNames() => new string[0];
+    }
+
+    [System.Serializable]
+    public class RectOffset
+    {
+        [SerializeField] int m_Left, m_Right, m_Top, m_Bottom;
+        public RectOffset() { }
+        public RectOffset(int left, int right, int top, int bottom) { m_Left = left; m_Right = right; m_Top = top; m_Bottom = bottom; }
+        public int left { get => m_Left; set => m_Left = value; }
+        public int right { get => m_Right; set => m_Right = value; }
+        public int top { get => m_Top; set => m_Top = value; }
+        public int bottom { get => m_Bottom; set => m_Bottom = value; }
+        public int horizontal => m_Left + m_Right;
+        public int vertical => m_Top + m_Bottom;
+        public override string ToString() => $"RectOffset (l:{left} r:{right} t:{top} b:{bottom})";
+    }
+
+    /// <summary>Screen points against rect transforms: a null camera is a screen-space overlay canvas, where
+    /// world and screen coordinates are the same.</summary>
+    public static class RectTransformUtility
+    {
+        public static bool ScreenPointToWorldPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector3 worldPoint)
+        {
+            worldPoint = screenPoint;
+            if (cam == null) return true;
+            var ray = cam.ScreenPointToRay(screenPoint);
+            var plane = new Plane(rect.rotation * Vector3.back, rect.position);
+            if (!plane.Raycast(ray, out float dist)) return false;
+            worldPoint = ray.GetPoint(dist);
+            return true;
+        }
+
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = Vector2.zero;
+            if (!ScreenPointToWorldPointInRectangle(rect, screenPoint, cam, out var world)) return false;
+            localPoint = rect.InverseTransformPoint(world);
+            return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) =>
+            ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
+
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint);
+        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) => point;
+        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) => rectTransform.rect;
+    }
+}
