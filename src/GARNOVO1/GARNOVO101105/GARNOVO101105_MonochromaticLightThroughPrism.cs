@@ -92,8 +92,8 @@ public class GARNOVO101105_MonochromaticLightThroughPrism : MonoBehaviour
     private void CreateUI()
     {
         UIManager.AddTab(str_simulation);
-        UIManager.AddWorldSpaceButton(str_simulation, str_light, tr_torchDragObject, new Vector3(0.04f, 0.15f, 0f), turnOnOff: turnOnOff);
-        UIManager.AddSlider(str_simulation, str_typeOfLight, string.Empty, 0f, 6f, 0f, 0, typesOfList: typesOfLight);
+        UIManager.AddWorldSpaceButton(str_simulation, str_light, tr_torchDragObject, new Vector3(0.04f, 0.15f, 0f), _displayText: turnOnOff);
+        UIManager.AddSlider(str_simulation, str_typeOfLight, string.Empty, 0f, 6f, 0f, 0, _displayTextList: typesOfLight);
         UIManager.AddToggle(str_simulation, str_showNormal, false);
         UIManager.AddToggle(str_simulation, str_view, false);
 
