@@ -17,12 +17,13 @@ namespace Player
     {
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        /// <summary>A fresh player in <paramref name="scene"/> (the launcher when null), run past its first frames.</summary>
-        public static bool Start(string scene, SimulationType mode = PelmeLix.SimulationType.NonGuided)
+        /// <summary>A fresh player in <paramref name="scene"/> (the launcher when null), with the scene-held <paramref name="values"/> (NAME=VALUE), run past its first frames.</summary>
+        public static bool Start(string scene, SimulationType mode = PelmeLix.SimulationType.NonGuided, params string[] values)
         {
             Engine.Reset();
             Scenes.Install();
             Scenes.Mode = mode;
+            Scenes.Values = values;
             Application.ResetQuit();
             bool ok = Scenes.Load(scene ?? Scenes.Launcher);
             if (ok) Wait(0.5f);
@@ -204,6 +205,8 @@ namespace Player
             sb.AppendLine("  rotation " + t.eulerAngles + ", scale " + t.localScale + " (lossy " + t.lossyScale + ")");
             var color = Colour(go);
             if (color.HasValue) sb.AppendLine("  colour " + color.Value);
+            var line = go.GetComponents<LineRenderer>().FirstOrDefault();
+            if (line != null) sb.AppendLine("  line " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i).ToString())));
             return sb.ToString();
         }
 

@@ -16,13 +16,15 @@ namespace Player
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             string scene = null;
+            var values = new System.Collections.Generic.List<string>();
             var mode = PelmeLix.SimulationType.NonGuided;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--mode" && i + 1 < args.Length) mode = Enum.Parse<PelmeLix.SimulationType>(args[++i], true);
+                else if (args[i].Contains("=")) values.Add(args[i]);
                 else scene = args[i];
             }
-            if (!Driver.Start(scene, mode))
+            if (!Driver.Start(scene, mode, values.ToArray()))
             {
                 Console.WriteLine("no scene named " + scene);
                 return 1;

@@ -12,6 +12,8 @@ namespace Player
     {
         public const string Launcher = "SceneManager";
         public static PelmeLix.SimulationType Mode = PelmeLix.SimulationType.NonGuided;
+        /// <summary>What the scene's inspector held that no code sets (NAME=VALUE, see SetValue), given to the next simulation scene built.</summary>
+        public static string[] Values = new string[0];
 
         static readonly Type[] projectTypes = typeof(MasterScript).Assembly.GetTypes();
 
@@ -99,7 +101,46 @@ namespace Player
             ms.tr_uiCanvas = ui.transform;
             ms.isVoiceOverNeeded = false;
 
-            SceneFill.AddFilled(SceneObject(sim.Name), sim);
+            var component = SceneFill.AddFilled(SceneObject(sim.Name), sim);
+            foreach (var v in Values) SetValue(component, v);
+        }
+
+        /// <summary>A scene-held value, NAME=VALUE: NAME is a serialized field of the simulation (a number, true/false,
+        /// or x,y[,z] for a vector), or FIELD[/CHILD…].position|localPosition|localScale|eulerAngles for the object a
+        /// field points at (CHILD a child's name or index), or FIELD[/CHILD…].collider=x,y,z for a box collider of that size.</summary>
+        static void SetValue(Component sim, string assignment)
+        {
+            int eq = assignment.IndexOf('=');
+            string name = assignment.Substring(0, eq), value = assignment.Substring(eq + 1);
+            const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            int dot = name.LastIndexOf('.');
+            string[] path = (dot < 0 ? name : name.Substring(0, dot)).Split('/');
+            System.Reflection.FieldInfo field = null;
+            for (var t = sim.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField(path[0], Any | System.Reflection.BindingFlags.DeclaredOnly);
+            if (field == null) throw new ArgumentException("no field " + path[0] + " on " + sim.GetType().Name);
+            if (dot < 0) { field.SetValue(sim, Parse(value, field.FieldType)); return; }
+            var target = field.GetValue(sim);
+            var tr = target as Transform ?? (target as GameObject)?.transform ?? ((Component)target).transform;
+            foreach (var child in path.Skip(1)) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
+            var v = (Vector3)Parse(value, typeof(Vector3));
+            switch (name.Substring(dot + 1))
+            {
+                case "position": tr.position = v; break;
+                case "localPosition": tr.localPosition = v; break;
+                case "localScale": tr.localScale = v; break;
+                case "eulerAngles": tr.eulerAngles = v; break;
+                case "collider": tr.gameObject.AddComponent<BoxCollider>().size = v; break;
+                default: throw new ArgumentException("no scene value " + name);
+            }
+        }
+
+        static object Parse(string s, Type t)
+        {
+            var n = s.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            if (t == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
+            if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
+            if (t == typeof(bool)) return s == "true" || s == "1";
+            return System.Convert.ChangeType(n[0], t, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 }
