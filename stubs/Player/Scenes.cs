@@ -105,8 +105,8 @@ namespace Player
             foreach (var v in Values) SetValue(component, v);
         }
 
-        /// <summary>A scene-held value, NAME=VALUE: NAME is a serialized field of the simulation (a number, true/false,
-        /// or x,y[,z] for a vector), or FIELD[/CHILD…].position|localPosition|localScale|eulerAngles for the object a
+        /// <summary>A scene-held value, NAME=VALUE: NAME is a serialized field of the simulation (a number, a layer mask's
+        /// bits, true/false, or x,y[,z] for a vector), or FIELD[/CHILD…].position|localPosition|localScale|eulerAngles for the object a
         /// field points at (CHILD a child's name or index), or FIELD[/CHILD…].collider=x,y,z for a box collider of that size.</summary>
         static void SetValue(Component sim, string assignment)
         {
@@ -140,6 +140,7 @@ namespace Player
             if (t == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
             if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
             if (t == typeof(bool)) return s == "true" || s == "1";
+            if (t == typeof(LayerMask)) return (LayerMask)(int)n[0];
             return System.Convert.ChangeType(n[0], t, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
