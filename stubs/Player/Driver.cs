@@ -205,6 +205,8 @@ namespace Player
             sb.AppendLine("  rotation " + t.eulerAngles + ", scale " + t.localScale + " (lossy " + t.lossyScale + ")");
             var color = Colour(go);
             if (color.HasValue) sb.AppendLine("  colour " + color.Value);
+            var cam = go.GetComponents<Camera>().FirstOrDefault();
+            if (cam != null) sb.AppendLine("  camera field of view " + cam.fieldOfView + ", orthographic size " + cam.orthographicSize);
             var line = go.GetComponents<LineRenderer>().FirstOrDefault();
             if (line != null) sb.AppendLine("  line " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i).ToString())));
             return sb.ToString();
