@@ -107,7 +107,8 @@ namespace Player
 
         /// <summary>A scene-held value, NAME=VALUE: NAME is a serialized field of the simulation (a number, a layer mask's
         /// bits, true/false, or x,y[,z] for a vector), or FIELD[/CHILD…].position|localPosition|localScale|eulerAngles for the object a
-        /// field points at (CHILD a child's name or index), or FIELD[/CHILD…].collider=x,y,z for a box collider of that size.</summary>
+        /// field points at, or else the scene object of that name (CHILD a child's name or index), or FIELD[/CHILD…].collider=x,y,z for
+        /// a box collider of that size.</summary>
         static void SetValue(Component sim, string assignment)
         {
             int eq = assignment.IndexOf('=');
@@ -117,9 +118,9 @@ namespace Player
             string[] path = (dot < 0 ? name : name.Substring(0, dot)).Split('/');
             System.Reflection.FieldInfo field = null;
             for (var t = sim.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField(path[0], Any | System.Reflection.BindingFlags.DeclaredOnly);
-            if (field == null) throw new ArgumentException("no field " + path[0] + " on " + sim.GetType().Name);
+            if (field == null && dot < 0) throw new ArgumentException("no field " + path[0] + " on " + sim.GetType().Name);
             if (dot < 0) { field.SetValue(sim, Parse(value, field.FieldType)); return; }
-            var target = field.GetValue(sim);
+            var target = field != null ? field.GetValue(sim) : GameObject.Find(path[0]);
             var tr = target as Transform ?? (target as GameObject)?.transform ?? ((Component)target).transform;
             foreach (var child in path.Skip(1)) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
             var v = (Vector3)Parse(value, typeof(Vector3));

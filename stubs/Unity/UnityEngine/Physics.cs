@@ -104,7 +104,7 @@ namespace UnityEngine
             return t.TransformPoint(q);
         }
 
-        /// <summary>Ray (unit direction) against the shape: the entry distance; a ray starting inside does not hit.</summary>
+        /// <summary>Ray (unit direction) against the shape: the entry distance; a ray starting inside or on it does not hit.</summary>
         internal virtual bool Intersect(Vector3 origin, Vector3 dir, out float distance, out Vector3 normal)
         {
             distance = 0; normal = Vector3.zero;
@@ -129,7 +129,7 @@ namespace UnityEngine
                 if (t2 < tMax) tMax = t2;
                 if (tMin > tMax) return false;
             }
-            if (axisHit < 0 || tMin < 0 || tMax < 0) return false;
+            if (axisHit < 0 || tMin < 1e-4f || tMax < 0) return false;
             var ln = Vector3.zero; ln[axisHit] = sign;
             distance = tMin;
             normal = t.TransformDirection(ln).normalized;
