@@ -150,13 +150,14 @@ namespace Player
             Frame();
         }
 
-        /// <summary>Puts a project component on a scene object, as a scene would (its fields filled).</summary>
-        public static Component Add(string name, string component)
+        /// <summary>Puts a project component on a scene object, as a scene would (its fields filled, and given the scene-held <paramref name="values"/>).</summary>
+        public static Component Add(string name, string component, params string[] values)
         {
             var type = typeof(MasterScript).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t))
                 ?? throw new ArgumentException("no component " + component);
             var go = Engine.FindGameObject(name) ?? GameObject.Find(name);
             var c = SceneFill.AddFilled(go, type);
+            foreach (var v in values) Scenes.SetValue(c, v);
             Frame();
             return c;
         }

@@ -62,7 +62,7 @@ namespace Player
                 case "drag": Driver.Drag(w[1], F(w[2]), F(w[3])); break;
                 case "tap": Driver.Tap(w[1]); break;
                 case "key": Driver.Key(Enum.Parse<KeyCode>(w[1], true)); break;
-                case "add": Driver.Add(w[1], w[2]); break;
+                case "add": Driver.Add(w[1], w[2], w.Skip(3).ToArray()); break;
                 case "language": Driver.Language(w[1]); break;
                 case "wait": Driver.Wait(F(w[1])); break;
                 case "show": return w.Length == 1 ? Driver.Show() : Driver.Show(rest);

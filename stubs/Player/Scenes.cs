@@ -106,10 +106,10 @@ namespace Player
         }
 
         /// <summary>A scene-held value, NAME=VALUE: NAME is a serialized field of the simulation (a number, a layer mask's
-        /// bits, true/false, or x,y[,z] for a vector), or FIELD[/CHILD…].position|localPosition|localScale|eulerAngles for the object a
+        /// bits, true/false, x,y[,z] for a vector, or @OBJECT for the scene object of that path), or FIELD[/CHILD…].position|localPosition|localScale|eulerAngles for the object a
         /// field points at, or else the scene object of that name (CHILD a child's name or index), or FIELD[/CHILD…].collider=x,y,z for
         /// a box collider of that size.</summary>
-        static void SetValue(Component sim, string assignment)
+        public static void SetValue(Component sim, string assignment)
         {
             int eq = assignment.IndexOf('=');
             string name = assignment.Substring(0, eq), value = assignment.Substring(eq + 1);
@@ -137,6 +137,11 @@ namespace Player
 
         static object Parse(string s, Type t)
         {
+            if (s.StartsWith("@"))
+            {
+                var go = Engine.AllGameObjects().FirstOrDefault(g => g.name == s.Substring(1)) ?? GameObject.Find(s.Substring(1));
+                return t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.GetComponent(t);
+            }
             var n = s.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             if (t == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
             if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);

@@ -136,7 +136,7 @@ namespace UnityEngine
             var found = Engine.FindGameObject(name);
             if (found != null) return found;
             var parts = name.TrimStart('/').Split('/');
-            var root = new GameObject(parts[0]) { isSceneObject = true };
+            var root = Engine.FindGameObject("/" + parts[0]) ?? new GameObject(parts[0]) { isSceneObject = true };
             return parts.Length == 1 ? root : root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
         }
         public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
