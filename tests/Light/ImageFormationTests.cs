@@ -43,6 +43,15 @@ namespace Tests.Light
             Assert.Equal(-2f, Driver.Find("tr_indicatorForImagePosition").transform.position.x, 3);
         }
 
+        [Fact]
+        public void MirrorCameraFacesBackAtTheMainCamera()
+        {
+            Driver.Start("GARNOVO101003_ImageFormationByConcaveMirror", PelmeLix.SimulationType.NonGuided, Mirror);
+            Driver.Add("MirrorCamera", "GARNOVO101003_CameraAtMirror");
+            Driver.Tab(2);
+            Assert.Equal(180f, Driver.Find("MirrorCamera").transform.eulerAngles.y, 1);
+        }
+
         // Convex lens, f = 2: beyond 2F (u = 6) v = 3, m = -1/2; at 2F v = 4, m = -1; between 2F and F (u = 3) v = 6, m = -2.
         [Theory]
         [InlineData("GARNOVO101012_ImageFormationByConvexLens", 3, -0.5f)]
