@@ -105,10 +105,11 @@ namespace Player
             foreach (var v in Values) SetValue(component, v);
         }
 
-        /// <summary>A scene-held value, NAME=VALUE: NAME is a serialized field of the simulation (a number, a layer mask's
-        /// bits, true/false, x,y[,z] for a vector, or @OBJECT for the scene object of that path), or FIELD[/CHILD…].position|localPosition|localScale|eulerAngles for the object a
-        /// field points at, or else the scene object of that name (CHILD a child's name or index), or FIELD[/CHILD…].collider=x,y,z for
-        /// a box collider of that size.</summary>
+        /// <summary>A scene-held value, NAME=VALUE. NAME is a serialized field of the simulation, and VALUE a number, a layer
+        /// mask's bits, true/false, x,y[,z] for a vector, or @PATH for the scene object of that path; or NAME is
+        /// OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT the object a field points at (or else the
+        /// scene object of that name) and CHILD a child's name or index; or OBJECT[/CHILD…].collider=x,y,z, a box collider of
+        /// that size on it.</summary>
         public static void SetValue(Component sim, string assignment)
         {
             int eq = assignment.IndexOf('=');
