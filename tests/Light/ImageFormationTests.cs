@@ -10,9 +10,9 @@ namespace Tests.Light
     public class ImageFormationTests
     {
         static readonly string[] Candle = { "focalLength=2", "raycastMaxDistance=100", "lm_rayHitLayer=-1",
-            "tr_candleSetup/2.localPosition=0,1,0", "tr_screenSetup.collider=0.2,0.5,1", "tr_cameraLocation.position=0,1,-14", "tr_cameraTarget.position=0,1,0" };
+            "tr_candleSetup/2.localPosition=0,1,0", "tr_candleSetup.collider=0.3,2.2,0.3", "tr_screenSetup.collider=0.2,0.5,1", "tr_cameraLocation.position=0,1,-14", "tr_cameraTarget.position=0,1,0" };
         static readonly string[] Mirror = Candle.Concat(new[] { "vec_minimumBoundOfCandle=-10,0,0", "vec_maximumBoundOfCandle=-0.5,0,0",
-            "vec_minBoundOfScreen=-10,0,0", "vec_maxBoundOfScreen=-0.5,0,0", "tr_mirrorSetup.collider=0.1,10,6", "tr_screenSetup.position=-8,0,0" }).ToArray();
+            "vec_minBoundOfScreen=-10,0,0", "vec_maxBoundOfScreen=-0.5,0,0", "tr_mirrorSetup.collider=0.1,200,6", "tr_screenSetup.position=-8,0,0" }).ToArray();
         static readonly string[] Lens = Candle.Concat(new[] { "vec_minBoundForCandle=-10,0,0", "vec_maxBoundForCandle=-0.5,0,0",
             "vec_minBoundForScreen=0.5,0,0", "vec_maxBoundForScreen=12,0,0", "tr_candleSetup/3.localPosition=0,-1,0", "tr_lensSetup.collider=0.1,10,6", "tr_screenSetup.position=8,0,0" }).ToArray();
 
