@@ -203,7 +203,10 @@ public class CameraManager : MonoBehaviour
 
         if (tr_follow != null)
         {
-            vec_pivot += tr_follow.position - vec_lastFollowPosition;
+            // The placement's own view moves along, for ResetCamera
+            Vector3 _moved = tr_follow.position - vec_lastFollowPosition;
+            vec_pivot += _moved;
+            vec_homePivot += _moved;
             vec_lastFollowPosition = tr_follow.position;
         }
 
