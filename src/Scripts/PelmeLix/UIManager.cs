@@ -519,6 +519,11 @@ namespace PelmeLix
                 currentModes.nonGuidedCompact.OpenTips();
         }
 
+        public static void ShowTip()
+        {
+            ShowTip(1);
+        }
+
         public static void ShowTip(int _index)
         {
             if (currentSimulationType == SimulationType.Guided)

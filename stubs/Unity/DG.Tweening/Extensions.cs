@@ -56,7 +56,13 @@ namespace DG.Tweening
         }
         public static void PlayForward(this Tween t) { if (Ok(t)) { t.isBackwards = false; t.DoPlay(); } }
         public static void PlayBackwards(this Tween t) { if (Ok(t)) { t.isBackwards = true; t.DoPlay(); } }
-        public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1) { if (Ok(t)) t.DoRestart(includeDelay, changeDelayTo); }
+        // loopModify: the loops to restart with; -1 (as src/ calls it) keeps the tween's own loops.
+        public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1, int loopModify = -1)
+        {
+            if (!Ok(t)) return;
+            if (loopModify != -1) t.loops = loopModify;
+            t.DoRestart(includeDelay, changeDelayTo);
+        }
         public static void Rewind(this Tween t, bool includeDelay = true) { if (Ok(t)) t.DoRewind(includeDelay); }
         public static void SmoothRewind(this Tween t) { if (Ok(t)) t.DoSmoothRewind(); }
         public static void Complete(this Tween t) { if (Ok(t)) t.DoComplete(false); }
