@@ -76,8 +76,13 @@ namespace UnityEngine.StandIn
             {
                 foreach (var f in Fields(target.GetType()))
                 {
-                    if (f.IsDefined(typeof(HideInInspector), true)) continue;
                     var cur = f.GetValue(target);
+                    if (f.IsDefined(typeof(HideInInspector), true))
+                    {
+                        // still serialized, as saved from code: a string, array or List is never null after loading
+                        if (cur == null) f.SetValue(target, Empty(f.FieldType));
+                        continue;
+                    }
                     var ft = f.FieldType;
                     if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && IsSerializableType(ft) && depth < MaxDepth)
                     {
@@ -95,9 +100,19 @@ namespace UnityEngine.StandIn
 
         static bool IsSerializableType(Type t) => t.Assembly != standIn && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum && t != typeof(string);
 
+        static object Empty(Type ft) =>
+            ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
+            : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft) : null;
+
         static object Make(Type ft, string name, int depth)
         {
             if (ft == typeof(string)) return "";
+            if (ft.IsValueType && IsSerializableType(ft) && depth < MaxDepth)
+            {
+                var inst = Activator.CreateInstance(ft);
+                Fill(inst, depth + 1);
+                return inst;
+            }
             if (ft.IsArray)
             {
                 var et = ft.GetElementType();
