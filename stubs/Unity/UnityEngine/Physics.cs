@@ -69,7 +69,7 @@ namespace UnityEngine
             {
                 for (var t = transform; t != null; t = t.parentTransform)
                     if (t.gameObject.GetComponentNoAdd(typeof(Rigidbody)) is Rigidbody rb) return rb;
-                return null;
+                return gameObject.isSceneObject ? gameObject.GetComponent<Rigidbody>() : null; // a scene held the body the code uses
             }
         }
 
