@@ -47,5 +47,42 @@ namespace Tests.Grade8
             Driver.Drag("tr_draggableObject", -300, 0);
             Assert.InRange(during, -0.51f, -0.3f); // up to the regular surface's 5 N of 10
         }
+        [Fact]
+        public void HeavierBrickIsScaledUp()
+        {
+            Driver.Start("GARNOVO081203_FactorsAffectingFrictionWithSpringBalance");
+            Driver.Slider("mass", 10);
+            Assert.Equal(1.5f, Find("tr_brickSetup/Child0").transform.localScale.x, 3);
+        }
+
+        [Fact]
+        public void PushedBatterySlidesLessOnCloth()
+        {
+            float Slide(int surface)
+            {
+                Driver.Start("GARNOVO081201_FrictionFactors");
+                Driver.Group("surface", surface);
+                Driver.Press("push");
+                Driver.Wait(2);
+                return Find("tr_batterySetup").transform.position.x;
+            }
+            Assert.True(Slide(2) < Slide(1)); // cloth's drag 1.5 against metal's 0.4
+        }
+
+        [Fact]
+        public void MagneticStrengthScalesTheSecondMagnet()
+        {
+            Driver.Start("GARNOVO081107_NonContactForces");
+            Driver.Slider("magneticStrength", 3);
+            Assert.Equal(1.5f, Find("col_magnet2").transform.localScale.x, 3);
+        }
+
+        [Fact]
+        public void ShowForcesToggleHidesTheDischargeArrows()
+        {
+            Driver.Start("GARNOVO081106_PressureExertedByLiquids");
+            Driver.Toggle("showForcesA", false);
+            Assert.False(WaterDischarge.showForce);
+        }
     }
 }
