@@ -127,9 +127,9 @@ public class GARNOVO090802_VelocityTimeGraph : MonoBehaviour {
 
 			// start passing sliders
 			UIManager.AddSlider(str_tabs[i], str_initialSpeedInTabs[i],
-								str_speedUnits, minSpeed, maxSpeed, defaultSpeed, decimals: 0);
+								str_speedUnits, minSpeed, maxSpeed, defaultSpeed, decimalPlace: 0);
 			UIManager.AddSlider(str_tabs[i], str_accelerationInTabs[i],
-		                        str_accelerationUnits, minAcceleration, maxAcceleration, defaultAcceleration, decimals: 0);
+		                        str_accelerationUnits, minAcceleration, maxAcceleration, defaultAcceleration, decimalPlace: 0);
 			
 			UIManager.AddWorldSpaceButton(str_tabs[i], str_startStopInTabs[i], new Vector3(-canvasRect.sizeDelta.x/4, 0, 0), null, str_startStop);
 
