@@ -99,7 +99,10 @@ namespace Player
             ms.tr_uiCanvas = ui.transform;
             ms.isVoiceOverNeeded = false;
 
-            SceneFill.AddFilled(SceneObject(sim.Name), sim);
+            // The simulation's component is the scene's own too: a field of its type (a helper's back-reference) points at it.
+            var simulation = SceneObject(sim.Name).AddComponent(sim);
+            SceneFill.SceneSingletons.Add(simulation);
+            SceneFill.Fill(simulation, 1);
         }
     }
 }

@@ -108,7 +108,7 @@ namespace UnityEngine.StandIn
             if (deferDepth > 0) return;
             var all = AllGameObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(m => !m.awoken).ToList();
             foreach (var mb in all) if (!mb.awoken && mb.gameObject.activeInHierarchy) { mb.awoken = true; Lifecycle.Call(mb, "Awake"); }
-            foreach (var mb in all) if (mb.gameObject != null && mb.gameObject.activeInHierarchy) Lifecycle.Activate(mb);
+            foreach (var mb in SceneFill.DependenciesFirst(all)) if (mb.gameObject != null && mb.gameObject.activeInHierarchy) Lifecycle.Activate(mb);
         }
 
         static void RunStarts()

@@ -52,9 +52,32 @@ namespace UnityEngine.StandIn
             Engine.Deferred(() =>
             {
                 c = go.AddComponent(type);
+                if (filling.Count > 0) { if (!made.TryGetValue(filling.Peek(), out var list)) made[filling.Peek()] = list = new List<Component>(); list.Add(c); }
                 Fill(c, depth);
             });
             return c;
+        }
+
+        // The components that filling a component's fields made: loaded with it, they start before it, as the
+        // objects a scene's component points at are set up by the time it starts.
+        static readonly Dictionary<Component, List<Component>> made = new Dictionary<Component, List<Component>>();
+        static readonly Stack<Component> filling = new Stack<Component>();
+
+        internal static List<MonoBehaviour> DependenciesFirst(List<MonoBehaviour> all)
+        {
+            var order = new List<MonoBehaviour>();
+            var seen = new HashSet<MonoBehaviour>();
+            var inAll = new HashSet<MonoBehaviour>(all);
+            void Visit(MonoBehaviour m)
+            {
+                if (!seen.Add(m)) return;
+                if (made.TryGetValue(m, out var deps))
+                    foreach (var d in deps) if (d is MonoBehaviour dm && inAll.Contains(dm)) Visit(dm);
+                order.Add(m);
+            }
+            foreach (var m in all) Visit(m);
+            made.Clear();
+            return order;
         }
 
         static bool Serialized(FieldInfo f) =>
@@ -72,11 +95,12 @@ namespace UnityEngine.StandIn
         public static void Fill(object target, int depth)
         {
             Engine.Filling = true;
+            if (target is Component holder) filling.Push(holder);
             try
             {
                 foreach (var f in Fields(target.GetType()))
                 {
-                    if (f.IsDefined(typeof(HideInInspector), true)) continue;
+                    if (f.IsDefined(typeof(HideInInspector), true)) { if (f.GetValue(target) == null) f.SetValue(target, Empty(f.FieldType)); continue; }
                     var cur = f.GetValue(target);
                     var ft = f.FieldType;
                     if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && IsSerializableType(ft) && depth < MaxDepth)
@@ -90,8 +114,13 @@ namespace UnityEngine.StandIn
                     if (v != null) f.SetValue(target, v);
                 }
             }
-            finally { Engine.Filling = false; }
+            finally { Engine.Filling = false; if (target is Component) filling.Pop(); }
         }
+
+        /// <summary>A hidden serialized field is still deserialized: a string, array or List the code leaves null comes empty.</summary>
+        static object Empty(Type ft) =>
+            ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) :
+            ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft) : null;
 
         static bool IsSerializableType(Type t) => t.Assembly != standIn && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum && t != typeof(string);
 
@@ -137,7 +166,7 @@ namespace UnityEngine.StandIn
                 asset.name = name;
                 return asset;
             }
-            if (ft.IsClass && IsSerializableType(ft) && depth < MaxDepth)
+            if ((ft.IsClass || ft.IsValueType) && IsSerializableType(ft) && depth < MaxDepth)
             {
                 var inst = NewInstance(ft);
                 Fill(inst, depth + 1);
