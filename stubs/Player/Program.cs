@@ -46,6 +46,9 @@ namespace Player
         public static string Run(string line)
         {
             var w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            // a key written in quotes is taken as it stands (a key may be a space)
+            var quoted = System.Text.RegularExpressions.Regex.Match(line, "^(\\w+) \"([^\"]*)\"(.*)$");
+            if (quoted.Success) w = new[] { quoted.Groups[1].Value, quoted.Groups[2].Value }.Concat(quoted.Groups[3].Value.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
             string rest = string.Join(" ", w.Skip(1));
             switch (w[0])
             {

@@ -114,6 +114,14 @@ namespace UnityEngine.StandIn
                         f.SetValue(target, cur);
                         continue;
                     }
+                    if (cur is Array held && typeof(Object).IsAssignableFrom(ft.GetElementType()))
+                    {
+                        // an array the code only sizes: the scene's own array (its size too) replaced it when loaded
+                        if (held.Cast<object>().All(e => e == null)) f.SetValue(target, held = Array.CreateInstance(ft.GetElementType(), Math.Max(held.Length, ArrayLength)));
+                        for (int i = 0; i < held.Length; i++)
+                            if (held.GetValue(i) == null) held.SetValue(Make(ft.GetElementType(), f.Name + "[" + i + "]", depth), i);
+                        continue;
+                    }
                     if (cur != null && !(cur is Object o && !Object.IsAlive(o))) continue;
                     var v = Make(ft, f.Name, depth);
                     if (v != null) f.SetValue(target, v);
