@@ -52,9 +52,32 @@ namespace UnityEngine.StandIn
             Engine.Deferred(() =>
             {
                 c = go.AddComponent(type);
+                if (filling.Count > 0) { if (!made.TryGetValue(filling.Peek(), out var list)) made[filling.Peek()] = list = new List<Component>(); list.Add(c); }
                 Fill(c, depth);
             });
             return c;
+        }
+
+        // The components that filling a component's fields made: loaded with it, they start before it, as the
+        // objects a scene's component points at are set up by the time it starts.
+        static readonly Dictionary<Component, List<Component>> made = new Dictionary<Component, List<Component>>();
+        static readonly Stack<Component> filling = new Stack<Component>();
+
+        internal static List<MonoBehaviour> DependenciesFirst(List<MonoBehaviour> all)
+        {
+            var order = new List<MonoBehaviour>();
+            var seen = new HashSet<MonoBehaviour>();
+            var inAll = new HashSet<MonoBehaviour>(all);
+            void Visit(MonoBehaviour m)
+            {
+                if (!seen.Add(m)) return;
+                if (made.TryGetValue(m, out var deps))
+                    foreach (var d in deps) if (d is MonoBehaviour dm && inAll.Contains(dm)) Visit(dm);
+                order.Add(m);
+            }
+            foreach (var m in all) Visit(m);
+            made.Clear();
+            return order;
         }
 
         static bool Serialized(FieldInfo f) =>
@@ -72,6 +95,7 @@ namespace UnityEngine.StandIn
         public static void Fill(object target, int depth)
         {
             Engine.Filling = true;
+            if (target is Component holder) filling.Push(holder);
             try
             {
                 foreach (var f in Fields(target.GetType()))
@@ -90,12 +114,20 @@ namespace UnityEngine.StandIn
                         f.SetValue(target, cur);
                         continue;
                     }
+                    if (cur is Array held && typeof(Object).IsAssignableFrom(ft.GetElementType()))
+                    {
+                        // an array the code only sizes: the scene's own array (its size too) replaced it when loaded
+                        if (held.Cast<object>().All(e => e == null)) f.SetValue(target, held = Array.CreateInstance(ft.GetElementType(), Math.Max(held.Length, ArrayLength)));
+                        for (int i = 0; i < held.Length; i++)
+                            if (held.GetValue(i) == null) held.SetValue(Make(ft.GetElementType(), f.Name + "[" + i + "]", depth), i);
+                        continue;
+                    }
                     if (cur != null && !(cur is Object o && !Object.IsAlive(o))) continue;
                     var v = Make(ft, f.Name, depth);
                     if (v != null) f.SetValue(target, v);
                 }
             }
-            finally { Engine.Filling = false; }
+            finally { Engine.Filling = false; if (target is Component) filling.Pop(); }
         }
 
         static bool IsSerializableType(Type t) => t.Assembly != standIn && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum && t != typeof(string);
