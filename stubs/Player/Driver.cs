@@ -211,7 +211,7 @@ namespace Player
         {
             var g = go.GetComponents<Graphic>().FirstOrDefault();
             if (g != null) return g.color;
-            var sr = go.GetComponents<SpriteRenderer>().FirstOrDefault();
+            var sr = go.GetComponents<Renderer>().OfType<SpriteRenderer>().FirstOrDefault();
             if (sr != null) return sr.color;
             var tmp = go.GetComponents<TMPro.TMP_Text>().FirstOrDefault();
             if (tmp != null) return tmp.color;

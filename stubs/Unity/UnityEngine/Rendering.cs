@@ -149,7 +149,10 @@ namespace UnityEngine
         {
             get
             {
-                if (mats == null) SetShared(new[] { new Material { name = "Default-Material" } });
+                // A scene's renderer holds the materials its mesh was given: two (the first commit reads materials[1]).
+                if (mats == null) SetShared(gameObject != null && gameObject.isSceneObject
+                    ? new[] { new Material { name = "Default-Material" }, new Material { name = "Default-Material 1" } }
+                    : new[] { new Material { name = "Default-Material" } });
                 if (ownedBy.Length != mats.Length) Array.Resize(ref ownedBy, mats.Length);
                 return mats;
             }

@@ -137,7 +137,7 @@ namespace UnityEngine.StandIn
                 asset.name = name;
                 return asset;
             }
-            if (ft.IsClass && IsSerializableType(ft) && depth < MaxDepth)
+            if ((ft.IsClass || ft.IsValueType) && IsSerializableType(ft) && depth < MaxDepth)
             {
                 var inst = NewInstance(ft);
                 Fill(inst, depth + 1);
