@@ -17,6 +17,8 @@ namespace UnityEngine
         internal bool isSceneObject;
         internal bool dontDestroyOnLoad;
         internal bool madeParent;
+        /// <summary>How many made parents stand below this one (a made parent gets its own, up to the 3 levels the first commit reads).</summary>
+        internal int madeDepth;
         Transform tr;
 
         public string tag { get; set; } = "Untagged";

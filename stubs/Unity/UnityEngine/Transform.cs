@@ -112,9 +112,9 @@ namespace UnityEngine
         {
             get
             {
-                if (parentTransform == null && gameObject != null && gameObject.isSceneObject && !gameObject.madeParent)
+                if (parentTransform == null && gameObject != null && gameObject.isSceneObject && !gameObject.madeParent && gameObject.madeDepth < 3)
                 {
-                    var above = new GameObject(name + " (parent)") { isSceneObject = true, madeParent = true };
+                    var above = new GameObject(name + " (parent)") { isSceneObject = true, madeDepth = gameObject.madeDepth + 1 };
                     above.transform.position = position;
                     gameObject.madeParent = true;
                     SetParent(above.transform, true);
