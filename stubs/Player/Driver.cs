@@ -49,19 +49,23 @@ namespace Player
 
         public static void Group(string key, int index)
         {
-            var group = Parameters.toggleGroup[key];
+            var group = Keyed(Parameters.toggleGroup, key);
             ToggleOf(group.toggles.Values.ElementAt(index)).isOn = true;
             Frame();
         }
+
+        /// <summary>The control of that key; a typed key matches one with spaces around it ("polish " is typed "polish").</summary>
+        static T Keyed<T>(Dictionary<string, T> controls, string key) =>
+            controls.TryGetValue(key, out var c) ? c : controls.First(kv => kv.Key.Trim() == key.Trim()).Value;
 
         static Toggle ToggleOf(Toggles t) => typeof(Toggles).GetFields(Any).Select(f => f.GetValue(t)).OfType<Toggle>().First();
 
         public static void Press(string key)
         {
-            var b = Parameters.worldSpaceButton[key];
+            var b = Keyed(Parameters.worldSpaceButton, key);
             var button = typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Button>().FirstOrDefault()
                 ?? typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Transform>().First().GetComponent<Button>();
-            button.onClick.Invoke();
+            button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));   // a touch: a hidden or disabled button does nothing
             Frame();
         }
 

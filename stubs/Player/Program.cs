@@ -53,8 +53,8 @@ namespace Player
                 case "tab": Driver.Tab(int.Parse(w[1])); break;
                 case "slider": Driver.Slider(w[1], F(w[2])); break;
                 case "toggle": Driver.Toggle(w[1], w[2] == "on"); break;
-                case "group": Driver.Group(w[1], int.Parse(w[2])); break;
-                case "press": Driver.Press(w[1]); break;
+                case "group": Driver.Group(string.Join(" ", w.Skip(1).SkipLast(1)), int.Parse(w[^1])); break;
+                case "press": Driver.Press(rest); break;
                 case "labels": Driver.Labels(w[1] == "on"); break;
                 case "call": { var r = Driver.Call(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); return r == null ? "" : r + "\n"; }
                 case "drag": Driver.Drag(w[1], F(w[2]), F(w[3])); break;
