@@ -31,6 +31,8 @@ namespace UnityEngine
         public static string temporaryCachePath => Dir("cache");
         public static string streamingAssetsPath => Path.Combine(Paths.Source, "StreamingAssets");
         public static string dataPath => Paths.Source;
+        /// <summary>The address relative URLs are resolved against; the player points it at the asset-bundle server.</summary>
+        public static string absoluteURL { get; set; } = "";
         public static bool QuitRequested { get; private set; }
         public static event Action quitting;
 

@@ -88,6 +88,8 @@ namespace UnityEngine
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             so.name = type.Name;
+            // As Unity does when an instance is made or an asset loaded
+            foreach (var m in new[] { "Awake", "OnEnable" }) StandIn.Lifecycle.Find(type, m, 0)?.Invoke(so, null);
             return so;
         }
     }

@@ -129,7 +129,7 @@ public class AssetBundleTrial : MonoBehaviour
 		}
 
 		if (shouldLoadFromAssetBundle) {
-			_sceneName = _sceneName.Substring (0, 9);
+			_sceneName = _sceneName.Substring (0, 13);
 			StartCoroutine (LoadSceneInternal (_sceneName));
 		} else {
 			StartCoroutine (LoadSceneWithoutAssetBundles (_sceneName));
