@@ -1,7 +1,12 @@
 // Stand-in for the project's Unity scenes (no scene file is written): builds, on demand, what each scene held,
 // as ../shared/DESIGN.md's scene rule says.
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.Json.Nodes;
 using PelmeLix;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -21,9 +26,28 @@ namespace Player
         public static Type SimulationType(string scene) =>
             projectTypes.FirstOrDefault(t => t.Name == scene && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract);
 
+        /// <summary>
+        /// The launcher's settings that its scene held (AssetBundleTrial's fields by name), from Launcher.json beside
+        /// this file; an environment variable of a setting's name overrides it.
+        /// </summary>
+        public static readonly Dictionary<string, string> LauncherSettings = ReadLauncherSettings();
+        /// <summary>MasterScript.isVoiceOverNeeded in a simulation's scene, with a blank clip for each tab.</summary>
+        public static bool VoiceOvers;
+
+        static Dictionary<string, string> ReadLauncherSettings()
+        {
+            var file = Path.Combine(Paths.Source, "..", "stubs", "Player", "Launcher.json");
+            var settings = JsonNode.Parse(File.ReadAllText(file)).AsObject().ToDictionary(kv => kv.Key, kv => kv.Value.ToString());
+            foreach (var key in settings.Keys.ToList())
+                settings[key] = Environment.GetEnvironmentVariable(key) ?? settings[key];
+            return settings;
+        }
+
         public static void Install()
         {
             Engine.SceneBuilder = Build;
+            // The address a relative URL is taken from: the asset-bundle server's folder of this version
+            Application.absoluteURL = LauncherSettings["assetBundleBaseURL"] + "/" + AssetBundles.Utility.GetPlatformName() + "/v" + LauncherSettings["assetBundleVersion"] + "/";
         }
 
         /// <summary>Loads a scene by name, as the player's first scene or SceneManager.LoadScene.</summary>
@@ -63,7 +87,16 @@ namespace Player
             MainCamera();
             var canvas = SceneObject("Canvas");
             canvas.AddComponent<Canvas>();
-            SceneFill.AddFilled(SceneObject("AssetBundleTrial"), ProjectType("AssetBundleTrial"));
+            var trial = SceneFill.AddFilled(SceneObject("AssetBundleTrial"), ProjectType("AssetBundleTrial"));
+            var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (var kv in LauncherSettings)
+            {
+                var f = trial.GetType().GetField(kv.Key, flags);
+                f.SetValue(trial, System.Convert.ChangeType(kv.Value, f.FieldType, CultureInfo.InvariantCulture));
+            }
+            // Hidden until the launcher shows them
+            foreach (var name in new[] { "go_loadingScreen", "go_retry", "go_update" })
+                ((GameObject)trial.GetType().GetField(name, flags).GetValue(trial)).SetActive(false);
             return true;
         }
 
@@ -97,9 +130,24 @@ namespace Player
             SceneFill.Fill(ms, 1);
             ms.simulationType = Mode;
             ms.tr_uiCanvas = ui.transform;
-            ms.isVoiceOverNeeded = false;
+            ms.isVoiceOverNeeded = VoiceOvers;
+            if (VoiceOvers) VoiceOverClips(sim);
 
             SceneFill.AddFilled(SceneObject(sim.Name), sim);
+        }
+
+        /// <summary>
+        /// The simulation's voice-overs as its scene held them: on the object named by its code, SimulationDetails
+        /// with an AudioList of blank clips (three seconds long), an introduction for each tab, in each language.
+        /// </summary>
+        static void VoiceOverClips(Type sim)
+        {
+            var details = (SimulationDetails)SceneFill.AddFilled(SceneObject(DataManager.currentExperiment), typeof(SimulationDetails));
+            var clips = Enumerable.Range(1, SceneFill.ArrayLength)
+                .Select(tab => new AudioClip { name = "tab" + tab + "_introduction", length = 3f }).ToList();
+            var list = details.audioList;
+            list.englishAudioClips = clips; list.hindiAudioClips = clips; list.kannadaAudioClips = clips;
+            list.malyalamAudioClips = clips; list.tamilAudioClips = clips;
         }
     }
 }

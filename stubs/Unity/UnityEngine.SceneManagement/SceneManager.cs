@@ -32,6 +32,8 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.AfterFrame(() => LoadNow(sceneName));
         static void LoadNow(string sceneName)
         {
+            // A scene's path (Assets/…/NAME.unity, as a bundle lists it) names the same scene as NAME
+            if (sceneName.EndsWith(".unity")) sceneName = System.IO.Path.GetFileNameWithoutExtension(sceneName);
             var old = GetActiveScene();
             if (!Engine.LoadScene(sceneName)) Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
             else sceneUnloaded?.Invoke(old);
