@@ -39,6 +39,9 @@ namespace UnityEngine
             if (typeof(TextAsset).IsAssignableFrom(type) || (type == typeof(Object) && file != null && IsText(file)))
                 return file == null ? null : new TextAsset(File.ReadAllText(file)) { name = Path.GetFileNameWithoutExtension(file) };
             if (type == typeof(Object) && file == null) return null;
+            // An asset file (.asset) names the type of the asset that it stands for: a blank placeholder of it
+            if (type == typeof(Object) && file.EndsWith(".asset"))
+                type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(File.ReadAllText(file).Trim())).FirstOrDefault(t => t != null) ?? type;
             if (type == typeof(GameObject)) return null;
             var t = SceneFill.Concrete(type);
             if (t == null) return null;
