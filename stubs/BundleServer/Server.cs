@@ -18,6 +18,8 @@ namespace BundleServer
         /// <summary>The server's address, e.g. http://127.0.0.1:8711 (no trailing slash).</summary>
         public string Url { get; }
         public int Port { get; }
+        /// <summary>Each request and its status, when set.</summary>
+        public Action<string> Log;
 
         /// <summary>Serves <paramref name="folder"/> on 127.0.0.1:<paramref name="port"/> (a free port when 0).</summary>
         public Server(string folder, int port = 0)
@@ -69,6 +71,7 @@ namespace BundleServer
                     else c.Response.StatusCode = 404;
                 }
                 catch (Exception) { c.Response.StatusCode = 500; }
+                Log?.Invoke(c.Request.HttpMethod + " " + c.Request.Url.AbsolutePath + " " + c.Response.StatusCode);
                 c.Response.Close();
             }
         }
@@ -85,7 +88,7 @@ namespace BundleServer
             for (int i = 0; i < args.Length; i++)
                 if (args[i] == "--port" && i + 1 < args.Length) port = int.Parse(args[++i]);
                 else dir = args[i];
-            using (var server = new Server(dir, port))
+            using (var server = new Server(dir, port) { Log = Console.WriteLine })
             {
                 Console.WriteLine("serving " + dir + " on " + server.Url + " (Ctrl+C stops)");
                 var stop = new TaskCompletionSource<bool>();

@@ -204,6 +204,7 @@ namespace Player
             sb.AppendLine("  rotation " + t.eulerAngles + ", scale " + t.localScale + " (lossy " + t.lossyScale + ")");
             var color = Colour(go);
             if (color.HasValue) sb.AppendLine("  colour " + color.Value);
+            foreach (var a in go.GetComponents<AudioSource>().Where(a => a.isPlaying)) sb.AppendLine("  playing " + a.clip.name);
             return sb.ToString();
         }
 

@@ -20,6 +20,7 @@ namespace Player
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--mode" && i + 1 < args.Length) mode = Enum.Parse<PelmeLix.SimulationType>(args[++i], true);
+                else if (args[i] == "--voice-overs") Scenes.VoiceOvers = true;
                 else scene = args[i];
             }
             if (!Driver.Start(scene, mode))

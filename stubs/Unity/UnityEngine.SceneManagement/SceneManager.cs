@@ -45,11 +45,12 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
-            int frames = 0; bool loaded = false;
+            int start = Time.frameCount; bool loaded = false;
             op.doneWhen = () =>
             {
                 if (loaded) return true;
-                op.progressValue = Math.Min(0.9f, ++frames * 0.3f);
+                // Loads over the frames that pass (reading it does not move it on)
+                op.progressValue = Math.Min(0.9f, (Time.frameCount - start + 1) * 0.3f);
                 if (op.progressValue < 0.9f || !op.allowSceneActivation) return false;
                 loaded = true;
                 Engine.AfterFrame(() => { LoadNow(sceneName); op.Complete(); });
