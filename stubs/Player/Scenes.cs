@@ -131,7 +131,7 @@ namespace Player
             ms.simulationType = Mode;
             ms.tr_uiCanvas = ui.transform;
             ms.isVoiceOverNeeded = VoiceOvers;
-            if (VoiceOvers) VoiceOverClips(sim);
+            if (VoiceOvers) VoiceOverClips();
 
             SceneFill.AddFilled(SceneObject(sim.Name), sim);
         }
@@ -140,7 +140,7 @@ namespace Player
         /// The simulation's voice-overs as its scene held them: on the object named by its code, SimulationDetails
         /// with an AudioList of blank clips (three seconds long), an introduction for each tab, in each language.
         /// </summary>
-        static void VoiceOverClips(Type sim)
+        static void VoiceOverClips()
         {
             var details = (SimulationDetails)SceneFill.AddFilled(SceneObject(DataManager.currentExperiment), typeof(SimulationDetails));
             var clips = Enumerable.Range(1, SceneFill.ArrayLength)
