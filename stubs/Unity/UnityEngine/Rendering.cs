@@ -149,7 +149,8 @@ namespace UnityEngine
         {
             get
             {
-                if (mats == null) SetShared(new[] { new Material { name = "Default-Material" } });
+                // A scene's renderer holds a material for each of its mesh's parts: as many as a scene array holds.
+                if (mats == null) SetShared(Enumerable.Range(0, gameObject.isSceneObject ? StandIn.SceneFill.ArrayLength : 1).Select(_ => new Material { name = "Default-Material" }).ToArray());
                 if (ownedBy.Length != mats.Length) Array.Resize(ref ownedBy, mats.Length);
                 return mats;
             }

@@ -137,6 +137,12 @@ namespace UnityEngine.StandIn
                 asset.name = name;
                 return asset;
             }
+            if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && IsSerializableType(ft) && depth < MaxDepth)
+            {
+                var boxed = Activator.CreateInstance(ft);
+                Fill(boxed, depth + 1);
+                return boxed;
+            }
             if (ft.IsClass && IsSerializableType(ft) && depth < MaxDepth)
             {
                 var inst = NewInstance(ft);
