@@ -25,7 +25,7 @@ namespace Player
             Scenes.Mode = mode;
             Application.ResetQuit();
             bool ok = Scenes.Load(scene ?? Scenes.Launcher);
-            if (ok) Wait(0.5f);
+            if (ok) Wait(1f);
             return ok;
         }
 
