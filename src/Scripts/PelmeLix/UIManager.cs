@@ -526,6 +526,12 @@ namespace PelmeLix
             else if (currentSimulationType == SimulationType.NonGuidedCompact)
                 currentModes.nonGuidedCompact.ShowTip(_index);
         }
+
+        /// <summary>Shows the current tab's first tip.</summary>
+        public static void ShowTip()
+        {
+            ShowTip(1);
+        }
         #endregion
 
         #region Timer

@@ -420,6 +420,11 @@ namespace PelmeLix
 			return MasterScript.instance.StartCoroutine (ChangeLiquidLevelCoroutine (_liquid, _finalLelel, _timeToChange));
 		}
 
+		// Changes the liquid level over half a second, as a dropper's draw does
+		public static Coroutine ChangeLiquidLevel (LiquidVolumeAnimator _liquid,float _finalLevel) {
+			return ChangeLiquidLevel (_liquid, _finalLevel, 0.5f);
+		}
+
 		static IEnumerator ChangeLiquidLevelCoroutine (LiquidVolumeAnimator _liquid,float _finalLevel, float _timeToChange) {
 			float _startLevel = _liquid.level;
 			float _t = 0;
