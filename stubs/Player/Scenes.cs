@@ -99,7 +99,14 @@ namespace Player
             ms.tr_uiCanvas = ui.transform;
             ms.isVoiceOverNeeded = false;
 
-            SceneFill.AddFilled(SceneObject(sim.Name), sim);
+            // The simulation's component: the one that the scene's fields of its type point at.
+            var simulation = SceneObject(sim.Name);
+            Engine.Deferred(() =>
+            {
+                var c = simulation.AddComponent(sim);
+                SceneFill.SceneSingletons.Add(c);
+                SceneFill.Fill(c, 1);
+            });
         }
     }
 }

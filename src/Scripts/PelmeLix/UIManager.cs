@@ -519,18 +519,17 @@ namespace PelmeLix
                 currentModes.nonGuidedCompact.OpenTips();
         }
 
+        public static void ShowTip()
+        {
+            ShowTip(1);
+        }
+
         public static void ShowTip(int _index)
         {
             if (currentSimulationType == SimulationType.Guided)
                 currentModes.guided.ShowTips();
             else if (currentSimulationType == SimulationType.NonGuidedCompact)
                 currentModes.nonGuidedCompact.ShowTip(_index);
-        }
-
-        /// <summary>Shows the current tab's first tip.</summary>
-        public static void ShowTip()
-        {
-            ShowTip(1);
         }
         #endregion
 

@@ -85,8 +85,10 @@ namespace UnityEngine
         public Component GetComponent(Type type) => GetOrAdd(type);
         public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
         public bool TryGetComponent<T>(out T component) { component = (T)(object)GetComponentNoAdd(typeof(T)); return component != null; }
-        public T[] GetComponents<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
-        public Component[] GetComponents(Type type) => components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
+        // A scene object holds at least one of the components the code reads from it (see GetOrAdd).
+        public T[] GetComponents<T>() { GetOrAdd(typeof(T)); return GetComponentsNoAdd<T>(); }
+        public Component[] GetComponents(Type type) { GetOrAdd(type); return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
+        internal T[] GetComponentsNoAdd<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
@@ -102,7 +104,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             tr.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
-              .SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
+              .SelectMany(t => t.gameObject.GetComponentsNoAdd<T>()).ToArray();
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
         public Component GetComponentInParent(Type type)
         {
@@ -116,7 +118,7 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             var list = new List<T>();
-            for (var t = tr; t != null; t = t.parentTransform) list.AddRange(t.gameObject.GetComponents<T>());
+            for (var t = tr; t != null; t = t.parentTransform) list.AddRange(t.gameObject.GetComponentsNoAdd<T>());
             return list.ToArray();
         }
 

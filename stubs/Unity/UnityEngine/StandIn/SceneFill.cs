@@ -69,15 +69,23 @@ namespace UnityEngine.StandIn
         }
 
         /// <summary>Gives each serialized field of <paramref name="target"/> what a scene would have held.</summary>
-        public static void Fill(object target, int depth)
+        public static void Fill(object target, int depth) => Fill(target, depth, null);
+
+        /// <summary>As Fill; <paramref name="path"/> names an element of a scene-held array or list, which its strings are named after.</summary>
+        static void Fill(object target, int depth, string path)
         {
             Engine.Filling = true;
             try
             {
                 foreach (var f in Fields(target.GetType()))
                 {
-                    if (f.IsDefined(typeof(HideInInspector), true)) continue;
                     var cur = f.GetValue(target);
+                    if (f.IsDefined(typeof(HideInInspector), true))
+                    {
+                        // Still serialized: a null string or collection comes back empty, as nothing was set in it.
+                        if (cur == null) f.SetValue(target, Empty(f.FieldType));
+                        continue;
+                    }
                     var ft = f.FieldType;
                     if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && IsSerializableType(ft) && depth < MaxDepth)
                     {
@@ -86,18 +94,24 @@ namespace UnityEngine.StandIn
                         continue;
                     }
                     if (cur != null && !(cur is Object o && !Object.IsAlive(o))) continue;
-                    var v = Make(ft, f.Name, depth);
+                    var v = Make(ft, ft == typeof(string) && path != null ? path + "." + f.Name : f.Name, depth);
                     if (v != null) f.SetValue(target, v);
                 }
             }
             finally { Engine.Filling = false; }
         }
 
+        static object Empty(Type ft) =>
+            ft == typeof(string) ? "" :
+            ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) :
+            ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft) : null;
+
         static bool IsSerializableType(Type t) => t.Assembly != standIn && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum && t != typeof(string);
 
         static object Make(Type ft, string name, int depth)
         {
-            if (ft == typeof(string)) return "";
+            // A string in an array or list element is named after it, so that the entries stay distinct.
+            if (ft == typeof(string)) return name.Contains("[") ? name : "";
             if (ft.IsArray)
             {
                 var et = ft.GetElementType();
@@ -137,10 +151,10 @@ namespace UnityEngine.StandIn
                 asset.name = name;
                 return asset;
             }
-            if (ft.IsClass && IsSerializableType(ft) && depth < MaxDepth)
+            if ((ft.IsClass || ft.IsValueType) && IsSerializableType(ft) && depth < MaxDepth)
             {
                 var inst = NewInstance(ft);
-                Fill(inst, depth + 1);
+                Fill(inst, depth + 1, name.EndsWith("]") ? name : null);
                 return inst;
             }
             if (ft.IsClass && ft.Assembly == standIn && ft.IsDefined(typeof(SerializableAttribute), false)) return NewInstance(ft);

@@ -416,13 +416,8 @@ namespace PelmeLix
 		#endregion
 
 		#region Liquid
-		public static Coroutine ChangeLiquidLevel (LiquidVolumeAnimator _liquid,float _finalLelel, float _timeToChange) {
+		public static Coroutine ChangeLiquidLevel (LiquidVolumeAnimator _liquid,float _finalLelel, float _timeToChange = 1f) {
 			return MasterScript.instance.StartCoroutine (ChangeLiquidLevelCoroutine (_liquid, _finalLelel, _timeToChange));
-		}
-
-		// Changes the liquid level over half a second, as a dropper's draw does
-		public static Coroutine ChangeLiquidLevel (LiquidVolumeAnimator _liquid,float _finalLevel) {
-			return ChangeLiquidLevel (_liquid, _finalLevel, 0.5f);
 		}
 
 		static IEnumerator ChangeLiquidLevelCoroutine (LiquidVolumeAnimator _liquid,float _finalLevel, float _timeToChange) {
