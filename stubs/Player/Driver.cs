@@ -171,7 +171,7 @@ namespace Player
         {
             var list = new List<(string, string)>();
             foreach (var go in Engine.AllGameObjects().Where(g => g.activeInHierarchy))
-                foreach (var c in go.GetComponentsNoAdd<Component>())
+                foreach (var c in go.GetComponents<Component>())
                 {
                     string text = c switch
                     {
@@ -209,13 +209,13 @@ namespace Player
 
         public static Color? Colour(GameObject go)
         {
-            var g = go.GetComponentsNoAdd<Graphic>().FirstOrDefault();
+            var g = go.GetComponents<Graphic>().FirstOrDefault();
             if (g != null) return g.color;
-            var sr = go.GetComponentsNoAdd<SpriteRenderer>().FirstOrDefault();
+            var sr = go.GetComponents<Renderer>().OfType<SpriteRenderer>().FirstOrDefault();
             if (sr != null) return sr.color;
-            var tmp = go.GetComponentsNoAdd<TMPro.TMP_Text>().FirstOrDefault();
+            var tmp = go.GetComponents<TMPro.TMP_Text>().FirstOrDefault();
             if (tmp != null) return tmp.color;
-            var r = go.GetComponentsNoAdd<Renderer>().FirstOrDefault();
+            var r = go.GetComponents<Renderer>().FirstOrDefault();
             if (r != null && r.sharedMaterial != null) return r.sharedMaterial.color;
             return null;
         }

@@ -99,14 +99,10 @@ namespace Player
             ms.tr_uiCanvas = ui.transform;
             ms.isVoiceOverNeeded = false;
 
-            // The simulation's component: the one that the scene's fields of its type point at.
-            var simulation = SceneObject(sim.Name);
-            Engine.Deferred(() =>
-            {
-                var c = simulation.AddComponent(sim);
-                SceneFill.SceneSingletons.Add(c);
-                SceneFill.Fill(c, 1);
-            });
+            // The simulation's component is the scene's own too: a field of its type (a helper's back-reference) points at it.
+            var simulation = SceneObject(sim.Name).AddComponent(sim);
+            SceneFill.SceneSingletons.Add(simulation);
+            SceneFill.Fill(simulation, 1);
         }
     }
 }

@@ -85,10 +85,16 @@ namespace UnityEngine
         public Component GetComponent(Type type) => GetOrAdd(type);
         public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
         public bool TryGetComponent<T>(out T component) { component = (T)(object)GetComponentNoAdd(typeof(T)); return component != null; }
-        // A scene object holds at least one of the components the code reads from it (see GetOrAdd).
-        public T[] GetComponents<T>() { GetOrAdd(typeof(T)); return GetComponentsNoAdd<T>(); }
-        public Component[] GetComponents(Type type) { GetOrAdd(type); return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
-        internal T[] GetComponentsNoAdd<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+        public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
+        public Component[] GetComponents(Type type)
+        {
+            // A scene object asked for the components of a concrete type it does not hold yet: the scene held
+            // them, as many as a serialized array (12 covers every literal index in the first commit).
+            if (isSceneObject && !type.IsAbstract && GetComponentNoAdd(type) == null && SceneFill.CanAdd(type))
+                for (int i = 0; i < SceneFill.ArrayLength; i++) SceneFill.AddFilled(this, type);
+            return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray();
+        }
+        IEnumerable<T> Held<T>() => components.Where(c => c is T && !c.destroyed).Cast<T>();
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         public Component GetComponentInChildren(Type type, bool includeInactive = false)
@@ -104,7 +110,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) =>
             tr.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
-              .SelectMany(t => t.gameObject.GetComponentsNoAdd<T>()).ToArray();
+              .SelectMany(t => t.gameObject.Held<T>()).ToArray();
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
         public Component GetComponentInParent(Type type)
         {
@@ -118,7 +124,7 @@ namespace UnityEngine
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             var list = new List<T>();
-            for (var t = tr; t != null; t = t.parentTransform) list.AddRange(t.gameObject.GetComponentsNoAdd<T>());
+            for (var t = tr; t != null; t = t.parentTransform) list.AddRange(t.gameObject.Held<T>());
             return list.ToArray();
         }
 

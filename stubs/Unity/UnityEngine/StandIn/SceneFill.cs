@@ -82,7 +82,7 @@ namespace UnityEngine.StandIn
                     var cur = f.GetValue(target);
                     if (f.IsDefined(typeof(HideInInspector), true))
                     {
-                        // Still serialized: a null string or collection comes back empty, as nothing was set in it.
+                        // still serialized, as saved from code: a string, array or List is never null after loading
                         if (cur == null) f.SetValue(target, Empty(f.FieldType));
                         continue;
                     }
@@ -101,17 +101,22 @@ namespace UnityEngine.StandIn
             finally { Engine.Filling = false; }
         }
 
-        static object Empty(Type ft) =>
-            ft == typeof(string) ? "" :
-            ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) :
-            ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft) : null;
-
         static bool IsSerializableType(Type t) => t.Assembly != standIn && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum && t != typeof(string);
+
+        static object Empty(Type ft) =>
+            ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
+            : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft) : null;
 
         static object Make(Type ft, string name, int depth)
         {
             // A string in an array or list element is named after it, so that the entries stay distinct.
             if (ft == typeof(string)) return name.Contains("[") ? name : "";
+            if (ft.IsValueType && IsSerializableType(ft) && depth < MaxDepth)
+            {
+                var inst = Activator.CreateInstance(ft);
+                Fill(inst, depth + 1, name.EndsWith("]") ? name : null);
+                return inst;
+            }
             if (ft.IsArray)
             {
                 var et = ft.GetElementType();
@@ -151,7 +156,7 @@ namespace UnityEngine.StandIn
                 asset.name = name;
                 return asset;
             }
-            if ((ft.IsClass || ft.IsValueType) && IsSerializableType(ft) && depth < MaxDepth)
+            if (ft.IsClass && IsSerializableType(ft) && depth < MaxDepth)
             {
                 var inst = NewInstance(ft);
                 Fill(inst, depth + 1, name.EndsWith("]") ? name : null);
