@@ -22,6 +22,7 @@ public class MasterScript : MonoBehaviour
         instance = this;
         UIManager.SetReferences(tr_uiCanvas, simulationType);
         AudioManager.Awake();
+        Utilities.SetUtilities();
     }
 
     private void Start()

@@ -124,7 +124,19 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
         public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
-        public int childCount => children.Count;
+        // An object that a scene's field points at holds the children its scene had (as many as a serialized
+        // array holds) when the code counts them before any child is made or added.
+        internal bool sceneChildren;
+        public int childCount
+        {
+            get
+            {
+                if (sceneChildren && children.Count == 0)
+                    while (children.Count < StandIn.SceneFill.ArrayLength) MakeChild("Child" + children.Count);
+                sceneChildren = false;
+                return children.Count;
+            }
+        }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -135,6 +147,7 @@ namespace UnityEngine
             parentTransform?.children.Remove(this);
             parentTransform = p;
             p?.children.Add(this);
+            if (p != null) p.sceneChildren = false;
             if (worldPositionStays)
             {
                 position = wp; rotation = wr;

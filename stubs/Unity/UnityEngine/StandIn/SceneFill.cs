@@ -131,14 +131,14 @@ namespace UnityEngine.StandIn
                 for (int i = 0; i < ArrayLength; i++) list.Add(Make(et, name + "[" + i + "]", depth) ?? (et.IsValueType ? Activator.CreateInstance(et) : null));
                 return list;
             }
-            if (ft == typeof(GameObject)) return new GameObject(name) { isSceneObject = true };
+            if (ft == typeof(GameObject)) return FieldObject(name);
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 var single = SceneSingletons.FirstOrDefault(s => Object.IsAlive(s) && ft.IsInstanceOfType(s));
                 if (single != null) return single;
-                if (ft == typeof(Transform) || ft == typeof(RectTransform)) return new GameObject(name) { isSceneObject = true }.transform;
+                if (ft == typeof(Transform) || ft == typeof(RectTransform)) return FieldObject(name).transform;
                 if (!CanAdd(ft) || depth >= MaxDepth) return null;
-                return AddFilled(new GameObject(name) { isSceneObject = true }, ft, depth + 1);
+                return AddFilled(FieldObject(name), ft, depth + 1);
             }
             if (typeof(ScriptableObject).IsAssignableFrom(ft))
             {
@@ -164,6 +164,14 @@ namespace UnityEngine.StandIn
             }
             if (ft.IsClass && ft.Assembly == standIn && ft.IsDefined(typeof(SerializableAttribute), false)) return NewInstance(ft);
             return null;
+        }
+
+        /// <summary>The object a scene's field points at, with the children its scene had (see Transform.childCount).</summary>
+        static GameObject FieldObject(string name)
+        {
+            var go = new GameObject(name) { isSceneObject = true };
+            go.transform.sceneChildren = true;
+            return go;
         }
 
         internal static object NewInstance(Type t)
