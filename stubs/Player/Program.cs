@@ -53,14 +53,14 @@ namespace Player
                 case "tab": Driver.Tab(int.Parse(w[1])); break;
                 case "slider": Driver.Slider(w[1], F(w[2])); break;
                 case "toggle": Driver.Toggle(w[1], w[2] == "on"); break;
-                case "group": Driver.Group(w[1], int.Parse(w[2])); break;
+                case "group": Driver.Group(line.Substring(6, line.LastIndexOf(' ') - 6), int.Parse(w[^1])); break; // a key may hold spaces, or be one
                 case "press": Driver.Press(w[1]); break;
                 case "labels": Driver.Labels(w[1] == "on"); break;
                 case "call": { var r = Driver.Call(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); return r == null ? "" : r + "\n"; }
                 case "drag": Driver.Drag(w[1], F(w[2]), F(w[3])); break;
-                case "tap": Driver.Tap(w[1]); break;
+                case "tap": Driver.Tap(rest); break;
                 case "key": Driver.Key(Enum.Parse<KeyCode>(w[1], true)); break;
-                case "add": Driver.Add(w[1], w[2]); break;
+                case "add": Driver.Add(string.Join(" ", w.Skip(1).SkipLast(1)), w[^1]); break; // a name may hold spaces
                 case "language": Driver.Language(w[1]); break;
                 case "wait": Driver.Wait(F(w[1])); break;
                 case "show": return w.Length == 1 ? Driver.Show() : Driver.Show(rest);
