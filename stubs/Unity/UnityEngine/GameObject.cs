@@ -144,6 +144,12 @@ namespace UnityEngine
             var found = Engine.FindGameObject(name);
             if (found != null) return found;
             var parts = name.TrimStart('/').Split('/');
+            // A missing object is made below the deepest scene object of its path that there is.
+            for (int n = parts.Length - 1; n >= 1; n--)
+            {
+                var above = Engine.FindGameObject((name.StartsWith("/") ? "/" : "") + string.Join("/", parts.Take(n)));
+                if (above != null && above.isSceneObject) return above.transform.Find(string.Join("/", parts.Skip(n))).gameObject;
+            }
             var root = new GameObject(parts[0]) { isSceneObject = true };
             return parts.Length == 1 ? root : root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
         }
