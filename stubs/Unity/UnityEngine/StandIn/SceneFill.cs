@@ -71,7 +71,7 @@ namespace UnityEngine.StandIn
         /// <summary>Gives each serialized field of <paramref name="target"/> what a scene would have held.</summary>
         public static void Fill(object target, int depth) => Fill(target, depth, null);
 
-        /// <summary>As Fill; <paramref name="path"/> names an element of a scene-held array or list, which its strings are named after.</summary>
+        /// <summary>As Fill; <paramref name="path"/> names an element of a scene-held array or list, which its strings and objects are named after.</summary>
         static void Fill(object target, int depth, string path)
         {
             Engine.Filling = true;
@@ -94,7 +94,7 @@ namespace UnityEngine.StandIn
                         continue;
                     }
                     if (cur != null && !(cur is Object o && !Object.IsAlive(o))) continue;
-                    var v = Make(ft, ft == typeof(string) && path != null ? path + "." + f.Name : f.Name, depth);
+                    var v = Make(ft, path != null ? path + "." + f.Name : f.Name, depth);
                     if (v != null) f.SetValue(target, v);
                 }
             }
