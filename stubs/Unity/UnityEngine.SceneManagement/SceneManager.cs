@@ -32,6 +32,8 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.AfterFrame(() => LoadNow(sceneName));
         static void LoadNow(string sceneName)
         {
+            // A scene's path (Assets/…/NAME.unity, as a bundle lists it) names the same scene as NAME
+            if (sceneName.EndsWith(".unity")) sceneName = System.IO.Path.GetFileNameWithoutExtension(sceneName);
             var old = GetActiveScene();
             if (!Engine.LoadScene(sceneName)) Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
             else sceneUnloaded?.Invoke(old);
@@ -43,11 +45,12 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
-            int frames = 0; bool loaded = false;
+            int start = Time.frameCount; bool loaded = false;
             op.doneWhen = () =>
             {
                 if (loaded) return true;
-                op.progressValue = Math.Min(0.9f, ++frames * 0.3f);
+                // Loads over the frames that pass (reading it does not move it on)
+                op.progressValue = Math.Min(0.9f, (Time.frameCount - start + 1) * 0.3f);
                 if (op.progressValue < 0.9f || !op.allowSceneActivation) return false;
                 loaded = true;
                 Engine.AfterFrame(() => { LoadNow(sceneName); op.Complete(); });
