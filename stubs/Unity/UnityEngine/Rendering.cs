@@ -150,7 +150,7 @@ namespace UnityEngine
             get
             {
                 // A scene's renderer holds a material for each of its mesh's parts: as many as a scene array holds.
-                if (mats == null) SetShared(Enumerable.Range(0, gameObject.isSceneObject ? StandIn.SceneFill.ArrayLength : 1).Select(_ => new Material { name = "Default-Material" }).ToArray());
+                if (mats == null) SetShared(Enumerable.Range(0, gameObject != null && gameObject.isSceneObject ? StandIn.SceneFill.ArrayLength : 1).Select(_ => new Material { name = "Default-Material" }).ToArray());
                 if (ownedBy.Length != mats.Length) Array.Resize(ref ownedBy, mats.Length);
                 return mats;
             }
