@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -62,6 +63,20 @@ namespace Tests.Grade8
             Driver.Start("GARNOVO080902_DevelopmenOfEmbryo");
             Driver.Press("playPause");
             Assert.True(Shown("play"));
+        }
+        // Their tabs' names, models and camera places are the scene's (tabs[i]); the tabs switch the models.
+        [Theory]
+        [InlineData("GARNOVO080805_PlantAndAnimalCells", "go_model")]
+        [InlineData("GARNOVO080903_LifeCycleOfFrog", "Model")]
+        public void TabsSwitchTheSceneHeldModels(string scene, string model)
+        {
+            Driver.Start(scene);
+            Driver.Tab(2);
+            var sim = Driver.Simulation();
+            var tabs = (System.Array)sim.GetType().GetField("tabs", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(sim);
+            GameObject Model(int i) { var t = tabs.GetValue(i); return (GameObject)t.GetType().GetField(model).GetValue(t); }
+            Assert.True(Model(1).activeSelf);
+            Assert.False(Model(0).activeSelf);
         }
     }
 }
