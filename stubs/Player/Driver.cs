@@ -208,6 +208,8 @@ namespace Player
             sb.AppendLine("  rotation " + t.eulerAngles + ", scale " + t.localScale + " (lossy " + t.lossyScale + ")");
             var color = Colour(go);
             if (color.HasValue) sb.AppendLine("  colour " + color.Value);
+            var liquid = go.GetComponents<Component>().OfType<LiquidVolumeAnimator>().FirstOrDefault();
+            if (liquid != null) sb.AppendLine("  liquid level " + liquid.level.ToString("0.00"));
             return sb.ToString();
         }
 
