@@ -52,9 +52,32 @@ namespace UnityEngine.StandIn
             Engine.Deferred(() =>
             {
                 c = go.AddComponent(type);
+                if (filling.Count > 0) { if (!made.TryGetValue(filling.Peek(), out var list)) made[filling.Peek()] = list = new List<Component>(); list.Add(c); }
                 Fill(c, depth);
             });
             return c;
+        }
+
+        // The components that filling a component's fields made: loaded with it, they start before it, as the
+        // objects a scene's component points at are set up by the time it starts.
+        static readonly Dictionary<Component, List<Component>> made = new Dictionary<Component, List<Component>>();
+        static readonly Stack<Component> filling = new Stack<Component>();
+
+        internal static List<MonoBehaviour> DependenciesFirst(List<MonoBehaviour> all)
+        {
+            var order = new List<MonoBehaviour>();
+            var seen = new HashSet<MonoBehaviour>();
+            var inAll = new HashSet<MonoBehaviour>(all);
+            void Visit(MonoBehaviour m)
+            {
+                if (!seen.Add(m)) return;
+                if (made.TryGetValue(m, out var deps))
+                    foreach (var d in deps) if (d is MonoBehaviour dm && inAll.Contains(dm)) Visit(dm);
+                order.Add(m);
+            }
+            foreach (var m in all) Visit(m);
+            made.Clear();
+            return order;
         }
 
         static bool Serialized(FieldInfo f) =>
@@ -72,12 +95,18 @@ namespace UnityEngine.StandIn
         public static void Fill(object target, int depth)
         {
             Engine.Filling = true;
+            if (target is Component holder) filling.Push(holder);
             try
             {
                 foreach (var f in Fields(target.GetType()))
                 {
-                    if (f.IsDefined(typeof(HideInInspector), true)) continue;
                     var cur = f.GetValue(target);
+                    if (f.IsDefined(typeof(HideInInspector), true))
+                    {
+                        // still serialized, as saved from code: a string, array or List is never null after loading
+                        if (cur == null) f.SetValue(target, Empty(f.FieldType));
+                        continue;
+                    }
                     var ft = f.FieldType;
                     if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && IsSerializableType(ft) && depth < MaxDepth)
                     {
@@ -85,19 +114,37 @@ namespace UnityEngine.StandIn
                         f.SetValue(target, cur);
                         continue;
                     }
+                    if (cur is Array held && typeof(Object).IsAssignableFrom(ft.GetElementType()))
+                    {
+                        // an array the code only sizes: the scene's own array (its size too) replaced it when loaded
+                        if (held.Cast<object>().All(e => e == null)) f.SetValue(target, held = Array.CreateInstance(ft.GetElementType(), Math.Max(held.Length, ArrayLength)));
+                        for (int i = 0; i < held.Length; i++)
+                            if (held.GetValue(i) == null) held.SetValue(Make(ft.GetElementType(), f.Name + "[" + i + "]", depth), i);
+                        continue;
+                    }
                     if (cur != null && !(cur is Object o && !Object.IsAlive(o))) continue;
                     var v = Make(ft, f.Name, depth);
                     if (v != null) f.SetValue(target, v);
                 }
             }
-            finally { Engine.Filling = false; }
+            finally { Engine.Filling = false; if (target is Component) filling.Pop(); }
         }
 
         static bool IsSerializableType(Type t) => t.Assembly != standIn && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum && t != typeof(string);
 
+        static object Empty(Type ft) =>
+            ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
+            : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft) : null;
+
         static object Make(Type ft, string name, int depth)
         {
             if (ft == typeof(string)) return "";
+            if (ft.IsValueType && IsSerializableType(ft) && depth < MaxDepth)
+            {
+                var inst = Activator.CreateInstance(ft);
+                Fill(inst, depth + 1);
+                return inst;
+            }
             if (ft.IsArray)
             {
                 var et = ft.GetElementType();
