@@ -26,7 +26,7 @@ namespace Player
             Scenes.Values = values;
             Application.ResetQuit();
             bool ok = Scenes.Load(scene ?? Scenes.Launcher);
-            if (ok) Wait(0.5f);
+            if (ok) Wait(1f);
             return ok;
         }
 
@@ -50,19 +50,23 @@ namespace Player
 
         public static void Group(string key, int index)
         {
-            var group = Parameters.toggleGroup[key];
+            var group = Keyed(Parameters.toggleGroup, key);
             ToggleOf(group.toggles.Values.ElementAt(index)).isOn = true;
             Frame();
         }
+
+        /// <summary>The control of that key; a typed key matches one with spaces around it ("polish " is typed "polish").</summary>
+        static T Keyed<T>(Dictionary<string, T> controls, string key) =>
+            controls.TryGetValue(key, out var c) ? c : controls.First(kv => kv.Key.Trim() == key.Trim()).Value;
 
         static Toggle ToggleOf(Toggles t) => typeof(Toggles).GetFields(Any).Select(f => f.GetValue(t)).OfType<Toggle>().First();
 
         public static void Press(string key)
         {
-            var b = Parameters.worldSpaceButton[key];
+            var b = Keyed(Parameters.worldSpaceButton, key);
             var button = typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Button>().FirstOrDefault()
                 ?? typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Transform>().First().GetComponent<Button>();
-            button.onClick.Invoke();
+            button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));   // a touch: a hidden or disabled button does nothing
             Frame();
         }
 
@@ -154,6 +158,7 @@ namespace Player
         public static Component Add(string name, string component, params string[] values)
         {
             var type = typeof(MasterScript).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t))
+                ?? typeof(Component).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) // a component only the scene held (a collider…)
                 ?? throw new ArgumentException("no component " + component);
             var go = Engine.FindGameObject(name) ?? GameObject.Find(name);
             var c = SceneFill.AddFilled(go, type);
@@ -210,6 +215,9 @@ namespace Player
             if (cam != null) sb.AppendLine("  camera field of view " + cam.fieldOfView + ", orthographic size " + cam.orthographicSize);
             var line = go.GetComponents<LineRenderer>().FirstOrDefault();
             if (line != null) sb.AppendLine("  line " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i).ToString())));
+            var liquid = go.GetComponents<Component>().OfType<LiquidVolumeAnimator>().FirstOrDefault();
+            if (liquid != null) sb.AppendLine("  liquid level " + liquid.level.ToString("0.00"));
+            foreach (var a in go.GetComponents<Component>().OfType<AudioSource>().Where(a => a.isPlaying)) sb.AppendLine("  playing " + a.clip.name);
             return sb.ToString();
         }
 
@@ -217,7 +225,7 @@ namespace Player
         {
             var g = go.GetComponents<Graphic>().FirstOrDefault();
             if (g != null) return g.color;
-            var sr = go.GetComponents<SpriteRenderer>().FirstOrDefault();
+            var sr = go.GetComponents<Renderer>().OfType<SpriteRenderer>().FirstOrDefault();
             if (sr != null) return sr.color;
             var tmp = go.GetComponents<TMPro.TMP_Text>().FirstOrDefault();
             if (tmp != null) return tmp.color;

@@ -52,9 +52,32 @@ namespace UnityEngine.StandIn
             Engine.Deferred(() =>
             {
                 c = go.AddComponent(type);
+                if (filling.Count > 0) { if (!made.TryGetValue(filling.Peek(), out var list)) made[filling.Peek()] = list = new List<Component>(); list.Add(c); }
                 Fill(c, depth);
             });
             return c;
+        }
+
+        // The components that filling a component's fields made: loaded with it, they start before it, as the
+        // objects a scene's component points at are set up by the time it starts.
+        static readonly Dictionary<Component, List<Component>> made = new Dictionary<Component, List<Component>>();
+        static readonly Stack<Component> filling = new Stack<Component>();
+
+        internal static List<MonoBehaviour> DependenciesFirst(List<MonoBehaviour> all)
+        {
+            var order = new List<MonoBehaviour>();
+            var seen = new HashSet<MonoBehaviour>();
+            var inAll = new HashSet<MonoBehaviour>(all);
+            void Visit(MonoBehaviour m)
+            {
+                if (!seen.Add(m)) return;
+                if (made.TryGetValue(m, out var deps))
+                    foreach (var d in deps) if (d is MonoBehaviour dm && inAll.Contains(dm)) Visit(dm);
+                order.Add(m);
+            }
+            foreach (var m in all) Visit(m);
+            made.Clear();
+            return order;
         }
 
         static bool Serialized(FieldInfo f) =>
@@ -69,15 +92,24 @@ namespace UnityEngine.StandIn
         }
 
         /// <summary>Gives each serialized field of <paramref name="target"/> what a scene would have held.</summary>
-        public static void Fill(object target, int depth)
+        public static void Fill(object target, int depth) => Fill(target, depth, null);
+
+        /// <summary>As Fill; <paramref name="path"/> names an element of a scene-held array or list, which its strings and objects are named after.</summary>
+        static void Fill(object target, int depth, string path)
         {
             Engine.Filling = true;
+            if (target is Component holder) filling.Push(holder);
             try
             {
                 foreach (var f in Fields(target.GetType()))
                 {
-                    if (f.IsDefined(typeof(HideInInspector), true)) continue;
                     var cur = f.GetValue(target);
+                    if (f.IsDefined(typeof(HideInInspector), true))
+                    {
+                        // still serialized, as saved from code: a string, array or List is never null after loading
+                        if (cur == null) f.SetValue(target, Empty(f.FieldType));
+                        continue;
+                    }
                     var ft = f.FieldType;
                     if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && IsSerializableType(ft) && depth < MaxDepth)
                     {
@@ -85,19 +117,38 @@ namespace UnityEngine.StandIn
                         f.SetValue(target, cur);
                         continue;
                     }
+                    if (cur is Array held && typeof(Object).IsAssignableFrom(ft.GetElementType()))
+                    {
+                        // an array the code only sizes: the scene's own array (its size too) replaced it when loaded
+                        if (held.Cast<object>().All(e => e == null)) f.SetValue(target, held = Array.CreateInstance(ft.GetElementType(), Math.Max(held.Length, ArrayLength)));
+                        for (int i = 0; i < held.Length; i++)
+                            if (held.GetValue(i) == null) held.SetValue(Make(ft.GetElementType(), f.Name + "[" + i + "]", depth), i);
+                        continue;
+                    }
                     if (cur != null && !(cur is Object o && !Object.IsAlive(o))) continue;
-                    var v = Make(ft, f.Name, depth);
+                    var v = Make(ft, path != null ? path + "." + f.Name : f.Name, depth);
                     if (v != null) f.SetValue(target, v);
                 }
             }
-            finally { Engine.Filling = false; }
+            finally { Engine.Filling = false; if (target is Component) filling.Pop(); }
         }
 
         static bool IsSerializableType(Type t) => t.Assembly != standIn && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && !t.IsPrimitive && !t.IsEnum && t != typeof(string);
 
+        static object Empty(Type ft) =>
+            ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0)
+            : ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) ? Activator.CreateInstance(ft) : null;
+
         static object Make(Type ft, string name, int depth)
         {
-            if (ft == typeof(string)) return "";
+            // A string in an array or list element is named after it, so that the entries stay distinct.
+            if (ft == typeof(string)) return name.Contains("[") ? name : "";
+            if (ft.IsValueType && IsSerializableType(ft) && depth < MaxDepth)
+            {
+                var inst = Activator.CreateInstance(ft);
+                Fill(inst, depth + 1, name.EndsWith("]") ? name : null);
+                return inst;
+            }
             if (ft.IsArray)
             {
                 var et = ft.GetElementType();
@@ -112,14 +163,14 @@ namespace UnityEngine.StandIn
                 for (int i = 0; i < ArrayLength; i++) list.Add(Make(et, name + "[" + i + "]", depth) ?? (et.IsValueType ? Activator.CreateInstance(et) : null));
                 return list;
             }
-            if (ft == typeof(GameObject)) return new GameObject(name) { isSceneObject = true };
+            if (ft == typeof(GameObject)) return FieldObject(name);
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 var single = SceneSingletons.FirstOrDefault(s => Object.IsAlive(s) && ft.IsInstanceOfType(s));
                 if (single != null) return single;
-                if (ft == typeof(Transform) || ft == typeof(RectTransform)) return new GameObject(name) { isSceneObject = true }.transform;
+                if (ft == typeof(Transform) || ft == typeof(RectTransform)) return FieldObject(name).transform;
                 if (!CanAdd(ft) || depth >= MaxDepth) return null;
-                return AddFilled(new GameObject(name) { isSceneObject = true }, ft, depth + 1);
+                return AddFilled(FieldObject(name), ft, depth + 1);
             }
             if (typeof(ScriptableObject).IsAssignableFrom(ft))
             {
@@ -137,14 +188,22 @@ namespace UnityEngine.StandIn
                 asset.name = name;
                 return asset;
             }
-            if (ft.IsClass && IsSerializableType(ft) && depth < MaxDepth)
+            if ((ft.IsClass || ft.IsValueType) && IsSerializableType(ft) && depth < MaxDepth)
             {
                 var inst = NewInstance(ft);
-                Fill(inst, depth + 1);
+                Fill(inst, depth + 1, name.EndsWith("]") ? name : null);
                 return inst;
             }
             if (ft.IsClass && ft.Assembly == standIn && ft.IsDefined(typeof(SerializableAttribute), false)) return NewInstance(ft);
             return null;
+        }
+
+        /// <summary>The object a scene's field points at, with the children its scene had (see Transform.childCount).</summary>
+        static GameObject FieldObject(string name)
+        {
+            var go = new GameObject(name) { isSceneObject = true };
+            go.transform.sceneChildren = true;
+            return go;
         }
 
         internal static object NewInstance(Type t)
