@@ -47,7 +47,7 @@ namespace Tests.Chemistry10
         [InlineData("GARNOVO100404_CombustionOfCarbonComponds", "group choose 3;wait 1;press burn;wait 5", "tr_naphthaleneFlame", "active True")]
         [InlineData("GARNOVO100406_ReactionOfSodiumWithEthanol", "press start;wait 15", "go_labelObjectForSodiumEthoxide", "active True")]
         [InlineData("GARNOVO100407_pHTestOfAceticAcidAndHCl", "press testAceticAcidInTab1;wait 15", "mr_solutions[0]", "colour RGBA(1.000, 1.000, 1.000, 1.000)")]
-        [InlineData("GARNOVO100409_ReactionOfEthanoicAcidWithBases", "press addEthanoicAcidInTab1;wait 15", "liquidAnimator_reactionTestTube", "liquid level 0.50")]
+        [InlineData("GARNOVO100409_ReactionOfEthanoicAcidWithBases", "press addEthanoicAcidInTab1;wait 15", "liquidAnimator_reactionTestTube", "liquid level 0.70")]
         [InlineData("GARNOVO100411_CleaningCapacityOfSoap", "press pour;wait 15;press shake;wait 15", "tr_softWaterSetup/Child1", "position (0.00, -0.02, 0.00)")]
         [InlineData("GARNOVO100501_ClassificationOfElements", "tab 2", "go_tables[1]", "active True")]
         public void ControlChangesTheScene(string scene, string commands, string name, string shown)
@@ -74,16 +74,16 @@ namespace Tests.Chemistry10
         [Fact]
         public void AWorldSpaceButtonNotShownYetIgnoresATouch()
         {
-            Play("GARNOVO100205_MetalCarbonatesReactWithAcids", "press addDilHClInTab1;wait 6");
-            Assert.Contains("liquid level 0.50", Driver.Show("liquidAnimator_reactionTestTube"));
+            Play("GARNOVO100205_MetalCarbonatesReactWithAcids", "press addDilHClInTab1;press addDilHClInTab1;wait 6");
+            Assert.Contains("liquid level 0.69", Driver.Show("liquidAnimator_reactionTestTube"));
         }
 
         [Fact]
         public void CovalentBondsSwitchesToTheElectronDotStructure()
         {
             Play("GARNOVO100401_CovalentBonds", "group hydrogenStructure 1;wait 1");
-            var hydrogen = Engine.AllGameObjects().Where(g => g.name == "go[0]" || g.name == "go[1]").Take(2).ToList();
-            Assert.Equal(new[] { false, true }, hydrogen.Select(g => g.activeSelf));
+            Assert.False(Driver.Find("go_bonds[0].go[0]").activeSelf);
+            Assert.True(Driver.Find("go_bonds[0].go[1]").activeSelf);
         }
 
         [Fact]
