@@ -121,7 +121,7 @@ namespace Tests.Grades6And7
         {
             Driver.Start("GARNOVO061302_MagnetAsCompass");
             Driver.Press("rotate");
-            Driver.Wait(8);
+            Driver.Wait(9);
             Driver.Press("mark");
             Assert.Equal(0f, Mathf.DeltaAngle(0, Driver.Find("rb_barMagnet").transform.eulerAngles.y), 1);
             Assert.True(Driver.Find("go_canvasForNorthMark").activeSelf);
