@@ -211,9 +211,9 @@ namespace Player
             sb.AppendLine("  rotation " + t.eulerAngles + ", scale " + t.localScale + " (lossy " + t.lossyScale + ")");
             var color = Colour(go);
             if (color.HasValue) sb.AppendLine("  colour " + color.Value);
-            var cam = go.GetComponents<Camera>().FirstOrDefault();
+            var cam = go.GetComponents<Component>().OfType<Camera>().FirstOrDefault();
             if (cam != null) sb.AppendLine("  camera field of view " + cam.fieldOfView + ", orthographic size " + cam.orthographicSize);
-            var line = go.GetComponents<LineRenderer>().FirstOrDefault();
+            var line = go.GetComponents<Component>().OfType<LineRenderer>().FirstOrDefault();
             if (line != null) sb.AppendLine("  line " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i).ToString())));
             var liquid = go.GetComponents<Component>().OfType<LiquidVolumeAnimator>().FirstOrDefault();
             if (liquid != null) sb.AppendLine("  liquid level " + liquid.level.ToString("0.00"));

@@ -144,9 +144,9 @@ namespace Player
 
         /// <summary>A scene-held value, NAME=VALUE. NAME is a serialized field of the simulation, and VALUE a number, a layer
         /// mask's bits, true/false, x,y[,z] for a vector, or @PATH for the scene object of that path; or NAME is
-        /// OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT the object a field points at (or else the
-        /// scene object of that name) and CHILD a child's name or index; or OBJECT[/CHILD…].collider=x,y,z, a box collider of
-        /// that size on it.</summary>
+        /// OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT the object a field (or FIELD[i], an
+        /// element) points at, or else the scene object of that name, and CHILD a child's name or index; or
+        /// OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it.</summary>
         public static void SetValue(Component sim, string assignment)
         {
             int eq = assignment.IndexOf('=');
@@ -154,11 +154,14 @@ namespace Player
             const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
             int dot = name.LastIndexOf('.');
             string[] path = (dot < 0 ? name : name.Substring(0, dot)).Split('/');
+            int bracket = path[0].IndexOf('[');
+            string fieldName = bracket < 0 ? path[0] : path[0].Substring(0, bracket);
             System.Reflection.FieldInfo field = null;
-            for (var t = sim.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField(path[0], Any | System.Reflection.BindingFlags.DeclaredOnly);
+            for (var t = sim.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField(fieldName, Any | System.Reflection.BindingFlags.DeclaredOnly);
             if (field == null && dot < 0) throw new ArgumentException("no field " + path[0] + " on " + sim.GetType().Name);
             if (dot < 0) { field.SetValue(sim, Parse(value, field.FieldType)); return; }
-            var target = field != null ? field.GetValue(sim) : GameObject.Find(path[0]);
+            var target = field == null ? GameObject.Find(path[0])
+                : bracket < 0 ? field.GetValue(sim) : ((System.Collections.IList)field.GetValue(sim))[int.Parse(path[0].Substring(bracket + 1).TrimEnd(']'))];
             var tr = target as Transform ?? (target as GameObject)?.transform ?? ((Component)target).transform;
             foreach (var child in path.Skip(1)) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
             var v = (Vector3)Parse(value, typeof(Vector3));

@@ -76,14 +76,16 @@ namespace Tests.Light
             Assert.Equal(Vector3.zero, rays.GetComponent<LineRenderer>().GetPosition(1));
         }
 
+        // The torch stays off until the stirring ends, an event of the pouring's animation clip (art, not here): the
+        // sodium thiosulphate is poured, and the torch refuses a touch.
         [Fact]
-        public void TorchLightsTheBeamThroughTheColloid()
+        public void PouringTheSaltStartsItsAnimationAndTheTorchWaits()
         {
             Driver.Start("GARNOVO101108_ScatteringOfLightInColloid");
             Driver.Press("torch");
-            Assert.True(Driver.Find("go_lightBeam").activeSelf);
-            Driver.Toggle("lightBeam", false);
-            Assert.False(UnityEngine.StandIn.Engine.AllGameObjects().Single(g => g.name == "go_lightBeam").activeSelf);
+            Assert.False(Driver.Find("go_lightBeam").activeSelf);
+            Driver.Press("pour");
+            Assert.True(Driver.Simulation().GetComponent<Animation>().IsPlaying("GARNOVO101108_PourSodiumThioSulfate"));
         }
     }
 }
