@@ -20,6 +20,7 @@ namespace Player
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--mode" && i + 1 < args.Length) mode = Enum.Parse<PelmeLix.SimulationType>(args[++i], true);
+                else if (args[i] == "--voice-overs") Scenes.VoiceOvers = true;
                 else scene = args[i];
             }
             if (!Driver.Start(scene, mode))
@@ -46,6 +47,9 @@ namespace Player
         public static string Run(string line)
         {
             var w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            // a key written in quotes is taken as it stands (a key may be a space)
+            var quoted = System.Text.RegularExpressions.Regex.Match(line, "^(\\w+) \"([^\"]*)\"(.*)$");
+            if (quoted.Success) w = new[] { quoted.Groups[1].Value, quoted.Groups[2].Value }.Concat(quoted.Groups[3].Value.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
             string rest = string.Join(" ", w.Skip(1));
             switch (w[0])
             {
@@ -53,8 +57,8 @@ namespace Player
                 case "tab": Driver.Tab(int.Parse(w[1])); break;
                 case "slider": Driver.Slider(w[1], F(w[2])); break;
                 case "toggle": Driver.Toggle(w[1], w[2] == "on"); break;
-                case "group": Driver.Group(w[1], int.Parse(w[2])); break;
-                case "press": Driver.Press(w[1]); break;
+                case "group": Driver.Group(string.Join(" ", w.Skip(1).SkipLast(1)), int.Parse(w[^1])); break;
+                case "press": Driver.Press(rest); break;
                 case "labels": Driver.Labels(w[1] == "on"); break;
                 case "call": { var r = Driver.Call(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); return r == null ? "" : r + "\n"; }
                 case "drag": Driver.Drag(w[1], F(w[2]), F(w[3])); break;
