@@ -157,7 +157,7 @@ namespace Player
         public static Component Add(string name, string component)
         {
             var type = typeof(MasterScript).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t))
-                ?? typeof(GameObject).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Collider).IsAssignableFrom(t)) // a collider only the scene held
+                ?? typeof(Component).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) // a component only the scene held (a collider…)
                 ?? throw new ArgumentException("no component " + component);
             var go = Engine.FindGameObject(name) ?? GameObject.Find(name);
             var c = SceneFill.AddFilled(go, type);
@@ -209,6 +209,8 @@ namespace Player
             sb.AppendLine("  rotation " + t.eulerAngles + ", scale " + t.localScale + " (lossy " + t.lossyScale + ")");
             var color = Colour(go);
             if (color.HasValue) sb.AppendLine("  colour " + color.Value);
+            var liquid = go.GetComponents<Component>().OfType<LiquidVolumeAnimator>().FirstOrDefault();
+            if (liquid != null) sb.AppendLine("  liquid level " + liquid.level.ToString("0.00"));
             foreach (var a in go.GetComponents<Component>().OfType<AudioSource>().Where(a => a.isPlaying)) sb.AppendLine("  playing " + a.clip.name);
             return sb.ToString();
         }
