@@ -78,5 +78,13 @@ namespace Tests.Grade8
             Assert.True(Model(1).activeSelf);
             Assert.False(Model(0).activeSelf);
         }
+        [Fact]
+        public void ChosenFibreModelIsShown()
+        {
+            Driver.Start("GARNOVO080301_SyntheticAndNaturalFibers");
+            Driver.Group("tabs[0].toggleGroupName", 2); // the scene's names: each entry named after its element
+            Assert.True(Find("tabs[0].models[2].model").activeSelf);
+            Assert.False(Find("tabs[0].models[0].model").activeSelf);
+        }
     }
 }
