@@ -84,5 +84,17 @@ namespace Tests.Grade8
             Driver.Toggle("showForcesA", false);
             Assert.False(WaterDischarge.showForce);
         }
+        [Fact]
+        public void TapBelowTheWaterLevelPiercesAHoleThatDrainsTheBottle()
+        {
+            Driver.Start("GARNOVO081106_PressureExertedByLiquids");
+            var bottle = Find("tr_tabSetups[1]"); // the scene's bottle wall, below its water level
+            bottle.AddComponent<BoxCollider>();
+            bottle.transform.position = new Vector3(0, -1, 0);
+            Driver.Tap("tr_tabSetups[1]");
+            Driver.Wait(1);
+            Assert.NotNull(Object.FindObjectOfType<WaterDischarge>());
+            Assert.True(Find("tr_waterLevel").transform.position.y < 0);
+        }
     }
 }
