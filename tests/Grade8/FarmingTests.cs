@@ -68,5 +68,14 @@ namespace Tests.Grade8
             Assert.True(rod.activeSelf);
             Assert.False(spiral.activeSelf);
         }
+        [Fact]
+        public void FillStartEndSetterFollowsItsEndMarker()
+        {
+            Driver.Start("GARNOVO080106_ModernMethodsOfIrrigation");
+            var land = Driver.Add("Land", "FillStartEndSetter").gameObject;
+            land.transform.GetChild(1).position = new Vector3(2, 0, 3);
+            Driver.Wait(0.1f);
+            Assert.Equal(new Vector4(2, 0, 3, 1), land.GetComponent<MeshRenderer>().material.GetVector("_EndPosition"));
+        }
     }
 }

@@ -33,5 +33,14 @@ namespace Tests.Grade8
             Driver.Toggle("equatorialPlane", false);
             Assert.False(Find("go_equatorialPlane").activeSelf);
         }
+        [Fact]
+        public void FarPlanetTabHidesTheSunsLabel()
+        {
+            Driver.Start("GARNOVO081706_TheSolarSystem");
+            Find("tr_cameraLocations[3]").transform.position = new Vector3(0, 0, -500);
+            Driver.Tab(4);
+            Assert.True(Vector3.Distance(new Vector3(0, 0, -500), Camera.main.transform.position) < 0.01f);
+            Assert.False(Find("go_sunLabel").activeSelf);
+        }
     }
 }
