@@ -12,6 +12,8 @@ namespace PelmeLix
 
 		public static Coroutine ChangeMaterialAlpha(this Material _material, float _targetAlpha, float _time, bool isChangeBlendMode = true) => Utilities.ChangeMaterialAlpha(_material, _targetAlpha, _time, isChangeBlendMode);
 
+		public static void ChangeRenderMode(this Material _material, BlendMode _blendMode) => Utilities.ChangeRenderMode(_material, _blendMode);
+
 		public static Coroutine ChangeLiquidLevel(this LiquidVolumeAnimator _liquid, float _finalLevel, float _timeToChange) => Utilities.ChangeLiquidLevel(_liquid, _finalLevel, _timeToChange);
 
 		public static void CancelExecution(this Coroutine _coroutine) => Utilities.CancelExecution(_coroutine);
