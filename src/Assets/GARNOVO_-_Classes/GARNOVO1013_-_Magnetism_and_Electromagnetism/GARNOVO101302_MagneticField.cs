@@ -37,7 +37,7 @@ public class GARNOVO101302_MagneticField : MonoBehaviour
     {
         UIManager.AddTab(tab);
 
-        UIManager.AddSlider(tab, sliderName, "T", .01f, .05f, .01f, sliderFormatDecimalPlaces: 3);
+        UIManager.AddSlider(tab, sliderName, "T", .01f, .05f, .01f, decimalPlace: 3);
         UIManager.AddToggle(tab, toggleName, false);
         UIManager.AddWorldSpaceButton(tab, str_sprinkleButton, tr_bottleIron, new Vector3(0, 1.25f, 0), spr_sprinkle);
         UIManager.AddWorldSpaceButton(tab, str_resetButton, tr_bottleIron, new Vector3(-1, 1.25f, 0));
