@@ -4,7 +4,8 @@ namespace UnityEngine.UI.Extensions
 {
     public class UILineRenderer : MaskableGraphic
     {
-        [SerializeField] private Vector2[] m_points = new Vector2[0];
+        // A scene's line holds its points, as many as a scene's array holds (the stand-in's scene rule).
+        [SerializeField] private Vector2[] m_points = new Vector2[StandIn.SceneFill.ArrayLength];
         [SerializeField] private float lineThickness = 2f;
 
         public Vector2[] Points

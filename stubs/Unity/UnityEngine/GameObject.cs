@@ -60,7 +60,7 @@ namespace UnityEngine
             if (type.IsAbstract) type = SceneFill.Concrete(type) ?? type;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (r != null && GetComponentNoAdd(r) == null) AddComponent(r);
+                    if (r != null && typeof(Component).IsAssignableFrom(r) && GetComponentNoAdd(r) == null) AddComponent(r);
             var c = (Component)Activator.CreateInstance(type, true);
             c.attachedGameObject = this;
             components.Add(c);

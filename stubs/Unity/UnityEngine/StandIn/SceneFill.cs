@@ -85,6 +85,12 @@ namespace UnityEngine.StandIn
                         f.SetValue(target, cur);
                         continue;
                     }
+                    if (cur is Array sized && sized.Length > 0 && typeof(Object).IsAssignableFrom(ft.GetElementType()) && sized.Cast<object>().All(e => e == null))
+                    {
+                        // The code gave only the array's size: the scene held an object in each of its elements.
+                        for (int i = 0; i < sized.Length; i++) sized.SetValue(Make(ft.GetElementType(), f.Name + "[" + i + "]", depth), i);
+                        continue;
+                    }
                     if (cur != null && !(cur is Object o && !Object.IsAlive(o))) continue;
                     var v = Make(ft, f.Name, depth);
                     if (v != null) f.SetValue(target, v);
