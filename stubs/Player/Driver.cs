@@ -160,6 +160,15 @@ namespace Player
             return c;
         }
 
+        /// <summary>What a scene's inspector held: sets a serialized field of a component on a scene object.</summary>
+        public static void Set(string name, string component, string field, string value)
+        {
+            var c = Find(name).GetComponents<Component>().First(x => x.GetType().Name == component);
+            var f = c.GetType().GetField(field, Any) ?? throw new ArgumentException("no field " + field + " on " + component);
+            f.SetValue(c, Convert(value, f.FieldType));
+            Frame();
+        }
+
         public static void Language(string name)
         {
             LanguageManager.LoadLanguage(Enum.Parse<PelmeLix.Language>(name, true));

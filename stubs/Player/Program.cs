@@ -61,6 +61,7 @@ namespace Player
                 case "tap": Driver.Tap(w[1]); break;
                 case "key": Driver.Key(Enum.Parse<KeyCode>(w[1], true)); break;
                 case "add": Driver.Add(w[1], w[2]); break;
+                case "set": Driver.Set(w[1], w[2], w[3], w[4]); break;
                 case "language": Driver.Language(w[1]); break;
                 case "wait": Driver.Wait(F(w[1])); break;
                 case "show": return w.Length == 1 ? Driver.Show() : Driver.Show(rest);
