@@ -152,7 +152,7 @@ namespace Player
         /// <summary>Puts a project component on a scene object, as a scene would (its fields filled).</summary>
         public static Component Add(string name, string component)
         {
-            var type = typeof(MasterScript).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t))
+            var type = typeof(MasterScript).Assembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes()).FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
                 ?? throw new ArgumentException("no component " + component);
             var go = Engine.FindGameObject(name) ?? GameObject.Find(name);
             var c = SceneFill.AddFilled(go, type);

@@ -51,7 +51,7 @@ namespace Player
             {
                 case "open": Launcher.Open(rest); break;
                 case "tab": Driver.Tab(int.Parse(w[1])); break;
-                case "slider": Driver.Slider(w[1], F(w[2])); break;
+                case "slider": Driver.Slider(string.Join(" ", w.Skip(1).Take(w.Length - 2)), F(w[^1])); break;
                 case "toggle": Driver.Toggle(w[1], w[2] == "on"); break;
                 case "group": Driver.Group(w[1], int.Parse(w[2])); break;
                 case "press": Driver.Press(w[1]); break;
