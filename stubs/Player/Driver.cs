@@ -56,13 +56,16 @@ namespace Player
 
         static Toggle ToggleOf(Toggles t) => typeof(Toggles).GetFields(Any).Select(f => f.GetValue(t)).OfType<Toggle>().First();
 
-        public static void Press(string key)
+        /// <summary>Presses a world-space button as a touch would: false when it is disabled (not interactable).</summary>
+        public static bool Press(string key)
         {
             var b = Parameters.worldSpaceButton[key];
             var button = typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Button>().FirstOrDefault()
                 ?? typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Transform>().First().GetComponent<Button>();
-            button.onClick.Invoke();
+            bool pressed = button.IsInteractable();
+            if (pressed) button.onClick.Invoke();
             Frame();
+            return pressed;
         }
 
         /// <summary>Presses the UI mode's button for tab <paramref name="n"/> (1 is the first tab), as a touch would.</summary>

@@ -54,7 +54,7 @@ namespace Player
                 case "slider": Driver.Slider(string.Join(" ", w.Skip(1).Take(w.Length - 2)), F(w[^1])); break;
                 case "toggle": Driver.Toggle(w[1], w[2] == "on"); break;
                 case "group": Driver.Group(w[1], int.Parse(w[2])); break;
-                case "press": Driver.Press(w[1]); break;
+                case "press": if (!Driver.Press(w[1])) return w[1] + " is disabled\n"; break;
                 case "labels": Driver.Labels(w[1] == "on"); break;
                 case "call": { var r = Driver.Call(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); return r == null ? "" : r + "\n"; }
                 case "drag": Driver.Drag(w[1], F(w[2]), F(w[3])); break;
