@@ -166,7 +166,8 @@ namespace Player
         /// <summary>What a scene's inspector held: sets a serialized field of a component on a scene object.</summary>
         public static void Set(string name, string component, string field, string value)
         {
-            var c = Find(name).GetComponents<Component>().First(x => x.GetType().Name == component);
+            var type = typeof(MasterScript).Assembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes()).First(t => t.Name == component && typeof(Component).IsAssignableFrom(t));
+            var c = Find(name).GetComponent(type);
             var f = c.GetType().GetField(field, Any) ?? throw new ArgumentException("no field " + field + " on " + component);
             f.SetValue(c, Convert(value, f.FieldType));
             Frame();
