@@ -56,13 +56,13 @@ namespace Player
 
         static Toggle ToggleOf(Toggles t) => typeof(Toggles).GetFields(Any).Select(f => f.GetValue(t)).OfType<Toggle>().First();
 
-        /// <summary>Presses a world-space button as a touch would: false when it is disabled (not interactable).</summary>
+        /// <summary>Presses a world-space button as a touch would: false when it is disabled (hidden or not interactable).</summary>
         public static bool Press(string key)
         {
             var b = Parameters.worldSpaceButton[key];
             var button = typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Button>().FirstOrDefault()
                 ?? typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Transform>().First().GetComponent<Button>();
-            bool pressed = button.IsInteractable();
+            bool pressed = button.gameObject.activeInHierarchy && button.IsInteractable();
             if (pressed) button.onClick.Invoke();
             Frame();
             return pressed;
