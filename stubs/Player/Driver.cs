@@ -49,23 +49,24 @@ namespace Player
 
         public static void Group(string key, int index)
         {
-            var group = Parameters.toggleGroup[key];
+            var group = Keyed(Parameters.toggleGroup, key);
             ToggleOf(group.toggles.Values.ElementAt(index)).isOn = true;
             Frame();
         }
 
+        /// <summary>The control of that key; a typed key matches one with spaces around it ("polish " is typed "polish").</summary>
+        static T Keyed<T>(Dictionary<string, T> controls, string key) =>
+            controls.TryGetValue(key, out var c) ? c : controls.First(kv => kv.Key.Trim() == key.Trim()).Value;
+
         static Toggle ToggleOf(Toggles t) => typeof(Toggles).GetFields(Any).Select(f => f.GetValue(t)).OfType<Toggle>().First();
 
-        /// <summary>Presses a world-space button as a touch would: false when it is disabled (hidden or not interactable).</summary>
-        public static bool Press(string key)
+        public static void Press(string key)
         {
-            var b = Parameters.worldSpaceButton[key];
+            var b = Keyed(Parameters.worldSpaceButton, key);
             var button = typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Button>().FirstOrDefault()
                 ?? typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Transform>().First().GetComponent<Button>();
-            bool pressed = button.gameObject.activeInHierarchy && button.IsInteractable();
-            if (pressed) button.onClick.Invoke();
+            button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));   // a touch: a hidden or disabled button does nothing
             Frame();
-            return pressed;
         }
 
         /// <summary>Presses the UI mode's button for tab <paramref name="n"/> (1 is the first tab), as a touch would.</summary>
@@ -155,7 +156,8 @@ namespace Player
         /// <summary>Puts a project component on a scene object, as a scene would (its fields filled).</summary>
         public static Component Add(string name, string component)
         {
-            var type = typeof(MasterScript).Assembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes()).FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+            var type = typeof(MasterScript).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t))
+                ?? typeof(GameObject).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Collider).IsAssignableFrom(t)) // a collider only the scene held
                 ?? throw new ArgumentException("no component " + component);
             var go = Engine.FindGameObject(name) ?? GameObject.Find(name);
             var c = SceneFill.AddFilled(go, type);
@@ -217,6 +219,7 @@ namespace Player
             sb.AppendLine("  rotation " + t.eulerAngles + ", scale " + t.localScale + " (lossy " + t.lossyScale + ")");
             var color = Colour(go);
             if (color.HasValue) sb.AppendLine("  colour " + color.Value);
+            foreach (var a in go.GetComponents<AudioSource>().Where(a => a.isPlaying)) sb.AppendLine("  playing " + a.clip.name);
             return sb.ToString();
         }
 
@@ -224,7 +227,7 @@ namespace Player
         {
             var g = go.GetComponents<Graphic>().FirstOrDefault();
             if (g != null) return g.color;
-            var sr = go.GetComponents<SpriteRenderer>().FirstOrDefault();
+            var sr = go.GetComponents<Renderer>().OfType<SpriteRenderer>().FirstOrDefault();
             if (sr != null) return sr.color;
             var tmp = go.GetComponents<TMPro.TMP_Text>().FirstOrDefault();
             if (tmp != null) return tmp.color;

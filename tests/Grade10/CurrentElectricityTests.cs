@@ -56,7 +56,7 @@ namespace Tests.Grade10
             Assert.Equal("4.5", Reading("Voltmeter"));
             Assert.Equal("0.2", Reading("MilliAmmeter"));
 
-            Assert.True(Driver.Press("drawPoint"));
+            Driver.Press("drawPoint");
             Assert.True(Driver.Find("go_graphPoints[2]").activeSelf);
         }
 

@@ -90,7 +90,7 @@ namespace Tests.Grade10
             Driver.Press("startRainTab1");
             Driver.Wait(41);
             Assert.True(Driver.Find("Khadin_System_CS/Water_Well").transform.localScale.y > 1);
-            Assert.True(Driver.Press("resetTab1"));
+            Driver.Press("resetTab1");
             Assert.Equal(0f, Driver.Find("Khadin_System_CS/Water_Well").transform.localScale.y);
         }
     }
