@@ -42,6 +42,31 @@ namespace Tests.Grade10
         }
 
         [Fact]
+        public void BioGasPourLeavesOnlyReset()
+        {
+            Driver.Start("GARNOVO101403_BioGas");
+            Driver.Tab(2);
+            Driver.Slider("slurryQuantity", 0.5f);
+            Driver.Press("pour");
+            Driver.Wait(1);
+            var buttons = Driver.Texts().Where(t => t.path.Contains("Buttons/")).Select(t => t.text).ToList();
+            Assert.Equal(new[] { "reset" }, buttons);
+        }
+
+        [Fact]
+        public void SolarCookerCooksInAnHourOfFullSunlight()
+        {
+            Driver.Start("GARNOVO101405_SolarCooker");
+            Driver.Slider("sunlightSolarCooker", 1);
+            Driver.Press("start");
+            Driver.Call("StartTimer");   // the pot's placing animation's end calls it
+            Driver.Wait(6);
+            Assert.Equal("01:00:00", Text("go_timer(Clone)"));
+            Assert.Equal("140 <sup>o</sup>C", Text("TemperatureBubble(Clone)/DisplayText"));
+            Assert.True(Driver.Find("go_cooked").activeSelf);
+        }
+
+        [Fact]
         public void WindTurnsTheTurbineBladesAndTheNacelleShowsItsParts()
         {
             Driver.Start("GARNOVO101404_WindEnergy");

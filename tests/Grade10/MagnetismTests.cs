@@ -32,6 +32,16 @@ namespace Tests.Grade10
         }
 
         [Fact]
+        public void BarMagnetMarkColoursTheCompassPoint()
+        {
+            Driver.Start("GARNOVO101303_BarMagnetFieldLines");
+            Driver.Press("Mark");
+            var point = Driver.Find("tr_Markings").transform.GetChild(0).GetChild(0);
+            Assert.Equal(Color.red, point.GetComponent<SpriteRenderer>().color);
+            Assert.True(point.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void ReversingTheBatteryTurnsTheCompassNeedle()
         {
             Driver.Start("GARNOVO101304_MagneticFieldDirection");

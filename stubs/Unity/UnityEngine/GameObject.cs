@@ -79,6 +79,9 @@ namespace UnityEngine
         internal Component GetOrAdd(Type type)
         {
             var c = GetComponentNoAdd(type);
+            // The scene holds one of its own project components (MasterScript, InputManager, the simulation): a scene
+            // object asked for one is that one's object, and gets no second.
+            if (c == null && isSceneObject) c = SceneFill.SceneSingletons.FirstOrDefault(s => Object.IsAlive(s) && type.IsInstanceOfType(s) && s is MonoBehaviour && s.GetType().Assembly != typeof(GameObject).Assembly);
             if (c == null && isSceneObject && SceneFill.CanAdd(type)) c = SceneFill.AddFilled(this, type);
             return c;
         }

@@ -124,7 +124,19 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
         public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
-        public int childCount => children.Count;
+        /// <summary>A scene object with no children yet, asked how many it has, holds those its scene held (as many as
+        /// a scene's array holds): code counts the children of a scene's containers.</summary>
+        public int childCount
+        {
+            get
+            {
+                if (children.Count == 0 && gameObject != null && gameObject.isSceneObject && !childrenCounted)
+                    for (int i = 0; i < StandIn.SceneFill.ArrayLength; i++) MakeChild("Child" + i);
+                childrenCounted = true;
+                return children.Count;
+            }
+        }
+        bool childrenCounted;
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -146,6 +158,7 @@ namespace UnityEngine
 
         public Transform GetChild(int index)
         {
+            if (gameObject.isSceneObject) _ = childCount;   // its scene's children first, then any past them
             if (index >= children.Count && gameObject.isSceneObject && index >= 0 && index < 64)
                 while (children.Count <= index) MakeChild("Child" + children.Count);
             if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
