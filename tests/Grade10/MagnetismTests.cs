@@ -32,13 +32,13 @@ namespace Tests.Grade10
         }
 
         [Fact]
-        public void BarMagnetMarkColoursTheCompassPoint()
+        public void BarMagnetFinishedMarkingMovesTheCompassToTheNextSet()
         {
             Driver.Start("GARNOVO101303_BarMagnetFieldLines");
             Driver.Press("Mark");
-            var point = Driver.Find("tr_Markings").transform.GetChild(0).GetChild(0);
-            Assert.Equal(Color.red, point.GetComponent<SpriteRenderer>().color);
-            Assert.True(point.gameObject.activeSelf);
+            Driver.Wait(0.1f);
+            Assert.Equal("Completed", Driver.Find("tr_Markings").transform.GetChild(0).name);
+            Assert.Equal(-0.91f, Driver.Find("tr_compass").transform.position.x, 3);
         }
 
         [Fact]

@@ -124,19 +124,19 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
         public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
-        /// <summary>A scene object with no children yet, asked how many it has, holds those its scene held (as many as
-        /// a scene's array holds): code counts the children of a scene's containers.</summary>
+        // An object that a scene's field points at holds the children its scene had (as many as a serialized
+        // array holds) when the code counts them before any child is made or added.
+        internal bool sceneChildren;
         public int childCount
         {
             get
             {
-                if (children.Count == 0 && gameObject != null && gameObject.isSceneObject && !childrenCounted)
-                    for (int i = 0; i < StandIn.SceneFill.ArrayLength; i++) MakeChild("Child" + i);
-                childrenCounted = true;
+                if (sceneChildren && children.Count == 0)
+                    while (children.Count < StandIn.SceneFill.ArrayLength) MakeChild("Child" + children.Count);
+                sceneChildren = false;
                 return children.Count;
             }
         }
-        bool childrenCounted;
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -147,6 +147,7 @@ namespace UnityEngine
             parentTransform?.children.Remove(this);
             parentTransform = p;
             p?.children.Add(this);
+            if (p != null) p.sceneChildren = false;
             if (worldPositionStays)
             {
                 position = wp; rotation = wr;
@@ -158,7 +159,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index)
         {
-            if (gameObject.isSceneObject) _ = childCount;   // its scene's children first, then any past them
             if (index >= children.Count && gameObject.isSceneObject && index >= 0 && index < 64)
                 while (children.Count <= index) MakeChild("Child" + children.Count);
             if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
