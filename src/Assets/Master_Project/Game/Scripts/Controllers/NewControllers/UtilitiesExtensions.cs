@@ -10,6 +10,10 @@ namespace PelmeLix
 
 		public static Coroutine LerpLocalPosition(this Transform _transform, Vector3 _targetLocalPos, float _time, Ease _ease = Ease.Linear) => Utilities.LerpLocalPosition(_transform, _targetLocalPos, _time, _ease);
 
+		public static Coroutine MoveTowards(this Transform _transform, Vector3 _targetPos, float _time, Ease _ease = Ease.Linear) => Utilities.MoveTowards(_transform, _targetPos, _time, _ease);
+
+		public static Coroutine ChangeMaterialColor(this Transform _tr_WithMaterial, Color32 _targetColor, float _time) => Utilities.ChangeMaterialColor(_tr_WithMaterial, _targetColor, _time);
+
 		public static Coroutine ChangeMaterialAlpha(this Material _material, float _targetAlpha, float _time, bool isChangeBlendMode = true) => Utilities.ChangeMaterialAlpha(_material, _targetAlpha, _time, isChangeBlendMode);
 
 		public static Coroutine ChangeLiquidLevel(this LiquidVolumeAnimator _liquid, float _finalLevel, float _timeToChange) => Utilities.ChangeLiquidLevel(_liquid, _finalLevel, _timeToChange);
