@@ -17,12 +17,13 @@ namespace Player
     {
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        /// <summary>A fresh player in <paramref name="scene"/> (the launcher when null), run past its first frames.</summary>
-        public static bool Start(string scene, SimulationType mode = PelmeLix.SimulationType.NonGuided)
+        /// <summary>A fresh player in <paramref name="scene"/> (the launcher when null), with the scene-held <paramref name="values"/> (NAME=VALUE), run past its first frames.</summary>
+        public static bool Start(string scene, SimulationType mode = PelmeLix.SimulationType.NonGuided, params string[] values)
         {
             Engine.Reset();
             Scenes.Install();
             Scenes.Mode = mode;
+            Scenes.Values = values;
             Application.ResetQuit();
             bool ok = Scenes.Load(scene ?? Scenes.Launcher);
             if (ok) Wait(1f);
@@ -153,14 +154,15 @@ namespace Player
             Frame();
         }
 
-        /// <summary>Puts a project component on a scene object, as a scene would (its fields filled).</summary>
-        public static Component Add(string name, string component)
+        /// <summary>Puts a project component on a scene object, as a scene would (its fields filled, and given the scene-held <paramref name="values"/>).</summary>
+        public static Component Add(string name, string component, params string[] values)
         {
             var type = typeof(MasterScript).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t))
                 ?? typeof(Component).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) // a component only the scene held (a collider…)
                 ?? throw new ArgumentException("no component " + component);
             var go = Engine.FindGameObject(name) ?? GameObject.Find(name);
             var c = SceneFill.AddFilled(go, type);
+            foreach (var v in values) Scenes.SetValue(c, v);
             Frame();
             return c;
         }
@@ -219,6 +221,10 @@ namespace Player
             sb.AppendLine("  rotation " + t.eulerAngles + ", scale " + t.localScale + " (lossy " + t.lossyScale + ")");
             var color = Colour(go);
             if (color.HasValue) sb.AppendLine("  colour " + color.Value);
+            var cam = go.GetComponents<Component>().OfType<Camera>().FirstOrDefault();
+            if (cam != null) sb.AppendLine("  camera field of view " + cam.fieldOfView + ", orthographic size " + cam.orthographicSize);
+            var line = go.GetComponents<Component>().OfType<LineRenderer>().FirstOrDefault();
+            if (line != null) sb.AppendLine("  line " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i).ToString())));
             var liquid = go.GetComponents<Component>().OfType<LiquidVolumeAnimator>().FirstOrDefault();
             if (liquid != null) sb.AppendLine("  liquid level " + liquid.level.ToString("0.00"));
             foreach (var a in go.GetComponents<Component>().OfType<AudioSource>().Where(a => a.isPlaying)) sb.AppendLine("  playing " + a.clip.name);

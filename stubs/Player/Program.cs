@@ -16,14 +16,16 @@ namespace Player
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             string scene = null;
+            var values = new System.Collections.Generic.List<string>();
             var mode = PelmeLix.SimulationType.NonGuided;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--mode" && i + 1 < args.Length) mode = Enum.Parse<PelmeLix.SimulationType>(args[++i], true);
+                else if (args[i].Contains("=")) values.Add(args[i]);
                 else if (args[i] == "--voice-overs") Scenes.VoiceOvers = true;
                 else scene = args[i];
             }
-            if (!Driver.Start(scene, mode))
+            if (!Driver.Start(scene, mode, values.ToArray()))
             {
                 Console.WriteLine("no scene named " + scene);
                 return 1;
@@ -64,7 +66,7 @@ namespace Player
                 case "drag": Driver.Drag(w[1], F(w[2]), F(w[3])); break;
                 case "tap": Driver.Tap(rest); break;
                 case "key": Driver.Key(Enum.Parse<KeyCode>(w[1], true)); break;
-                case "add": Driver.Add(string.Join(" ", w.Skip(1).SkipLast(1)), w[^1]); break; // a name may hold spaces
+                case "add": { var vals = w.Skip(1).Where(x => x.Contains("=")).ToArray(); var parts = w.Skip(1).Where(x => !x.Contains("=")).ToArray(); Driver.Add(string.Join(" ", parts.SkipLast(1)), parts[^1], vals); break; } // a name may hold spaces; NAME=VALUE, scene values
                 case "set": Driver.Set(w[1], w[2], w[3], w[4]); break;
                 case "language": Driver.Language(w[1]); break;
                 case "wait": Driver.Wait(F(w[1])); break;

@@ -17,6 +17,8 @@ namespace Player
     {
         public const string Launcher = "SceneManager";
         public static PelmeLix.SimulationType Mode = PelmeLix.SimulationType.NonGuided;
+        /// <summary>What the scene's inspector held that no code sets (NAME=VALUE, see SetValue), given to the next simulation scene built.</summary>
+        public static string[] Values = new string[0];
 
         static readonly Type[] projectTypes = typeof(MasterScript).Assembly.GetTypes();
 
@@ -137,6 +139,56 @@ namespace Player
             var simulation = SceneObject(sim.Name).AddComponent(sim);
             SceneFill.SceneSingletons.Add(simulation);
             SceneFill.Fill(simulation, 1);
+            foreach (var v in Values) SetValue(simulation, v);
+        }
+
+        /// <summary>A scene-held value, NAME=VALUE. NAME is a serialized field of the simulation, and VALUE a number, a layer
+        /// mask's bits, true/false, x,y[,z] for a vector, or @PATH for the scene object of that path; or NAME is
+        /// OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT the object a field (or FIELD[i], an
+        /// element) points at, or else the scene object of that name, and CHILD a child's name or index; or
+        /// OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it.</summary>
+        public static void SetValue(Component sim, string assignment)
+        {
+            int eq = assignment.IndexOf('=');
+            string name = assignment.Substring(0, eq), value = assignment.Substring(eq + 1);
+            const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+            int dot = name.LastIndexOf('.');
+            string[] path = (dot < 0 ? name : name.Substring(0, dot)).Split('/');
+            int bracket = path[0].IndexOf('[');
+            string fieldName = bracket < 0 ? path[0] : path[0].Substring(0, bracket);
+            System.Reflection.FieldInfo field = null;
+            for (var t = sim.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField(fieldName, Any | System.Reflection.BindingFlags.DeclaredOnly);
+            if (field == null && dot < 0) throw new ArgumentException("no field " + path[0] + " on " + sim.GetType().Name);
+            if (dot < 0) { field.SetValue(sim, Parse(value, field.FieldType)); return; }
+            var target = field == null ? GameObject.Find(path[0])
+                : bracket < 0 ? field.GetValue(sim) : ((System.Collections.IList)field.GetValue(sim))[int.Parse(path[0].Substring(bracket + 1).TrimEnd(']'))];
+            var tr = target as Transform ?? (target as GameObject)?.transform ?? ((Component)target).transform;
+            foreach (var child in path.Skip(1)) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
+            var v = (Vector3)Parse(value, typeof(Vector3));
+            switch (name.Substring(dot + 1))
+            {
+                case "position": tr.position = v; break;
+                case "localPosition": tr.localPosition = v; break;
+                case "localScale": tr.localScale = v; break;
+                case "eulerAngles": tr.eulerAngles = v; break;
+                case "collider": tr.gameObject.AddComponent<BoxCollider>().size = v; break;
+                default: throw new ArgumentException("no scene value " + name);
+            }
+        }
+
+        static object Parse(string s, Type t)
+        {
+            if (s.StartsWith("@"))
+            {
+                var go = Engine.AllGameObjects().FirstOrDefault(g => g.name == s.Substring(1)) ?? GameObject.Find(s.Substring(1));
+                return t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.GetComponent(t);
+            }
+            var n = s.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            if (t == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
+            if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
+            if (t == typeof(bool)) return s == "true" || s == "1";
+            if (t == typeof(LayerMask)) return (LayerMask)(int)n[0];
+            return System.Convert.ChangeType(n[0], t, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
