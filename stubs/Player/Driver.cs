@@ -167,6 +167,16 @@ namespace Player
             return c;
         }
 
+        /// <summary>What a scene's inspector held: sets a serialized field of a component on a scene object.</summary>
+        public static void Set(string name, string component, string field, string value)
+        {
+            var type = typeof(MasterScript).Assembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes()).First(t => t.Name == component && typeof(Component).IsAssignableFrom(t));
+            var c = Find(name).GetComponent(type);
+            var f = c.GetType().GetField(field, Any) ?? throw new ArgumentException("no field " + field + " on " + component);
+            f.SetValue(c, Convert(value, f.FieldType));
+            Frame();
+        }
+
         public static void Language(string name)
         {
             LanguageManager.LoadLanguage(Enum.Parse<PelmeLix.Language>(name, true));

@@ -57,7 +57,7 @@ namespace Player
             {
                 case "open": Launcher.Open(rest); break;
                 case "tab": Driver.Tab(int.Parse(w[1])); break;
-                case "slider": Driver.Slider(w[1], F(w[2])); break;
+                case "slider": Driver.Slider(string.Join(" ", w.Skip(1).SkipLast(1)), F(w[^1])); break;
                 case "toggle": Driver.Toggle(w[1], w[2] == "on"); break;
                 case "group": Driver.Group(string.Join(" ", w.Skip(1).SkipLast(1)), int.Parse(w[^1])); break;
                 case "press": Driver.Press(rest); break;
@@ -67,6 +67,7 @@ namespace Player
                 case "tap": Driver.Tap(rest); break;
                 case "key": Driver.Key(Enum.Parse<KeyCode>(w[1], true)); break;
                 case "add": { var vals = w.Skip(1).Where(x => x.Contains("=")).ToArray(); var parts = w.Skip(1).Where(x => !x.Contains("=")).ToArray(); Driver.Add(string.Join(" ", parts.SkipLast(1)), parts[^1], vals); break; } // a name may hold spaces; NAME=VALUE, scene values
+                case "set": Driver.Set(w[1], w[2], w[3], w[4]); break;
                 case "language": Driver.Language(w[1]); break;
                 case "wait": Driver.Wait(F(w[1])); break;
                 case "show": return w.Length == 1 ? Driver.Show() : Driver.Show(rest);

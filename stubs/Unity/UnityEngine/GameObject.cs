@@ -62,7 +62,7 @@ namespace UnityEngine
             if (type.IsAbstract) type = SceneFill.Concrete(type) ?? type;
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (var r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (r != null && GetComponentNoAdd(r) == null) AddComponent(r);
+                    if (r != null && typeof(Component).IsAssignableFrom(r) && GetComponentNoAdd(r) == null) AddComponent(r);
             var c = (Component)Activator.CreateInstance(type, true);
             c.attachedGameObject = this;
             components.Add(c);
@@ -79,6 +79,9 @@ namespace UnityEngine
         internal Component GetOrAdd(Type type)
         {
             var c = GetComponentNoAdd(type);
+            // The scene holds one of its own project components (MasterScript, InputManager, the simulation): a scene
+            // object asked for one is that one's object, and gets no second.
+            if (c == null && isSceneObject) c = SceneFill.SceneSingletons.FirstOrDefault(s => Object.IsAlive(s) && type.IsInstanceOfType(s) && s is MonoBehaviour && s.GetType().Assembly != typeof(GameObject).Assembly);
             if (c == null && isSceneObject && SceneFill.CanAdd(type)) c = SceneFill.AddFilled(this, type);
             return c;
         }
