@@ -37,14 +37,14 @@ namespace Player
 
         public static void Slider(string key, float value)
         {
-            var s = Parameters.slider[key];
+            var s = Keyed(Parameters.slider, key);
             ((Slider)typeof(Sliders).GetField("slider", Any).GetValue(s)).value = value;
             Frame();
         }
 
         public static void Toggle(string key, bool on)
         {
-            ToggleOf(Parameters.toggle[key]).isOn = on;
+            ToggleOf(Keyed(Parameters.toggle, key)).isOn = on;
             Frame();
         }
 
@@ -157,9 +157,7 @@ namespace Player
         /// <summary>Puts a project component on a scene object, as a scene would (its fields filled, and given the scene-held <paramref name="values"/>).</summary>
         public static Component Add(string name, string component, params string[] values)
         {
-            var type = typeof(MasterScript).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t))
-                ?? typeof(Component).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) // a component only the scene held (a collider…)
-                ?? throw new ArgumentException("no component " + component);
+            var type = ComponentType(component);
             var go = Engine.FindGameObject(name) ?? GameObject.Find(name);
             var c = SceneFill.AddFilled(go, type);
             foreach (var v in values) Scenes.SetValue(c, v);
@@ -167,11 +165,16 @@ namespace Player
             return c;
         }
 
+        /// <summary>A project component, or one of the stand-in's that only a scene held (a collider…).</summary>
+        static Type ComponentType(string name) =>
+            typeof(MasterScript).Assembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes())
+                .FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+            ?? throw new ArgumentException("no component " + name);
+
         /// <summary>What a scene's inspector held: sets a serialized field of a component on a scene object.</summary>
         public static void Set(string name, string component, string field, string value)
         {
-            var type = typeof(MasterScript).Assembly.GetTypes().Concat(typeof(Component).Assembly.GetTypes()).First(t => t.Name == component && typeof(Component).IsAssignableFrom(t));
-            var c = Find(name).GetComponent(type);
+            var c = Find(name).GetComponent(ComponentType(component));
             var f = c.GetType().GetField(field, Any) ?? throw new ArgumentException("no field " + field + " on " + component);
             f.SetValue(c, Convert(value, f.FieldType));
             Frame();

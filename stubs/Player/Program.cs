@@ -53,20 +53,21 @@ namespace Player
             var quoted = System.Text.RegularExpressions.Regex.Match(line, "^(\\w+) \"([^\"]*)\"(.*)$");
             if (quoted.Success) w = new[] { quoted.Groups[1].Value, quoted.Groups[2].Value }.Concat(quoted.Groups[3].Value.Split(' ', StringSplitOptions.RemoveEmptyEntries)).ToArray();
             string rest = string.Join(" ", w.Skip(1));
+            string Name(int trailing) => string.Join(" ", w.Skip(1).SkipLast(trailing));   // a key or a name may hold spaces
             switch (w[0])
             {
                 case "open": Launcher.Open(rest); break;
                 case "tab": Driver.Tab(int.Parse(w[1])); break;
-                case "slider": Driver.Slider(string.Join(" ", w.Skip(1).SkipLast(1)), F(w[^1])); break;
-                case "toggle": Driver.Toggle(w[1], w[2] == "on"); break;
-                case "group": Driver.Group(string.Join(" ", w.Skip(1).SkipLast(1)), int.Parse(w[^1])); break;
+                case "slider": Driver.Slider(Name(1), F(w[^1])); break;
+                case "toggle": Driver.Toggle(Name(1), w[^1] == "on"); break;
+                case "group": Driver.Group(Name(1), int.Parse(w[^1])); break;
                 case "press": Driver.Press(rest); break;
                 case "labels": Driver.Labels(w[1] == "on"); break;
                 case "call": { var r = Driver.Call(w[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null); return r == null ? "" : r + "\n"; }
-                case "drag": Driver.Drag(w[1], F(w[2]), F(w[3])); break;
+                case "drag": Driver.Drag(Name(2), F(w[^2]), F(w[^1])); break;
                 case "tap": Driver.Tap(rest); break;
                 case "key": Driver.Key(Enum.Parse<KeyCode>(w[1], true)); break;
-                case "add": { var vals = w.Skip(1).Where(x => x.Contains("=")).ToArray(); var parts = w.Skip(1).Where(x => !x.Contains("=")).ToArray(); Driver.Add(string.Join(" ", parts.SkipLast(1)), parts[^1], vals); break; } // a name may hold spaces; NAME=VALUE, scene values
+                case "add": { var parts = w.Skip(1).Where(x => !x.Contains("=")).ToArray(); Driver.Add(string.Join(" ", parts.SkipLast(1)), parts[^1], w.Where(x => x.Contains("=")).ToArray()); break; } // NAME=VALUE: scene values
                 case "set": Driver.Set(w[1], w[2], w[3], w[4]); break;
                 case "language": Driver.Language(w[1]); break;
                 case "wait": Driver.Wait(F(w[1])); break;
