@@ -26,7 +26,7 @@ namespace Tests.Grade9
         {
             Driver.Start("GARNOVO090601_MeristematicTissue");
             Driver.Tab(2);
-            Driver.Group(" ", 1);
+            Program.Run("group \" \" 1"); // the group's key is a space: the player takes it quoted
             Driver.Wait(2);
             Assert.False(Driver.Find("mr_meristems[0]").activeSelf);
             Assert.True(Driver.Find("mr_meristems[2]").activeSelf);
