@@ -127,5 +127,19 @@ namespace Tests.Grade9
             Assert.True(Active("go_orbit"));
             Assert.False(Driver.Find("go_orbitPlane").activeSelf);
         }
+
+        // CircleDraw, a scene component of the atom's orbits: a circle of radius 1 around its object.
+        [Fact]
+        public void CircleDraw_DrawsAUnitCircleAroundItsObject()
+        {
+            Driver.Start("GARNOVO090402_ModelsofAnAtom");
+            var orbit = Driver.Find("go_orbit");
+            orbit.transform.position = new Vector3(2, 1, 0);
+            Driver.Add("go_orbit", "CircleDraw");
+            Driver.Wait(0.1f);
+            var line = orbit.GetComponent<LineRenderer>();
+            Assert.Equal(126, line.positionCount);
+            Assert.All(Enumerable.Range(0, line.positionCount), i => Assert.Equal(1f, Vector3.Distance(line.GetPosition(i), new Vector3(2, 1, 0)), 3));
+        }
     }
 }
