@@ -25,7 +25,7 @@ namespace Player
             Scenes.Mode = mode;
             Application.ResetQuit();
             bool ok = Scenes.Load(scene ?? Scenes.Launcher);
-            if (ok) Wait(0.5f);
+            if (ok) Wait(1f);
             return ok;
         }
 
@@ -49,19 +49,23 @@ namespace Player
 
         public static void Group(string key, int index)
         {
-            var group = Parameters.toggleGroup[key];
+            var group = Keyed(Parameters.toggleGroup, key);
             ToggleOf(group.toggles.Values.ElementAt(index)).isOn = true;
             Frame();
         }
+
+        /// <summary>The control of that key; a typed key matches one with spaces around it ("polish " is typed "polish").</summary>
+        static T Keyed<T>(Dictionary<string, T> controls, string key) =>
+            controls.TryGetValue(key, out var c) ? c : controls.First(kv => kv.Key.Trim() == key.Trim()).Value;
 
         static Toggle ToggleOf(Toggles t) => typeof(Toggles).GetFields(Any).Select(f => f.GetValue(t)).OfType<Toggle>().First();
 
         public static void Press(string key)
         {
-            var b = Parameters.worldSpaceButton[key];
+            var b = Keyed(Parameters.worldSpaceButton, key);
             var button = typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Button>().FirstOrDefault()
                 ?? typeof(WorldSpaceButton).GetFields(Any).Select(f => f.GetValue(b)).OfType<Transform>().First().GetComponent<Button>();
-            button.onClick.Invoke();
+            button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));   // a touch: a hidden or disabled button does nothing
             Frame();
         }
 
@@ -153,7 +157,7 @@ namespace Player
         public static Component Add(string name, string component)
         {
             var type = typeof(MasterScript).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t))
-                ?? typeof(Component).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+                ?? typeof(Component).Assembly.GetTypes().FirstOrDefault(t => t.Name == component && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) // a component only the scene held (a collider…)
                 ?? throw new ArgumentException("no component " + component);
             var go = Engine.FindGameObject(name) ?? GameObject.Find(name);
             var c = SceneFill.AddFilled(go, type);
@@ -205,6 +209,9 @@ namespace Player
             sb.AppendLine("  rotation " + t.eulerAngles + ", scale " + t.localScale + " (lossy " + t.lossyScale + ")");
             var color = Colour(go);
             if (color.HasValue) sb.AppendLine("  colour " + color.Value);
+            var liquid = go.GetComponents<Component>().OfType<LiquidVolumeAnimator>().FirstOrDefault();
+            if (liquid != null) sb.AppendLine("  liquid level " + liquid.level.ToString("0.00"));
+            foreach (var a in go.GetComponents<Component>().OfType<AudioSource>().Where(a => a.isPlaying)) sb.AppendLine("  playing " + a.clip.name);
             return sb.ToString();
         }
 
@@ -212,7 +219,7 @@ namespace Player
         {
             var g = go.GetComponents<Graphic>().FirstOrDefault();
             if (g != null) return g.color;
-            var sr = go.GetComponents<SpriteRenderer>().FirstOrDefault();
+            var sr = go.GetComponents<Renderer>().OfType<SpriteRenderer>().FirstOrDefault();
             if (sr != null) return sr.color;
             var tmp = go.GetComponents<TMPro.TMP_Text>().FirstOrDefault();
             if (tmp != null) return tmp.color;

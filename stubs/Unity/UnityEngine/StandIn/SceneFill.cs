@@ -92,7 +92,10 @@ namespace UnityEngine.StandIn
         }
 
         /// <summary>Gives each serialized field of <paramref name="target"/> what a scene would have held.</summary>
-        public static void Fill(object target, int depth)
+        public static void Fill(object target, int depth) => Fill(target, depth, null);
+
+        /// <summary>As Fill; <paramref name="path"/> names an element of a scene-held array or list, which its strings and objects are named after.</summary>
+        static void Fill(object target, int depth, string path)
         {
             Engine.Filling = true;
             if (target is Component holder) filling.Push(holder);
@@ -123,7 +126,7 @@ namespace UnityEngine.StandIn
                         continue;
                     }
                     if (cur != null && !(cur is Object o && !Object.IsAlive(o))) continue;
-                    var v = Make(ft, f.Name, depth);
+                    var v = Make(ft, path != null ? path + "." + f.Name : f.Name, depth);
                     if (v != null) f.SetValue(target, v);
                 }
             }
@@ -138,11 +141,12 @@ namespace UnityEngine.StandIn
 
         static object Make(Type ft, string name, int depth)
         {
-            if (ft == typeof(string)) return "";
+            // A string in an array or list element is named after it, so that the entries stay distinct.
+            if (ft == typeof(string)) return name.Contains("[") ? name : "";
             if (ft.IsValueType && IsSerializableType(ft) && depth < MaxDepth)
             {
                 var inst = Activator.CreateInstance(ft);
-                Fill(inst, depth + 1);
+                Fill(inst, depth + 1, name.EndsWith("]") ? name : null);
                 return inst;
             }
             if (ft.IsArray)
@@ -159,14 +163,14 @@ namespace UnityEngine.StandIn
                 for (int i = 0; i < ArrayLength; i++) list.Add(Make(et, name + "[" + i + "]", depth) ?? (et.IsValueType ? Activator.CreateInstance(et) : null));
                 return list;
             }
-            if (ft == typeof(GameObject)) return new GameObject(name) { isSceneObject = true };
+            if (ft == typeof(GameObject)) return FieldObject(name);
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 var single = SceneSingletons.FirstOrDefault(s => Object.IsAlive(s) && ft.IsInstanceOfType(s));
                 if (single != null) return single;
-                if (ft == typeof(Transform) || ft == typeof(RectTransform)) return new GameObject(name) { isSceneObject = true }.transform;
+                if (ft == typeof(Transform) || ft == typeof(RectTransform)) return FieldObject(name).transform;
                 if (!CanAdd(ft) || depth >= MaxDepth) return null;
-                return AddFilled(new GameObject(name) { isSceneObject = true }, ft, depth + 1);
+                return AddFilled(FieldObject(name), ft, depth + 1);
             }
             if (typeof(ScriptableObject).IsAssignableFrom(ft))
             {
@@ -184,14 +188,22 @@ namespace UnityEngine.StandIn
                 asset.name = name;
                 return asset;
             }
-            if (ft.IsClass && IsSerializableType(ft) && depth < MaxDepth)
+            if ((ft.IsClass || ft.IsValueType) && IsSerializableType(ft) && depth < MaxDepth)
             {
                 var inst = NewInstance(ft);
-                Fill(inst, depth + 1);
+                Fill(inst, depth + 1, name.EndsWith("]") ? name : null);
                 return inst;
             }
             if (ft.IsClass && ft.Assembly == standIn && ft.IsDefined(typeof(SerializableAttribute), false)) return NewInstance(ft);
             return null;
+        }
+
+        /// <summary>The object a scene's field points at, with the children its scene had (see Transform.childCount).</summary>
+        static GameObject FieldObject(string name)
+        {
+            var go = new GameObject(name) { isSceneObject = true };
+            go.transform.sceneChildren = true;
+            return go;
         }
 
         internal static object NewInstance(Type t)
