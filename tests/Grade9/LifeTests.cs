@@ -77,7 +77,8 @@ namespace Tests.Grade9
             Assert.False(Driver.Simulation().transform.Find(hidden).gameObject.activeSelf);
         }
 
-        // The scene's tabs are [Serializable] structs of models: the first model of the chosen toggle (or tab) is shown.
+        // The scene's tabs are [Serializable] structs of models, named after their element: the chosen toggle's
+        // (or tab's) model is shown.
         [Theory]
         [InlineData("GARNOVO090706_AnimaliaInvertebratesSet1")]
         [InlineData("GARNOVO090707_AnimaliaInvertebratesSet2")]
@@ -85,9 +86,9 @@ namespace Tests.Grade9
         public void Invertebrates_ToggleShowsTheChosenModel(string scene)
         {
             Driver.Start(scene);
-            Driver.Group("emptySpace0", 1);
-            Assert.True(Driver.Find("Models[1]").activeSelf);
-            Assert.False(Engine.AllGameObjects().First(g => g.name == "Models[0]").activeSelf);
+            Driver.Group("tabs[0].toggleGroupNames", 1);
+            Assert.True(Driver.Find("tabs[0].Models[1]").activeSelf);
+            Assert.False(Driver.Find("tabs[0].Models[0]").activeSelf);
         }
 
         [Theory]
@@ -100,9 +101,8 @@ namespace Tests.Grade9
         {
             Driver.Start(scene);
             Driver.Tab(2);
-            var firstModels = Engine.AllGameObjects().Where(g => g.name == "Models[0]").ToList();
-            Assert.False(firstModels[0].activeSelf);
-            Assert.True(firstModels[1].activeSelf);
+            Assert.False(Driver.Find("tabs[0].Models[0]").activeSelf);
+            Assert.True(Driver.Find("tabs[1].Models[0]").activeSelf);
         }
     }
 }
