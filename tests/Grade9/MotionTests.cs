@@ -169,7 +169,10 @@ namespace Tests.Grade9
             Driver.Start("GARNOVO091205_ReflectionofSound");
             Driver.Press("change");
             Driver.Wait(4);
-            Assert.Equal("27°", Text("text_angleI"));
+            // the pipe turns to a random angle of incidence, 25° to 60°, and the label reads it
+            float incidence = Driver.Find("tr_pipeI").transform.eulerAngles.y - 90;
+            Assert.InRange(incidence, 25, 60);
+            Assert.Equal(incidence.ToString("F0") + "°", Text("text_angleI"));
         }
 
         [Fact]

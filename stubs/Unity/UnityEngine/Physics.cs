@@ -22,12 +22,17 @@ namespace UnityEngine
     {
         internal Vector3 force, acceleration, impulse, velocityChange, torque, angularImpulse;
 
-        public Vector3 velocity { get; set; }
+        // A scene's body rests where the scene put it (on the scene's floor and tables, which are not held here)
+        // until the code moves it: a force, a velocity, or turning its gravity or kinematic state.
+        internal bool awake;
+        Vector3 m_Velocity;
+        bool m_UseGravity = true, m_IsKinematic;
+        public Vector3 velocity { get => m_Velocity; set { m_Velocity = value; awake = true; } }
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
+        public bool useGravity { get => m_UseGravity; set { m_UseGravity = value; awake = true; } }
+        public bool isKinematic { get => m_IsKinematic; set { m_IsKinematic = value; awake = true; } }
         public RigidbodyConstraints constraints { get; set; }
         internal const float angularDrag = 0.05f, maxAngularVelocity = 7f;
         public Vector3 position { get => transform.position; set => transform.position = value; }
@@ -36,6 +41,7 @@ namespace UnityEngine
         public void AddForce(Vector3 f, ForceMode mode)
         {
             if (isKinematic) return;
+            awake = true;
             switch (mode)
             {
                 case ForceMode.Force: force += f; break;
@@ -271,7 +277,7 @@ namespace UnityEngine.StandIn
         static void Step(Rigidbody rb, float dt)
         {
             var t = rb.transform;
-            if (rb.isKinematic) { Clear(rb); return; }
+            if (rb.isKinematic || (!rb.awake && rb.gameObject.isSceneObject)) { Clear(rb); return; }
             float m = Mathf.Max(rb.mass, 1e-6f);
             var v = rb.velocity + (rb.force / m + rb.acceleration) * dt + rb.impulse / m + rb.velocityChange;
             if (rb.useGravity) v += Physics.gravity * dt;
