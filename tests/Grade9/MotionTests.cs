@@ -148,7 +148,10 @@ namespace Tests.Grade9
         {
             Driver.Start("GARNOVO091102_ConservationOfEnergy");
             Driver.Slider("mass", 10);
-            Assert.StartsWith("10 x 10 x", Text("tmProUGUI_potentialEnergyFormula"));
+            Driver.Wait(1);
+            // m g h, the height read from the stone, which rests on its clamp until dropped
+            Assert.Equal("10 x 10 x 0.50", Text("tmProUGUI_potentialEnergyFormula"));
+            Assert.Equal("50", Text("tmProUGUI_potentialEnergy"));
         }
 
         [Fact]
