@@ -87,13 +87,14 @@ namespace Player
             Frame();
         }
 
-        /// <summary>What a scene's UI button does: calls a public method of the simulation.</summary>
+        /// <summary>What a scene's UI button does: calls a public method of the simulation; or what an event of an
+        /// animation clip (art, not here) does, which calls a method by name, a private one too.</summary>
         public static object Call(string method, string arg = null)
         {
             var sim = Simulation();
-            var m = sim.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            var m = sim.GetType().GetMethods(Any).OrderBy(x => !x.IsPublic)
                 .Where(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1)).FirstOrDefault()
-                ?? throw new ArgumentException("no public method " + method + " on " + sim.GetType().Name);
+                ?? throw new ArgumentException("no method " + method + " on " + sim.GetType().Name);
             object[] args = arg == null ? null : new[] { Convert(arg, m.GetParameters()[0].ParameterType) };
             var result = m.Invoke(sim, args);
             Frame();

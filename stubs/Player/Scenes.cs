@@ -143,10 +143,12 @@ namespace Player
         }
 
         /// <summary>A scene-held value, NAME=VALUE. NAME is a serialized field of the simulation, and VALUE a number, a layer
-        /// mask's bits, true/false, x,y[,z] for a vector, or @PATH for the scene object of that path; or NAME is
+        /// mask's bits, true/false, x,y[,z] for a vector, r,g,b[,a] for a colour, or @PATH for the scene object of that path; or NAME is
         /// OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT the object a field (or FIELD[i], an
         /// element) points at, or else the scene object of that name, and CHILD a child's name or index; or
-        /// OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it.</summary>
+        /// OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it; or OBJECT[/CHILD…].name|layer|active|childCount,
+        /// its name, layer (by name), active state or number of children; or FIELD.SUB, a field of the struct or
+        /// class that a field (or an element) holds; or FIELD.Length=N, the number of elements of an array or list.</summary>
         public static void SetValue(Component sim, string assignment)
         {
             int eq = assignment.IndexOf('=');
@@ -160,10 +162,34 @@ namespace Player
             for (var t = sim.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField(fieldName, Any | System.Reflection.BindingFlags.DeclaredOnly);
             if (field == null && dot < 0) throw new ArgumentException("no field " + path[0] + " on " + sim.GetType().Name);
             if (dot < 0) { field.SetValue(sim, Parse(value, field.FieldType)); return; }
+            if (field != null && name.Substring(dot + 1) == "Length")
+            {
+                // the scene's array or list held N elements: the first N of those the scene rule filled
+                var held = (System.Collections.IList)field.GetValue(sim);
+                int n = int.Parse(value);
+                if (held is Array a) { var resized = Array.CreateInstance(a.GetType().GetElementType(), n); Array.Copy(a, resized, Math.Min(n, a.Length)); field.SetValue(sim, resized); }
+                else while (held.Count > n) held.RemoveAt(held.Count - 1);
+                return;
+            }
             var target = field == null ? GameObject.Find(path[0])
                 : bracket < 0 ? field.GetValue(sim) : ((System.Collections.IList)field.GetValue(sim))[int.Parse(path[0].Substring(bracket + 1).TrimEnd(']'))];
+            if (!(target is UnityEngine.Object))
+            {
+                var sub = target.GetType().GetField(name.Substring(dot + 1), Any);
+                sub.SetValue(target, Parse(value, sub.FieldType));
+                if (bracket < 0) field.SetValue(sim, target);
+                else ((System.Collections.IList)field.GetValue(sim))[int.Parse(path[0].Substring(bracket + 1).TrimEnd(']'))] = target;
+                return;
+            }
             var tr = target as Transform ?? (target as GameObject)?.transform ?? ((Component)target).transform;
             foreach (var child in path.Skip(1)) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
+            switch (name.Substring(dot + 1))
+            {
+                case "name": tr.name = value; return;
+                case "layer": tr.gameObject.layer = LayerMask.NameToLayer(value); return;
+                case "active": tr.gameObject.SetActive(value == "true"); return;
+                case "childCount": if (int.Parse(value) > 0) tr.GetChild(int.Parse(value) - 1); tr.sceneChildren = false; return;
+            }
             var v = (Vector3)Parse(value, typeof(Vector3));
             switch (name.Substring(dot + 1))
             {
@@ -186,6 +212,7 @@ namespace Player
             var n = s.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             if (t == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
             if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
+            if (t == typeof(Color) || t == typeof(Color32)) { var c = new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1); return t == typeof(Color) ? c : (object)(Color32)c; }
             if (t == typeof(bool)) return s == "true" || s == "1";
             if (t == typeof(LayerMask)) return (LayerMask)(int)n[0];
             return System.Convert.ChangeType(n[0], t, System.Globalization.CultureInfo.InvariantCulture);

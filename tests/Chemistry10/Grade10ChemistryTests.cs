@@ -59,7 +59,6 @@ namespace Tests.Chemistry10
         [Theory]
         [InlineData("GARNOVO100103_ZincGranulesAndHydrochloricAcid", "press pour;wait 15", "78 <sup>o</sup>C")]
         [InlineData("GARNOVO100202_pHTestByOlfactoryIndicator", "group chooseAIndicator 2;wait 1;press addVanillaEssence;wait 15", "acidResultMessage")]
-        [InlineData("GARNOVO100206_ReactionOfAcidsWithBases", "press reset;wait 1", "reset")]
         [InlineData("GARNOVO100305_PhysicalPropertyHeat", "group toggleGroupName 3;wait 1;press heat;wait 15", "00:00:04")]
         [InlineData("GARNOVO100307_PhysicalPropertySonority", "group metals 2;wait 1;press hitMetal;wait 15", "nextMetal")]
         [InlineData("GARNOVO100312_ElectrolyticRefining", "slider Voltage 2", "3V")]

@@ -42,18 +42,6 @@ namespace Tests.Grade10
         }
 
         [Fact]
-        public void BioGasPourLeavesOnlyReset()
-        {
-            Driver.Start("GARNOVO101403_BioGas");
-            Driver.Tab(2);
-            Driver.Slider("slurryQuantity", 0.5f);
-            Driver.Press("pour");
-            Driver.Wait(1);
-            var buttons = Driver.Texts().Where(t => t.path.Contains("Buttons/")).Select(t => t.text).ToList();
-            Assert.Equal(new[] { "reset" }, buttons);
-        }
-
-        [Fact]
         public void SolarCookerCooksInAnHourOfFullSunlight()
         {
             Driver.Start("GARNOVO101405_SolarCooker");

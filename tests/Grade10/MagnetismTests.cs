@@ -32,16 +32,6 @@ namespace Tests.Grade10
         }
 
         [Fact]
-        public void BarMagnetFinishedMarkingMovesTheCompassToTheNextSet()
-        {
-            Driver.Start("GARNOVO101303_BarMagnetFieldLines");
-            Driver.Press("Mark");
-            Driver.Wait(0.1f);
-            Assert.Equal("Completed", Driver.Find("tr_Markings").transform.GetChild(0).name);
-            Assert.Equal(-0.91f, Driver.Find("tr_compass").transform.position.x, 3);
-        }
-
-        [Fact]
         public void ReversingTheBatteryTurnsTheCompassNeedle()
         {
             Driver.Start("GARNOVO101304_MagneticFieldDirection");

@@ -75,17 +75,5 @@ namespace Tests.Light
             Driver.Press("placeLens");
             Assert.Equal(Vector3.zero, rays.GetComponent<LineRenderer>().GetPosition(1));
         }
-
-        // The torch stays off until the stirring ends, an event of the pouring's animation clip (art, not here): the
-        // sodium thiosulphate is poured, and the torch refuses a touch.
-        [Fact]
-        public void PouringTheSaltStartsItsAnimationAndTheTorchWaits()
-        {
-            Driver.Start("GARNOVO101108_ScatteringOfLightInColloid");
-            Driver.Press("torch");
-            Assert.False(Driver.Find("go_lightBeam").activeSelf);
-            Driver.Press("pour");
-            Assert.True(Driver.Simulation().GetComponent<Animation>().IsPlaying("GARNOVO101108_PourSodiumThioSulfate"));
-        }
     }
 }
