@@ -42,9 +42,11 @@ namespace Player
             Frame();
         }
 
+        /// <summary>A touch on the toggle when it isn't already <paramref name="on"/>: a hidden or not interactable toggle ignores it.</summary>
         public static void Toggle(string key, bool on)
         {
-            ToggleOf(Parameters.toggle[key]).isOn = on;
+            var toggle = ToggleOf(Parameters.toggle[key]);
+            if (toggle.isOn != on) toggle.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
             Frame();
         }
 

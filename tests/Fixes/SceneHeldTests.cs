@@ -86,6 +86,7 @@ namespace Tests.Fixes
             Driver.Start("GARNOVO101108_ScatteringOfLightInColloid", PelmeLix.SimulationType.NonGuided, "timeToFormColloidalSolution=10");
             Driver.Press("pour");
             Driver.Press("torch");
+            Driver.Toggle("lightBeam", false);   // not interactable yet: the touch is ignored
             Assert.False(Driver.Find("go_lightBeam").activeSelf);
             Driver.Call("StartStirring");     // events of the pouring and stirring clips
             Driver.Call("StirringStopped");

@@ -74,7 +74,7 @@ namespace Tests.Grade10
         {
             Driver.Start("GARNOVO101307_CircConducMagntField");
             Driver.Press("PourDust");
-            Driver.Wait(10);
+            Driver.Wait(11);
             Driver.Press("PlaceRemoveKey");
             Driver.Wait(3);
             Driver.Toggle("toggle2", true);
