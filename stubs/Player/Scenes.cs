@@ -146,7 +146,8 @@ namespace Player
         /// mask's bits, true/false, x,y[,z] for a vector, or @PATH for the scene object of that path; or NAME is
         /// OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT the object a field (or FIELD[i], an
         /// element) points at, or else the scene object of that name, and CHILD a child's name or index; or
-        /// OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it.</summary>
+        /// OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it; or OBJECT[/CHILD…].FIELD, a serialized field of a
+        /// component on it (an enum by its name).</summary>
         public static void SetValue(Component sim, string assignment)
         {
             int eq = assignment.IndexOf('=');
@@ -164,6 +165,9 @@ namespace Player
                 : bracket < 0 ? field.GetValue(sim) : ((System.Collections.IList)field.GetValue(sim))[int.Parse(path[0].Substring(bracket + 1).TrimEnd(']'))];
             var tr = target as Transform ?? (target as GameObject)?.transform ?? ((Component)target).transform;
             foreach (var child in path.Skip(1)) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
+            // OBJECT.FIELD: a serialized field of a component on that object (not a Transform's placement)
+            var owner = tr.GetComponents<Component>().FirstOrDefault(c => !(c is Transform) && c.GetType().GetField(name.Substring(dot + 1), Any) != null);
+            if (owner != null) { var f = owner.GetType().GetField(name.Substring(dot + 1), Any); f.SetValue(owner, Parse(value, f.FieldType)); return; }
             var v = (Vector3)Parse(value, typeof(Vector3));
             switch (name.Substring(dot + 1))
             {
@@ -183,6 +187,7 @@ namespace Player
                 var go = Engine.AllGameObjects().FirstOrDefault(g => g.name == s.Substring(1)) ?? GameObject.Find(s.Substring(1));
                 return t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.GetComponent(t);
             }
+            if (t.IsEnum) return Enum.Parse(t, s, true);
             var n = s.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             if (t == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
             if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
