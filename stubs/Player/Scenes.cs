@@ -147,7 +147,7 @@ namespace Player
         /// OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT the object a field (or FIELD[i], an
         /// element) points at, or else the scene object of that name, and CHILD a child's name or index; or
         /// OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it; or OBJECT[/CHILD…].FIELD, a serialized field of a
-        /// component on it (an enum by its name).</summary>
+        /// component on it (an enum by its name), or FIELD[i].MEMBER, a member of a serializable element; or FIELD.Length=N, the array or list that many elements long.</summary>
         public static void SetValue(Component sim, string assignment)
         {
             int eq = assignment.IndexOf('=');
@@ -161,8 +161,16 @@ namespace Player
             for (var t = sim.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField(fieldName, Any | System.Reflection.BindingFlags.DeclaredOnly);
             if (field == null && dot < 0) throw new ArgumentException("no field " + path[0] + " on " + sim.GetType().Name);
             if (dot < 0) { field.SetValue(sim, Parse(value, field.FieldType)); return; }
+            if (name.EndsWith(".Length") && field != null) { Resize(sim, field, int.Parse(value)); return; }
             var target = field == null ? GameObject.Find(path[0])
                 : bracket < 0 ? field.GetValue(sim) : ((System.Collections.IList)field.GetValue(sim))[int.Parse(path[0].Substring(bracket + 1).TrimEnd(']'))];
+            if (bracket >= 0 && path.Length == 1 && !(target is GameObject || target is Component))
+            {   // FIELD[i].MEMBER: a member of a [Serializable] element (a struct is boxed, set and put back)
+                var element = target.GetType().GetField(name.Substring(dot + 1), Any);
+                element.SetValue(target, Parse(value, element.FieldType));
+                ((System.Collections.IList)field.GetValue(sim))[int.Parse(path[0].Substring(bracket + 1).TrimEnd(']'))] = target;
+                return;
+            }
             var tr = target as Transform ?? (target as GameObject)?.transform ?? ((Component)target).transform;
             foreach (var child in path.Skip(1)) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
             // OBJECT.FIELD: a serialized field of a component on that object (not a Transform's placement)
@@ -180,6 +188,19 @@ namespace Player
             }
         }
 
+        /// <summary>FIELD.Length=N: the scene held N elements of the array or list that the scene rule filled with 12.</summary>
+        static void Resize(Component sim, System.Reflection.FieldInfo field, int n)
+        {
+            var list = (System.Collections.IList)field.GetValue(sim);
+            if (field.FieldType.IsArray)
+            {
+                var a = Array.CreateInstance(field.FieldType.GetElementType(), n);
+                Array.Copy((Array)list, a, Math.Min(n, list.Count));
+                field.SetValue(sim, a);
+            }
+            else while (list.Count > n) list.RemoveAt(list.Count - 1);
+        }
+
         static object Parse(string s, Type t)
         {
             if (s.StartsWith("@"))
@@ -188,10 +209,10 @@ namespace Player
                 return t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.GetComponent(t);
             }
             if (t.IsEnum) return Enum.Parse(t, s, true);
+            if (t == typeof(bool)) return s == "true" || s == "1";
             var n = s.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             if (t == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
             if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
-            if (t == typeof(bool)) return s == "true" || s == "1";
             if (t == typeof(LayerMask)) return (LayerMask)(int)n[0];
             return System.Convert.ChangeType(n[0], t, System.Globalization.CultureInfo.InvariantCulture);
         }
