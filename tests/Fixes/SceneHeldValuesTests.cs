@@ -26,5 +26,29 @@ namespace Tests.Fixes
             Assert.True(Active("tr_paperSetup", 0, 1));    // the oil label
             Assert.False(Active("tr_paperSetup", 0, 2));   // not the water label
         }
+
+        [Fact]
+        public void SkeletonTabShowsOnlyItsBones()
+        {
+            // The scene held a tab of bones for each of the 6 tabs
+            Driver.Start("GARNOVO060802_TheHumanSkeleton", PelmeLix.SimulationType.NonGuided, "tabs.Length=6");
+            Driver.Tab(3);   // hand
+            var bones = (MeshRenderer[][])Driver.Simulation().GetType().GetField("mr_bones", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Driver.Simulation());
+            Assert.Equal(1f, bones[1][0].material.color.a);
+            Assert.Equal(0f, bones[0][0].material.color.a);   // the skull fades
+            Assert.Equal(0f, bones[5][0].material.color.a);   // and the bones no tab holds
+        }
+
+        [Fact]
+        public void BurningPlaysTheChosenMaterialsAnimation()
+        {
+            // The scene held the two tabs, their names and no toggle group name
+            Driver.Start("GARNOVO080601_BurningOfDifferentMaterials", PelmeLix.SimulationType.NonGuided, "tabs.Length=2",
+                "tabs[0].tabName=combustible", "tabs[1].tabName=nonCombustible", "tabs[0].toggleGroupNames=", "tabs[1].toggleGroupNames=");
+            Driver.Group("emptySpace0", 1);   // coal
+            Driver.Wait(1);
+            Driver.Press("burn1");
+            Assert.True(Driver.Find("tr_Setup").GetComponent<Animation>().IsPlaying("GARNOVO100404_Coal"));
+        }
     }
 }
