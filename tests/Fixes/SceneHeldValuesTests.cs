@@ -50,5 +50,18 @@ namespace Tests.Fixes
             Driver.Press("burn1");
             Assert.True(Driver.Find("tr_Setup").GetComponent<Animation>().IsPlaying("GARNOVO100404_Coal"));
         }
+
+        [Fact]
+        public void TorchLightReflectsAtTheAngleItFalls()
+        {
+            // The scene's mirror stands in front of the torch (its normal facing it), the torch turned 300° (within its 210-330°), the mirror on the layer the light looks for
+            Driver.Start("GARNOVO081601_LawsOfReflection", PelmeLix.SimulationType.NonGuided, "tr_mirrorSetup.position=0,0,3", "tr_mirrorSetup.collider=10,1,0",
+                "tr_mirrorSetup/1/0.localPosition=0,0,-1", "tr_torchSetup.position=-1.732,0,0", "tr_torchSetup.eulerAngles=0,300,0", "lm_mirror=1");
+            Driver.Press("torchOnOffInTab1");
+            Assert.Contains(Driver.Texts(), t => t.text == "30°");
+            var light = Driver.Find("tr_torchSetup").transform.GetChild(2).GetComponent<LineRenderer>();
+            Assert.Equal(3, light.positionCount);
+            Assert.True(Vector3.Distance(new Vector3(5, 0, -5.66f), light.GetPosition(2)) < 0.05f);   // reflected at 30° the other side of the normal
+        }
     }
 }
