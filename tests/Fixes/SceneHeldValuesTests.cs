@@ -63,5 +63,16 @@ namespace Tests.Fixes
             Assert.Equal(3, light.positionCount);
             Assert.True(Vector3.Distance(new Vector3(5, 0, -5.66f), light.GetPosition(2)) < 0.05f);   // reflected at 30° the other side of the normal
         }
+
+        [Theory]   // the scene held each body's days to rotate and revolve and its place on the orbit's long axis
+        [InlineData("GARNOVO081706_Planet", 365f, 150f, 9.125f)]
+        [InlineData("GARNOVO081706_Moon", 40f, 10f, 1f)]
+        public void BodyIsAQuarterRoundItsEllipseAfterAQuarterOfItsYear(string component, float days, float x, float quarter)
+        {
+            Driver.Start("GARNOVO081706_TheSolarSystem");
+            var body = Driver.Add("Body", component, "numberOfEarthDaysToRotate=1", "numberOfEarthDaysToRevolve=" + days, "Body.localPosition=" + x + ",0,0");
+            Driver.Wait(quarter);
+            Assert.True(Vector3.Distance(new Vector3(0, 0, x / 1.5f), body.transform.localPosition) < x / 20);   // within 3°: the short axis is the long one / 1.5
+        }
     }
 }
