@@ -173,9 +173,15 @@ namespace Player
             }
             var tr = target as Transform ?? (target as GameObject)?.transform ?? ((Component)target).transform;
             foreach (var child in path.Skip(1)) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
-            // OBJECT.FIELD: a serialized field of a component on that object (not a Transform's placement)
-            var owner = tr.GetComponents<Component>().FirstOrDefault(c => !(c is Transform) && c.GetType().GetField(name.Substring(dot + 1), Any) != null);
-            if (owner != null) { var f = owner.GetType().GetField(name.Substring(dot + 1), Any); f.SetValue(owner, Parse(value, f.FieldType)); return; }
+            // OBJECT.FIELD: a serialized field (or a value the inspector shows) of a component on that object (not a Transform's placement)
+            var owner = tr.GetComponents<Component>().FirstOrDefault(c => !(c is Transform) && (c.GetType().GetField(name.Substring(dot + 1), Any) != null || c.GetType().GetProperty(name.Substring(dot + 1))?.CanWrite == true));
+            if (owner != null)
+            {
+                var f = owner.GetType().GetField(name.Substring(dot + 1), Any);
+                if (f != null) f.SetValue(owner, Parse(value, f.FieldType));
+                else { var p = owner.GetType().GetProperty(name.Substring(dot + 1)); p.SetValue(owner, Parse(value, p.PropertyType)); }   // e.g. a line renderer's positionCount
+                return;
+            }
             var v = (Vector3)Parse(value, typeof(Vector3));
             switch (name.Substring(dot + 1))
             {

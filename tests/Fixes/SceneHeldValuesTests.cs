@@ -74,5 +74,18 @@ namespace Tests.Fixes
             Driver.Wait(quarter);
             Assert.True(Vector3.Distance(new Vector3(0, 0, x / 1.5f), body.transform.localPosition) < x / 20);   // within 3°: the short axis is the long one / 1.5
         }
+
+        [Fact]
+        public void ConstellationLinesJoinTheirStars()
+        {
+            // The scene's line renderers held a point for each of their stars (as many as the stars' arrays)
+            var lines = new[] { "ursaMinor", "cassopeia", "ursaMajor1", "ursaMajor2", "ursaMajor3", "leo", "orion1", "orion2", "orion3" };
+            Driver.Start("GARNOVO081703_Constellations", PelmeLix.SimulationType.NonGuided,
+                System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(lines, l => "lr_" + l + ".positionCount=12")));
+            Driver.Find("tr_ursaMinorStars[6]").transform.position = new Vector3(1, 2, 3);
+            Driver.Slider("time1", 6);
+            Assert.Equal(new Vector3(1, 2, 3), Driver.Find("lr_ursaMinor").GetComponent<LineRenderer>().GetPosition(6));
+            Assert.DoesNotContain(UnityEngine.StandIn.Engine.Logs, l => l.Contains("out of bounds"));
+        }
     }
 }
