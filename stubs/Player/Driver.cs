@@ -175,8 +175,9 @@ namespace Player
         public static void Set(string name, string component, string field, string value)
         {
             var c = Find(name).GetComponent(ComponentType(component));
-            var f = c.GetType().GetField(field, Any) ?? throw new ArgumentException("no field " + field + " on " + component);
-            f.SetValue(c, Convert(value, f.FieldType));
+            var f = c.GetType().GetField(field.Replace(".Length", ""), Any) ?? throw new ArgumentException("no field " + field + " on " + component);
+            if (field.EndsWith(".Length")) Scenes.Resize(c, f, int.Parse(value));   // FIELD.Length N: the array its scene held had N elements
+            else f.SetValue(c, Convert(value, f.FieldType));
             Frame();
         }
 

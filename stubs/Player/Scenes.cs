@@ -195,7 +195,7 @@ namespace Player
         }
 
         /// <summary>FIELD.Length=N: the scene held N elements of the array or list that the scene rule filled with 12.</summary>
-        static void Resize(Component sim, System.Reflection.FieldInfo field, int n)
+        public static void Resize(Component sim, System.Reflection.FieldInfo field, int n)
         {
             var list = (System.Collections.IList)field.GetValue(sim);
             if (field.FieldType.IsArray)

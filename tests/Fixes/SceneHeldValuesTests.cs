@@ -87,5 +87,18 @@ namespace Tests.Fixes
             Assert.Equal(new Vector3(1, 2, 3), Driver.Find("lr_ursaMinor").GetComponent<LineRenderer>().GetPosition(6));
             Assert.DoesNotContain(UnityEngine.StandIn.Engine.Logs, l => l.Contains("out of bounds"));
         }
+
+        [Fact]
+        public void AccommodationRaysRunThroughTheirThreePoints()
+        {
+            // The scene held two rays (placing the second makes them), each through 3 points, as its animation draws them
+            Driver.Start("GARNOVO101102_PowerOfAccommodation", PelmeLix.SimulationType.NonGuided, "tr_rays/1.position=0,0,0");
+            for (int i = 0; i < 2; i++) Driver.Set("tr_rays/Child" + i, "GARNOVO1011020304_Rays", "tr_points.Length", "3");
+            var ray = Driver.Find("tr_rays/Child0").GetComponent<GARNOVO1011020304_Rays>();
+            ray.tr_points[2].position = new Vector3(1, 2, 0);
+            Driver.Wait(3);   // the rays' animation ends; they follow their points
+            Assert.Equal(new Vector3(1, 2, 0), ray.GetComponent<LineRenderer>().GetPosition(2));
+            Assert.DoesNotContain(UnityEngine.StandIn.Engine.Logs, l => l.Contains("out of bounds"));
+        }
     }
 }
