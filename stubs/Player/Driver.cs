@@ -171,7 +171,7 @@ namespace Player
                 .FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
             ?? throw new ArgumentException("no component " + name);
 
-        /// <summary>What a scene's inspector held: sets a serialized field of a component on a scene object.</summary>
+        /// <summary>What a scene's inspector held: sets a serialized field of a component on a scene object (FIELD.Length: its array's length).</summary>
         public static void Set(string name, string component, string field, string value)
         {
             var c = Find(name).GetComponent(ComponentType(component));

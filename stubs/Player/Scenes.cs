@@ -173,8 +173,9 @@ namespace Player
             }
             var tr = target as Transform ?? (target as GameObject)?.transform ?? ((Component)target).transform;
             foreach (var child in path.Skip(1)) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
-            // OBJECT.FIELD: a serialized field (or a value the inspector shows) of a component on that object (not a Transform's placement)
-            var owner = tr.GetComponents<Component>().FirstOrDefault(c => !(c is Transform) && (c.GetType().GetField(name.Substring(dot + 1), Any) != null || c.GetType().GetProperty(name.Substring(dot + 1))?.CanWrite == true));
+            // OBJECT.FIELD: a serialized field (or a value the inspector shows) of a component on that object
+            var placements = new[] { "position", "localPosition", "localScale", "eulerAngles", "collider" };
+            var owner = placements.Contains(name.Substring(dot + 1)) ? null : tr.GetComponents<Component>().FirstOrDefault(c => !(c is Transform) && (c.GetType().GetField(name.Substring(dot + 1), Any) != null || c.GetType().GetProperty(name.Substring(dot + 1))?.CanWrite == true));
             if (owner != null)
             {
                 var f = owner.GetType().GetField(name.Substring(dot + 1), Any);
