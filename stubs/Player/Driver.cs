@@ -174,12 +174,13 @@ namespace Player
                 .FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
             ?? throw new ArgumentException("no component " + name);
 
-        /// <summary>What a scene's inspector held: sets a serialized field of a component on a scene object.</summary>
+        /// <summary>What a scene's inspector held: sets a serialized field of a component on a scene object (FIELD.Length: its array's length).</summary>
         public static void Set(string name, string component, string field, string value)
         {
             var c = Find(name).GetComponent(ComponentType(component));
-            var f = c.GetType().GetField(field, Any) ?? throw new ArgumentException("no field " + field + " on " + component);
-            f.SetValue(c, Convert(value, f.FieldType));
+            var f = c.GetType().GetField(field.Replace(".Length", ""), Any) ?? throw new ArgumentException("no field " + field + " on " + component);
+            if (field.EndsWith(".Length")) Scenes.Resize(c, f, int.Parse(value));   // FIELD.Length N: the array its scene held had N elements
+            else f.SetValue(c, Convert(value, f.FieldType));
             Frame();
         }
 

@@ -143,12 +143,13 @@ namespace Player
         }
 
         /// <summary>A scene-held value, NAME=VALUE. NAME is a serialized field of the simulation, and VALUE a number, a layer
-        /// mask's bits, true/false, x,y[,z] for a vector, r,g,b[,a] for a colour, or @PATH for the scene object of that path; or NAME is
-        /// OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT the object a field (or FIELD[i], an
-        /// element) points at, or else the scene object of that name, and CHILD a child's name or index; or
-        /// OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it; or OBJECT[/CHILD…].name|layer|active|childCount,
-        /// its name, layer (by name), active state or number of children; or FIELD.SUB, a field of the struct or
-        /// class that a field (or an element) holds; or FIELD.Length=N, the number of elements of an array or list.</summary>
+        /// mask's bits, true/false, an enum's name, text, x,y[,z] for a vector, r,g,b[,a] for a colour, or @PATH for the scene
+        /// object of that path; or NAME is OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT the object a
+        /// field (or FIELD[i], an element) points at, or else the scene object of that name, and CHILD a child's name or
+        /// index; or OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it; or OBJECT[/CHILD…].name|layer|active|childCount,
+        /// its name, layer (by name), active state or number of children; or OBJECT[/CHILD…].FIELD, a serialized field of a
+        /// component on it; or FIELD.SUB / FIELD[i].SUB, a field of the struct or class a field (or an element) holds; or
+        /// FIELD.Length=N, the array or list that many elements long.</summary>
         public static void SetValue(Component sim, string assignment)
         {
             int eq = assignment.IndexOf('=');
@@ -162,19 +163,11 @@ namespace Player
             for (var t = sim.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField(fieldName, Any | System.Reflection.BindingFlags.DeclaredOnly);
             if (field == null && dot < 0) throw new ArgumentException("no field " + path[0] + " on " + sim.GetType().Name);
             if (dot < 0) { field.SetValue(sim, Parse(value, field.FieldType)); return; }
-            if (field != null && name.Substring(dot + 1) == "Length")
-            {
-                // the scene's array or list held N elements: the first N of those the scene rule filled
-                var held = (System.Collections.IList)field.GetValue(sim);
-                int n = int.Parse(value);
-                if (held is Array a) { var resized = Array.CreateInstance(a.GetType().GetElementType(), n); Array.Copy(a, resized, Math.Min(n, a.Length)); field.SetValue(sim, resized); }
-                else while (held.Count > n) held.RemoveAt(held.Count - 1);
-                return;
-            }
+            if (name.EndsWith(".Length") && field != null) { Resize(sim, field, int.Parse(value)); return; }
             var target = field == null ? GameObject.Find(path[0])
                 : bracket < 0 ? field.GetValue(sim) : ((System.Collections.IList)field.GetValue(sim))[int.Parse(path[0].Substring(bracket + 1).TrimEnd(']'))];
             if (!(target is UnityEngine.Object))
-            {
+            {   // FIELD.SUB or FIELD[i].SUB: a member of a [Serializable] value (a struct is boxed, set and put back)
                 var sub = target.GetType().GetField(name.Substring(dot + 1), Any);
                 sub.SetValue(target, Parse(value, sub.FieldType));
                 if (bracket < 0) field.SetValue(sim, target);
@@ -190,6 +183,16 @@ namespace Player
                 case "active": tr.gameObject.SetActive(value == "true"); return;
                 case "childCount": if (int.Parse(value) > 0) tr.GetChild(int.Parse(value) - 1); tr.sceneChildren = false; return;
             }
+            // OBJECT.FIELD: a serialized field (or a value the inspector shows) of a component on that object
+            var placements = new[] { "position", "localPosition", "localScale", "eulerAngles", "collider" };
+            var owner = placements.Contains(name.Substring(dot + 1)) ? null : tr.GetComponents<Component>().FirstOrDefault(c => !(c is Transform) && (c.GetType().GetField(name.Substring(dot + 1), Any) != null || c.GetType().GetProperty(name.Substring(dot + 1))?.CanWrite == true));
+            if (owner != null)
+            {
+                var f = owner.GetType().GetField(name.Substring(dot + 1), Any);
+                if (f != null) f.SetValue(owner, Parse(value, f.FieldType));
+                else { var p = owner.GetType().GetProperty(name.Substring(dot + 1)); p.SetValue(owner, Parse(value, p.PropertyType)); }   // e.g. a line renderer's positionCount
+                return;
+            }
             var v = (Vector3)Parse(value, typeof(Vector3));
             switch (name.Substring(dot + 1))
             {
@@ -202,6 +205,19 @@ namespace Player
             }
         }
 
+        /// <summary>FIELD.Length=N: the scene held N elements of the array or list that the scene rule filled with 12.</summary>
+        public static void Resize(Component sim, System.Reflection.FieldInfo field, int n)
+        {
+            var list = (System.Collections.IList)field.GetValue(sim);
+            if (field.FieldType.IsArray)
+            {
+                var a = Array.CreateInstance(field.FieldType.GetElementType(), n);
+                Array.Copy((Array)list, a, Math.Min(n, list.Count));
+                field.SetValue(sim, a);
+            }
+            else while (list.Count > n) list.RemoveAt(list.Count - 1);
+        }
+
         static object Parse(string s, Type t)
         {
             if (s.StartsWith("@"))
@@ -209,11 +225,13 @@ namespace Player
                 var go = Engine.AllGameObjects().FirstOrDefault(g => g.name == s.Substring(1)) ?? GameObject.Find(s.Substring(1));
                 return t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.GetComponent(t);
             }
+            if (t.IsEnum) return Enum.Parse(t, s, true);
+            if (t == typeof(bool)) return s == "true" || s == "1";
+            if (t == typeof(string)) return s;
             var n = s.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             if (t == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
             if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
             if (t == typeof(Color) || t == typeof(Color32)) { var c = new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1); return t == typeof(Color) ? c : (object)(Color32)c; }
-            if (t == typeof(bool)) return s == "true" || s == "1";
             if (t == typeof(LayerMask)) return (LayerMask)(int)n[0];
             return System.Convert.ChangeType(n[0], t, System.Globalization.CultureInfo.InvariantCulture);
         }
