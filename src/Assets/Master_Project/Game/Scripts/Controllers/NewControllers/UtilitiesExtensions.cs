@@ -27,5 +27,7 @@ namespace PelmeLix
 		public static void PlayAnimationInReverse(this Animation _anim, string _animName, float _speed = -1f) => Utilities.PlayAnimationInReverse(_anim, _animName, _speed);
 
 		public static void SetAnimationSpeed(this Animation _anim, string _animName, float _speed) => Utilities.SetAnimationSpeed(_anim, _animName, _speed);
+
+		public static float GetAnimationLength(this Animation _anim, string _animName) => Utilities.GetAnimationLength(_anim, _animName);
 	}
 }
