@@ -2,7 +2,7 @@ using System.Linq;
 using Player;
 using UnityEngine;
 using Xunit;
-using static Tests.Biology.LifeProcessesTests;
+using static Tests.Sim;
 
 namespace Tests.Biology
 {

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using Player;
+using static Tests.Sim;
 using UnityEngine;
 using Xunit;
 
@@ -9,9 +10,6 @@ namespace Tests.Biology
     // Grade 10 biology, life processes (GARNOVO1006…), as the player drives them.
     public class LifeProcessesTests
     {
-        internal static T Field<T>(string name) =>
-            (T)Driver.Simulation().GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(Driver.Simulation());
-
         static float Alpha(string name) => Driver.Find(name).GetComponent<MeshRenderer>().sharedMaterial.color.a;
 
         [Fact]

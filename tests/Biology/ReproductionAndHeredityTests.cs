@@ -2,7 +2,7 @@ using Player;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
-using static Tests.Biology.LifeProcessesTests;
+using static Tests.Sim;
 
 namespace Tests.Biology
 {

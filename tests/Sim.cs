@@ -4,9 +4,9 @@ using System.Reflection;
 using Player;
 using UnityEngine;
 
-namespace Tests.Grades6And7
+namespace Tests
 {
-    // What the grade 6 and 7 tests read of an open simulation: its scene-held fields, as the scene filled them.
+    // What the tests read of an open simulation: its scene-held fields, as the scene filled them.
     static class Sim
     {
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
