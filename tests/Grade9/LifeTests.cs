@@ -91,6 +91,16 @@ namespace Tests.Grade9
             Assert.False(Driver.Find("tabs[0].Models[0]").activeSelf);
         }
 
+        [Fact]
+        public void InvertebratesSet2_SecondTabNamesTheChosenSpecies()
+        {
+            // Scene-held: the second tab's name, the one the code puts the message box on
+            Driver.Start("GARNOVO090707_AnimaliaInvertebratesSet2", PelmeLix.SimulationType.NonGuided, "tabs[1].tabName=tab2Name");
+            Driver.Tab(2);
+            Driver.Group("tabs[1].toggleGroupNames", 2);
+            Assert.Contains(Driver.Texts(), t => t.text == "tabs[1].objectNames[2]");
+        }
+
         [Theory]
         [InlineData("GARNOVO090709_Reptilia")]
         [InlineData("GARNOVO090710_Amphibia")]

@@ -41,11 +41,17 @@ namespace Tests.Grade9
         }
 
         [Fact]
-        public void UniformMotion_SliderClampsTheVelocity()
+        public void UniformMotion_MovingAtTheClampedVelocityShowsTheAverage()
         {
-            Driver.Start("GARNOVO090804_UniformAndNonUniformMotion");
+            // Scene-held: the car's dead end 100 m right of its start, an arrow each second
+            Driver.Start("GARNOVO090804_UniformAndNonUniformMotion", PelmeLix.SimulationType.NonGuided,
+                "scr_car.rightDeadEndOfCar=100", "scr_car.timeInterval=1");
             Driver.Slider("velocity", 1000);
             Assert.Contains("40 velocityUnit", Texts());
+            Driver.Press("moveInTab1");
+            Driver.Wait(4);
+            Assert.Contains("100.0 distanceUnit", Texts());
+            Assert.Contains("40.0 velocityUnit", Texts());
         }
 
         [Fact]
@@ -115,12 +121,18 @@ namespace Tests.Grade9
         }
 
         [Fact]
-        public void Buoyancy_GroupShowsTheChosenObject()
+        public void Buoyancy_DroppedCorkFloatsAtTheWater()
         {
-            Driver.Start("GARNOVO091006_Buoyancy");
+            // Scene-held: three objects (iron, cork, bottle) and, on the cork, a float height of 1 m
+            Driver.Start("GARNOVO091006_Buoyancy", PelmeLix.SimulationType.NonGuided, "tr_objects.Length=3", "go_objectLabels.Length=3");
             Driver.Group("object", 1);
-            Assert.True(Driver.Find("tr_objects[1]").activeSelf);
             Assert.False(Driver.Find("tr_objects[0]").activeSelf);
+            Driver.Set("tr_objects[1]", "GARNOVO091006_FloatingObject", "floatHeight", "1");
+            Driver.Wait(1);
+            Driver.Press("drop");
+            Driver.Wait(8);
+            // it hangs from its force point (half a metre off its centre) at the water line, 0 m
+            Assert.InRange(Driver.Find("tr_objects[1]").transform.position.y, -1f, 0f);
         }
 
         [Fact]
