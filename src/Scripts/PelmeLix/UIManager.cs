@@ -519,12 +519,7 @@ namespace PelmeLix
                 currentModes.nonGuidedCompact.OpenTips();
         }
 
-        public static void ShowTip()
-        {
-            ShowTip(1);
-        }
-
-        public static void ShowTip(int _index)
+        public static void ShowTip(int _index = 1)
         {
             if (currentSimulationType == SimulationType.Guided)
                 currentModes.guided.ShowTips();

@@ -416,7 +416,7 @@ namespace PelmeLix
 		#endregion
 
 		#region Liquid
-		public static Coroutine ChangeLiquidLevel (LiquidVolumeAnimator _liquid,float _finalLelel, float _timeToChange = 1f) {
+		public static Coroutine ChangeLiquidLevel (LiquidVolumeAnimator _liquid,float _finalLelel, float _timeToChange) {
 			return MasterScript.instance.StartCoroutine (ChangeLiquidLevelCoroutine (_liquid, _finalLelel, _timeToChange));
 		}
 
