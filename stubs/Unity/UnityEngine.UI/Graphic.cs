@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.UI's Graphic, MaskableGraphic, Image, RawImage, masks, mesh effects and
-// GraphicRaycaster (Unity is not rebuilt here): nothing is drawn; graphics hold their colour, sprite and fill,
-// an image's preferred size is its sprite's, and the raycaster hits the graphics whose rect holds the point.
+// Stand-in for UnityEngine.UI's Graphic, MaskableGraphic, Image, mesh effects and GraphicRaycaster (Unity is
+// not rebuilt here): nothing is drawn; graphics hold their colour, sprite and fill, an image's preferred size is
+// its sprite's, and the raycaster hits the graphics whose rect holds the point.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.EventSystems;
@@ -136,29 +136,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        [SerializeField] Texture m_Texture;
-        public Texture texture { get => m_Texture; set => m_Texture = value; }
-        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public override Texture mainTexture => m_Texture;
-    }
-
-    public class Mask : UIBehaviour
-    {
-        public bool showMaskGraphic { get; set; } = true;
-        public RectTransform rectTransform => transform as RectTransform;
-        public Graphic graphic => (Graphic)gameObject.GetComponentNoAdd(typeof(Graphic));
-        public virtual bool MaskEnabled() => IsActive() && graphic != null;
-    }
-
-    public class RectMask2D : UIBehaviour
-    {
-        public Vector4 padding { get; set; }
-        public Vector2Int softness { get; set; }
-        public RectTransform rectTransform => transform as RectTransform;
-    }
-
     public abstract class BaseMeshEffect : UIBehaviour
     {
         protected Graphic graphic => (Graphic)gameObject.GetComponentNoAdd(typeof(Graphic));
@@ -176,8 +153,6 @@ namespace UnityEngine.UI
         }
         public bool useGraphicAlpha { get; set; } = true;
     }
-
-    public class Outline : Shadow { }
 
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster

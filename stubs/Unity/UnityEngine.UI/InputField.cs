@@ -1,8 +1,6 @@
-// Stand-in for UnityEngine.UI's InputField and Dropdown (Unity is not rebuilt here): an input field holds its
-// text (shown in its text component) and fires onValueChanged when it changes, onEndEdit when editing ends;
-// a dropdown holds its options and a value clamped to them, firing onValueChanged when it changes.
+// Stand-in for UnityEngine.UI's InputField (Unity is not rebuilt here): an input field holds its text (shown in
+// its text component) and fires onValueChanged when it changes, onEndEdit when editing ends.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -82,78 +80,4 @@ namespace UnityEngine.UI
         public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
     }
 
-    public class Dropdown : Selectable, IPointerClickHandler, ISubmitHandler, ICancelHandler
-    {
-        [Serializable]
-        public class OptionData
-        {
-            [SerializeField] string m_Text;
-            [SerializeField] Sprite m_Image;
-            public OptionData() { }
-            public OptionData(string text) { m_Text = text; }
-            public OptionData(Sprite image) { m_Image = image; }
-            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
-            public string text { get => m_Text; set => m_Text = value; }
-            public Sprite image { get => m_Image; set => m_Image = value; }
-        }
-
-        [Serializable]
-        public class OptionDataList
-        {
-            [SerializeField] List<OptionData> m_Options = new List<OptionData>();
-            public List<OptionData> options { get => m_Options; set => m_Options = value; }
-        }
-
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-
-        [SerializeField] Text m_CaptionText;
-        [SerializeField] Image m_CaptionImage;
-        [SerializeField] OptionDataList m_Options = new OptionDataList();
-        [SerializeField] int m_Value;
-        [SerializeField] DropdownEvent m_OnValueChanged = new DropdownEvent();
-        bool expanded;
-
-        public RectTransform template { get; set; }
-        public Text captionText { get => m_CaptionText; set { m_CaptionText = value; RefreshShownValue(); } }
-        public Image captionImage { get => m_CaptionImage; set { m_CaptionImage = value; RefreshShownValue(); } }
-        public Text itemText { get; set; }
-        public Image itemImage { get; set; }
-        public float alphaFadeSpeed { get; set; } = 0.15f;
-        public List<OptionData> options { get => m_Options.options; set { m_Options.options = value; RefreshShownValue(); } }
-        public DropdownEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public bool IsExpanded => expanded;
-
-        /// <summary>Clamped into the options; with no options it stays.</summary>
-        public int value { get => m_Value; set => Set(value, true); }
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
-        void Set(int input, bool sendCallback)
-        {
-            if (options.Count == 0) return;
-            int v = Mathf.Clamp(input, 0, options.Count - 1);
-            if (v == m_Value) return;
-            m_Value = v;
-            RefreshShownValue();
-            if (sendCallback) m_OnValueChanged.Invoke(m_Value);
-        }
-
-        public void RefreshShownValue()
-        {
-            var data = options.Count > 0 && m_Value >= 0 && m_Value < options.Count ? options[m_Value] : new OptionData();
-            if (m_CaptionText != null) m_CaptionText.text = data.text ?? "";
-            if (m_CaptionImage != null) { m_CaptionImage.sprite = data.image; m_CaptionImage.enabled = data.image != null; }
-        }
-
-        public void AddOptions(List<OptionData> options) { this.options.AddRange(options); RefreshShownValue(); }
-        public void AddOptions(List<string> options) { foreach (var s in options) this.options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void AddOptions(List<Sprite> options) { foreach (var s in options) this.options.Add(new OptionData(s)); RefreshShownValue(); }
-        public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
-
-        // The list is not drawn: showing only marks it open.
-        public void Show() { if (IsActive() && IsInteractable()) expanded = true; }
-        public void Hide() => expanded = false;
-        public virtual void OnPointerClick(PointerEventData eventData) => Show();
-        public virtual void OnSubmit(BaseEventData eventData) => Show();
-        public virtual void OnCancel(BaseEventData eventData) => Hide();
-    }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the UI parts of UnityEngine itself (Unity is not rebuilt here): Canvas, CanvasGroup,
 // CanvasRenderer, RectTransformUtility, fonts and the text enums. Nothing is drawn; components hold their values,
-// a canvas's scale factor comes from its CanvasScaler, and screen points map onto rects with real maths.
+// a nested canvas takes its root's scale factor, and screen points map onto rects with real maths.
 using System.Linq;
 
 namespace UnityEngine
@@ -36,15 +36,10 @@ namespace UnityEngine
         public bool isRootCanvas => ParentCanvas() == null;
         public Canvas rootCanvas { get { var c = this; for (var p = ParentCanvas(); p != null; p = p.ParentCanvas()) c = p; return c; } }
 
-        /// <summary>A nested canvas takes its root's; a root canvas with a CanvasScaler takes the scaler's.</summary>
+        /// <summary>A nested canvas takes its root's.</summary>
         public float scaleFactor
         {
-            get
-            {
-                if (!isRootCanvas) return rootCanvas.scaleFactor;
-                var scaler = gameObject?.components.OfType<UI.CanvasScaler>().FirstOrDefault(s => !s.destroyed && s.enabled);
-                return scaler != null && renderMode != RenderMode.WorldSpace ? scaler.ComputeScaleFactor() : ownScaleFactor;
-            }
+            get => isRootCanvas ? ownScaleFactor : rootCanvas.scaleFactor;
             set => ownScaleFactor = value;
         }
         public Rect pixelRect => renderMode == RenderMode.ScreenSpaceCamera && worldCamera != null ? worldCamera.pixelRect : new Rect(0, 0, Screen.width, Screen.height);
