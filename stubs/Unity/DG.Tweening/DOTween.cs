@@ -1,4 +1,4 @@
-// Stand-in for DOTween's DOTween and DOVirtual classes (Unity is not rebuilt here): the defaults, generic tweens,
+// Stand-in for DOTween's DOTween class (Unity is not rebuilt here): the defaults, generic tweens,
 // sequences and the operations on every tween; and TweenRunner, which the engine's frame loop ticks.
 using System;
 using System.Collections.Generic;
@@ -51,27 +51,6 @@ namespace DG.Tweening
                 n++;
             }
             return n;
-        }
-    }
-
-    public static class DOVirtual
-    {
-        public static Tweener Float(float from, float to, float duration, TweenCallback<float> onVirtualUpdate)
-        {
-            float value = from;
-            var t = DOTween.To(() => value, v => value = v, to, duration);
-            t.onUpdate = () => onVirtualUpdate?.Invoke(value);
-            return t;
-        }
-
-        public static Sequence DelayedCall(float delay, TweenCallback callback, bool ignoreTimeScale = true)
-        {
-            var s = DOTween.Sequence();
-            s.AddInterval(delay);
-            s.onStepComplete = callback;
-            s.isIndependentUpdate = ignoreTimeScale;
-            s.autoKill = true;
-            return s;
         }
     }
 

@@ -8,9 +8,6 @@ namespace UnityEngine
 {
     public enum RuntimePlatform { WindowsPlayer = 2, OSXPlayer = 1, LinuxPlayer = 13, Android = 11, IPhonePlayer = 8, WindowsEditor = 7, OSXEditor = 0, LinuxEditor = 16, WebGLPlayer = 17 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, Hindi = 43, Unknown = 42 }
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 
     public static class Application
     {
@@ -25,7 +22,6 @@ namespace UnityEngine
         public static string productName => "Program";
         public static string companyName => "PelmeLix";
         public static string identifier => "com.pelmelix.program";
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string persistentDataPath => Dir("persistent");
         public static string temporaryCachePath => Dir("cache");
@@ -48,26 +44,19 @@ namespace UnityEngine
         internal static void ResetQuit() => QuitRequested = false;
     }
 
-    public struct Resolution { public int width, height, refreshRate; }
-
     public static class Screen
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
         public static float dpi => 320f;
         public static bool fullScreen { get; set; } = true;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static int sleepTimeout { get; set; }
         public static bool autorotateToPortrait { get; set; }
         public static bool autorotateToPortraitUpsideDown { get; set; }
         public static bool autorotateToLandscapeLeft { get; set; }
         public static bool autorotateToLandscapeRight { get; set; }
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Rect safeArea => new Rect(0, 0, width, height);
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
     }
-
-    public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
     public static class PlayerPrefs
     {

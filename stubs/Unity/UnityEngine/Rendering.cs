@@ -134,9 +134,6 @@ namespace UnityEngine
         public float pixelsPerUnit { get; } = 100f;
     }
 
-    /// <summary>Holds the mesh a scene gives (GameObject.CreatePrimitive adds one).</summary>
-    public class MeshFilter : Component { }
-
     public abstract class Renderer : Component
     {
         Material[] mats;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Rect, Bounds, Ray, Ray2D and Plane (Unity is not rebuilt here): real maths, written from the project's callers.
+// Stand-in for UnityEngine's Rect, Bounds, Ray and Plane (Unity is not rebuilt here): real maths, written from the project's callers.
 using System;
 using System.Globalization;
 
@@ -226,28 +226,6 @@ namespace UnityEngine
         public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
 
         public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
-
-        public override string ToString() { return ToString(null, null); }
-        public string ToString(string format) { return ToString(format, null); }
-        public string ToString(string format, IFormatProvider formatProvider)
-        {
-            if (string.IsNullOrEmpty(format)) format = "F2";
-            if (formatProvider == null) formatProvider = CultureInfo.InvariantCulture.NumberFormat;
-            return string.Format("Origin: {0}, Dir: {1}", m_Origin.ToString(format, formatProvider), m_Direction.ToString(format, formatProvider));
-        }
-    }
-
-    public struct Ray2D : IFormattable
-    {
-        private Vector2 m_Origin;
-        private Vector2 m_Direction;
-
-        public Ray2D(Vector2 origin, Vector2 direction) { m_Origin = origin; m_Direction = direction.normalized; }
-
-        public Vector2 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector2 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-
-        public Vector2 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
 
         public override string ToString() { return ToString(null, null); }
         public string ToString(string format) { return ToString(format, null); }
