@@ -47,14 +47,10 @@ namespace UnityEngine
         public static Color white { get { return new Color(1F, 1F, 1F, 1F); } }
         public static Color black { get { return new Color(0F, 0F, 0F, 1F); } }
         public static Color yellow { get { return new Color(1F, 235F / 255F, 4F / 255F, 1F); } }
-        public static Color cyan { get { return new Color(0F, 1F, 1F, 1F); } }
-        public static Color magenta { get { return new Color(1F, 0F, 1F, 1F); } }
         public static Color gray { get { return new Color(.5F, .5F, .5F, 1F); } }
         public static Color grey { get { return new Color(.5F, .5F, .5F, 1F); } }
         public static Color clear { get { return new Color(0F, 0F, 0F, 0F); } }
 
-        public float grayscale { get { return 0.299F * r + 0.587F * g + 0.114F * b; } }
-        public float maxColorComponent { get { return Mathf.Max(Mathf.Max(r, g), b); } }
         public Color linear { get { return new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a); } }
         public Color gamma { get { return new Color(Mathf.LinearToGammaSpace(r), Mathf.LinearToGammaSpace(g), Mathf.LinearToGammaSpace(b), a); } }
 
@@ -64,9 +60,6 @@ namespace UnityEngine
         {
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
-
-        internal Color RGBMultiplied(float multiplier) { return new Color(r * multiplier, g * multiplier, b * multiplier, a); }
-        internal Color AlphaMultiplied(float multiplier) { return new Color(r, g, b, a * multiplier); }
 
         public static Color operator +(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
         public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
@@ -80,13 +73,6 @@ namespace UnityEngine
 
         public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
         public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
-
-        public static void RGBToHSV(Color rgbColor, out float H, out float S, out float V)
-        {
-            if ((rgbColor.b > rgbColor.g) && (rgbColor.b > rgbColor.r)) RGBToHSVHelper(4f, rgbColor.b, rgbColor.r, rgbColor.g, out H, out S, out V);
-            else if (rgbColor.g > rgbColor.r) RGBToHSVHelper(2f, rgbColor.g, rgbColor.b, rgbColor.r, out H, out S, out V);
-            else RGBToHSVHelper(0f, rgbColor.r, rgbColor.g, rgbColor.b, out H, out S, out V);
-        }
 
         private static void RGBToHSVHelper(float offset, float dominantcolor, float colorone, float colortwo, out float H, out float S, out float V)
         {

@@ -18,8 +18,6 @@ namespace UnityEngine
 
         public static Rect zero { get { return new Rect(0.0f, 0.0f, 0.0f, 0.0f); } }
 
-        public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) { return new Rect(xmin, ymin, xmax - xmin, ymax - ymin); }
-
         public void Set(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
 
         public float x { get { return m_XMin; } set { m_XMin = value; } }
@@ -71,16 +69,6 @@ namespace UnityEngine
             return self.Overlaps(other);
         }
 
-        public static Vector2 NormalizedToPoint(Rect rectangle, Vector2 normalizedRectCoordinates)
-        {
-            return new Vector2(Mathf.Lerp(rectangle.x, rectangle.xMax, normalizedRectCoordinates.x), Mathf.Lerp(rectangle.y, rectangle.yMax, normalizedRectCoordinates.y));
-        }
-
-        public static Vector2 PointToNormalized(Rect rectangle, Vector2 point)
-        {
-            return new Vector2(Mathf.InverseLerp(rectangle.x, rectangle.xMax, point.x), Mathf.InverseLerp(rectangle.y, rectangle.yMax, point.y));
-        }
-
         public static bool operator !=(Rect lhs, Rect rhs) { return !(lhs == rhs); }
         public static bool operator ==(Rect lhs, Rect rhs) { return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height; }
 
@@ -126,38 +114,10 @@ namespace UnityEngine
             Encapsulate(bounds.center + bounds.extents);
         }
 
-        public void Expand(float amount)
-        {
-            amount *= .5f;
-            extents += new Vector3(amount, amount, amount);
-        }
-
-        public void Expand(Vector3 amount) { extents += amount * .5f; }
-
-        public bool Intersects(Bounds bounds)
-        {
-            return (min.x <= bounds.max.x) && (max.x >= bounds.min.x) &&
-                (min.y <= bounds.max.y) && (max.y >= bounds.min.y) &&
-                (min.z <= bounds.max.z) && (max.z >= bounds.min.z);
-        }
-
         public bool Contains(Vector3 point)
         {
             Vector3 mn = min, mx = max;
             return point.x >= mn.x && point.x <= mx.x && point.y >= mn.y && point.y <= mx.y && point.z >= mn.z && point.z <= mx.z;
-        }
-
-        public float SqrDistance(Vector3 point)
-        {
-            Vector3 mn = min, mx = max;
-            float sqr = 0F;
-            for (int i = 0; i < 3; i++)
-            {
-                float v = point[i];
-                if (v < mn[i]) { float d = mn[i] - v; sqr += d * d; }
-                else if (v > mx[i]) { float d = v - mx[i]; sqr += d * d; }
-            }
-            return sqr;
         }
 
         public Vector3 ClosestPoint(Vector3 point)
@@ -263,37 +223,12 @@ namespace UnityEngine
             m_Distance = 0F - Vector3.Dot(m_Normal, a);
         }
 
-        public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-        {
-            m_Normal = Vector3.Normalize(inNormal);
-            m_Distance = 0F - Vector3.Dot(m_Normal, inPoint);
-        }
-
-        public void Set3Points(Vector3 a, Vector3 b, Vector3 c)
-        {
-            m_Normal = Vector3.Normalize(Vector3.Cross(b - a, c - a));
-            m_Distance = 0F - Vector3.Dot(m_Normal, a);
-        }
-
         public void Flip() { m_Normal = -m_Normal; m_Distance = -m_Distance; }
-        public Plane flipped { get { return new Plane(-m_Normal, -m_Distance); } }
 
         public void Translate(Vector3 translation) { m_Distance += Vector3.Dot(m_Normal, translation); }
         public static Plane Translate(Plane plane, Vector3 translation) { return new Plane(plane.m_Normal, plane.m_Distance + Vector3.Dot(plane.m_Normal, translation)); }
 
-        public Vector3 ClosestPointOnPlane(Vector3 point)
-        {
-            float pointToPlaneDistance = Vector3.Dot(m_Normal, point) + m_Distance;
-            return point - (m_Normal * pointToPlaneDistance);
-        }
-
         public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(m_Normal, point) + m_Distance; }
-        public bool GetSide(Vector3 point) { return Vector3.Dot(m_Normal, point) + m_Distance > 0.0F; }
-        public bool SameSide(Vector3 inPt0, Vector3 inPt1)
-        {
-            float d0 = GetDistanceToPoint(inPt0), d1 = GetDistanceToPoint(inPt1);
-            return (d0 > 0.0f && d1 > 0.0f) || (d0 <= 0.0f && d1 <= 0.0f);
-        }
 
         public bool Raycast(Ray ray, out float enter)
         {

@@ -90,16 +90,6 @@ namespace UnityEngine
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
         }
 
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            if (q.w < 0) q = new Quaternion(-q.x, -q.y, -q.z, -q.w);
-            angle = 2.0f * (float)Math.Acos(Math.Min(1.0, q.w)) * Mathf.Rad2Deg;
-            double s = Math.Sqrt(Math.Max(0.0, 1.0 - (double)q.w * q.w));
-            if (s < 0.00001) axis = new Vector3(1F, 0F, 0F);
-            else axis = new Vector3((float)(q.x / s), (float)(q.y / s), (float)(q.z / s));
-        }
-
         public static Quaternion Euler(float x, float y, float z)
         {
             double hx = x * Mathf.Deg2Rad * 0.5, hy = y * Mathf.Deg2Rad * 0.5, hz = z * Mathf.Deg2Rad * 0.5;
@@ -178,8 +168,6 @@ namespace UnityEngine
             return Normalize(new Quaternion(c.x, c.y, c.z, 1F + dot));
         }
 
-        public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
-
         internal static Quaternion FromBasis(double m00, double m01, double m02, double m10, double m11, double m12, double m20, double m21, double m22)
         {
             double trace = m00 + m11 + m22;
@@ -222,9 +210,6 @@ namespace UnityEngine
 
         public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
 
-        public void SetLookRotation(Vector3 view) { this = LookRotation(view, Vector3.up); }
-        public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
-
         public static Quaternion Inverse(Quaternion rotation)
         {
             float n = Dot(rotation, rotation);
@@ -265,13 +250,6 @@ namespace UnityEngine
             double wa = Math.Sin((1.0 - t) * theta) / sinTheta;
             double wb = Math.Sin(t * theta) / sinTheta;
             return Normalize(new Quaternion((float)(wa * a.x + wb * b.x), (float)(wa * a.y + wb * b.y), (float)(wa * a.z + wb * b.z), (float)(wa * a.w + wb * b.w)));
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0.0f) return to;
-            return SlerpUnclamped(from, to, Math.Min(1.0f, maxDegreesDelta / angle));
         }
 
         public override bool Equals(object other) { return other is Quaternion q && Equals(q); }

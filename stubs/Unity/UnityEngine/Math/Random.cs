@@ -87,8 +87,6 @@ namespace UnityEngine
             }
         }
 
-        public static Quaternion rotationUniform { get { return rotation; } }
-
         public static Color ColorHSV() { return ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f); }
         public static Color ColorHSV(float hueMin, float hueMax) { return ColorHSV(hueMin, hueMax, 0f, 1f, 0f, 1f, 1f, 1f); }
         public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax)

@@ -125,31 +125,12 @@ namespace UnityEngine
             return (Quaternion.AngleAxis(angle, axis) * na) * mag;
         }
 
-        public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-        {
-            float magC = current.magnitude, magT = target.magnitude;
-            if (magC < kEpsilon || magT < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
-            Vector3 nc = current / magC, nt = target / magT;
-            float dot = Mathf.Clamp(Dot(nc, nt), -1F, 1F);
-            float angle = (float)Math.Acos(dot);
-            float newMag = Mathf.MoveTowards(magC, magT, maxMagnitudeDelta);
-            if (angle < kEpsilon) return nt * newMag;
-            float t = Mathf.Min(1F, maxRadiansDelta / angle);
-            return SlerpUnclamped(nc, nt, t).normalized * newMag;
-        }
-
         public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
         public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
         public static Vector3 Cross(Vector3 lhs, Vector3 rhs)
         {
             return new Vector3(lhs.y * rhs.z - lhs.z * rhs.y, lhs.z * rhs.x - lhs.x * rhs.z, lhs.x * rhs.y - lhs.y * rhs.x);
-        }
-
-        public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-        {
-            float factor = -2F * Dot(inNormal, inDirection);
-            return new Vector3(factor * inNormal.x + inDirection.x, factor * inNormal.y + inDirection.y, factor * inNormal.z + inDirection.z);
         }
 
         public static Vector3 Normalize(Vector3 value)
@@ -213,16 +194,6 @@ namespace UnityEngine
             return (float)Math.Acos(dot) * Mathf.Rad2Deg;
         }
 
-        public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-        {
-            float unsignedAngle = Angle(from, to);
-            float cx = from.y * to.z - from.z * to.y;
-            float cy = from.z * to.x - from.x * to.z;
-            float cz = from.x * to.y - from.y * to.x;
-            float sign = Mathf.Sign(axis.x * cx + axis.y * cy + axis.z * cz);
-            return unsignedAngle * sign;
-        }
-
         public static float Distance(Vector3 a, Vector3 b)
         {
             float dx = a.x - b.x, dy = a.y - b.y, dz = a.z - b.z;
@@ -242,7 +213,6 @@ namespace UnityEngine
 
         public static float Magnitude(Vector3 vector) { return (float)Math.Sqrt(vector.x * vector.x + vector.y * vector.y + vector.z * vector.z); }
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
-        public static float SqrMagnitude(Vector3 vector) { return vector.x * vector.x + vector.y * vector.y + vector.z * vector.z; }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 
         public static Vector3 Min(Vector3 lhs, Vector3 rhs) { return new Vector3(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y), Mathf.Min(lhs.z, rhs.z)); }
@@ -256,8 +226,6 @@ namespace UnityEngine
         public static Vector3 down { get { return new Vector3(0F, -1F, 0F); } }
         public static Vector3 left { get { return new Vector3(-1F, 0F, 0F); } }
         public static Vector3 right { get { return new Vector3(1F, 0F, 0F); } }
-        public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
-        public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }

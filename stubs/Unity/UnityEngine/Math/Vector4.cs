@@ -81,8 +81,6 @@ namespace UnityEngine
         public static float Distance(Vector4 a, Vector4 b) { return Magnitude(a - b); }
         public static float Magnitude(Vector4 a) { return (float)Math.Sqrt(Dot(a, a)); }
         public float magnitude { get { return (float)Math.Sqrt(Dot(this, this)); } }
-        public static float SqrMagnitude(Vector4 a) { return Dot(a, a); }
-        public float SqrMagnitude() { return Dot(this, this); }
         public float sqrMagnitude { get { return Dot(this, this); } }
 
         public static Vector4 Min(Vector4 lhs, Vector4 rhs) { return new Vector4(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y), Mathf.Min(lhs.z, rhs.z), Mathf.Min(lhs.w, rhs.w)); }
@@ -90,8 +88,6 @@ namespace UnityEngine
 
         public static Vector4 zero { get { return new Vector4(0F, 0F, 0F, 0F); } }
         public static Vector4 one { get { return new Vector4(1F, 1F, 1F, 1F); } }
-        public static Vector4 positiveInfinity { get { return new Vector4(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
-        public static Vector4 negativeInfinity { get { return new Vector4(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
         public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
         public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
