@@ -32,10 +32,8 @@ namespace DG.Tweening
 
         public static int KillAll(bool complete = false) => ForEach(null, t => { if (complete) t.DoComplete(false); t.DoKill(); });
         public static int PauseAll() => ForEach(null, t => t.isPlaying = false);
-        public static int PlayAll() => ForEach(null, t => t.DoPlay());
         public static int RestartAll(bool includeDelay = true) => ForEach(null, t => t.DoRestart(includeDelay, -1));
         public static int RewindAll(bool includeDelay = true) => ForEach(null, t => t.DoRewind(includeDelay));
-        public static int CompleteAll(bool withCallbacks = false) => ForEach(null, t => t.DoComplete(withCallbacks));
         public static int Kill(object targetOrId, bool complete = false) => ForEach(targetOrId, t => { if (complete) t.DoComplete(false); t.DoKill(); });
 
         /// <summary>Runs <paramref name="op"/> on every active tween (of that target or id), the latest first, as DOTween does.</summary>

@@ -6,41 +6,19 @@ namespace DG.Tweening
 {
     public static class TweenSettingsExtensions
     {
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { if (Settable(t)) t.autoKill = autoKillOnCompletion; return t; }
-        public static T SetId<T>(this T t, object id) where T : Tween { if (t != null) t.id = id; return t; }
-        public static T SetTarget<T>(this T t, object target) where T : Tween { if (t != null) t.target = target; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween { if (Settable(t)) t.loops = loops < -1 || loops == 0 ? 1 : loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween
         {
             if (Settable(t)) { t.loops = loops < -1 || loops == 0 ? 1 : loops; t.loopType = loopType; }
             return t;
         }
-        public static T SetEase<T>(this T t, Ease ease) where T : Tween { if (t != null) t.easeType = ease; return t; }
-        public static T SetEase<T>(this T t, Ease ease, float overshoot) where T : Tween { if (t != null) { t.easeType = ease; t.overshootOrAmplitude = overshoot; } return t; }
-        public static T SetEase<T>(this T t, Ease ease, float amplitude, float period) where T : Tween { if (t != null) { t.easeType = ease; t.overshootOrAmplitude = amplitude; t.period = period; } return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween
-        {
-            if (Settable(t) && !t.startupDone) { t.delay = delay > 0 ? delay : 0; t.elapsedDelay = 0; t.delayComplete = t.delay <= 0; }
-            return t;
-        }
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { if (Settable(t) && !t.startupDone) t.isRelative = isRelative; return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { if (t != null) t.isIndependentUpdate = isIndependentUpdate; return t; }
 
         public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStart = action; return t; }
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onPlay = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStepComplete = action; return t; }
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onKill = action; return t; }
 
         public static Sequence Append(this Sequence s, Tween t) { s?.AddAt(s.duration, t); return s; }
-        public static Sequence Prepend(this Sequence s, Tween t) { s?.AddFront(t); return s; }
         public static Sequence Join(this Sequence s, Tween t) { s?.AddJoin(t); return s; }
         public static Sequence Insert(this Sequence s, float atPosition, Tween t) { s?.AddAt(atPosition, t); return s; }
-        public static Sequence AppendInterval(this Sequence s, float interval) { s?.AddInterval(interval); return s; }
-        public static Sequence PrependInterval(this Sequence s, float interval) { if (s != null && s.active && !s.startupDone && interval > 0) s.Shift(interval); return s; }
-        public static Sequence AppendCallback(this Sequence s, TweenCallback callback) { s?.AddCallback(s.duration, callback); return s; }
-        public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback) { s?.AddCallback(atPosition, callback); return s; }
 
         static bool Settable(Tween t) => t != null && t.active;
     }
@@ -49,13 +27,6 @@ namespace DG.Tweening
     {
         public static T Play<T>(this T t) where T : Tween { if (Ok(t)) t.DoPlay(); return t; }
         public static T Pause<T>(this T t) where T : Tween { if (Ok(t)) t.isPlaying = false; return t; }
-        public static T TogglePause<T>(this T t) where T : Tween
-        {
-            if (Ok(t)) { if (t.isPlaying) t.isPlaying = false; else t.DoPlay(); }
-            return t;
-        }
-        public static void PlayForward(this Tween t) { if (Ok(t)) { t.isBackwards = false; t.DoPlay(); } }
-        public static void PlayBackwards(this Tween t) { if (Ok(t)) { t.isBackwards = true; t.DoPlay(); } }
         // loopModify: the loops to restart with; -1 (as src/ calls it) keeps the tween's own loops.
         public static void Restart(this Tween t, bool includeDelay = true, float changeDelayTo = -1, int loopModify = -1)
         {
@@ -78,16 +49,7 @@ namespace DG.Tweening
         public static bool IsActive(this Tween t) => t != null && t.active;
         public static bool IsPlaying(this Tween t) => t != null && t.active && t.isPlaying;
         public static bool IsComplete(this Tween t) => t != null && t.active && t.isComplete;
-        public static bool IsBackwards(this Tween t) => t != null && t.active && t.isBackwards;
-        public static int CompletedLoops(this Tween t) => t != null && t.active ? t.LoopsDone : 0;
         public static float Duration(this Tween t, bool includeLoops = true) => t == null || !t.active ? 0 : includeLoops ? t.FullDuration : t.duration;
-        public static float Elapsed(this Tween t, bool includeLoops = true)
-        {
-            if (t == null || !t.active) return 0;
-            if (includeLoops || t.duration <= 0) return t.elapsed;
-            t.Local(out _, out float pos);
-            return pos;
-        }
         public static float ElapsedPercentage(this Tween t, bool includeLoops = true)
         {
             if (t == null || !t.active) return 0;
@@ -95,12 +57,10 @@ namespace DG.Tweening
             t.Local(out _, out float pos);
             return t.duration > 0 ? pos / t.duration : pos;
         }
-        public static float ElapsedDirectionalPercentage(this Tween t) => t != null && t.active ? t.DirectionalPercentage() : 0;
 
         // Waits for a coroutine: yield return tween.WaitForCompletion();
         public static CustomYieldInstruction WaitForCompletion(this Tween t) => t == null ? null : new TweenWait(() => t.active && !t.isComplete);
         public static CustomYieldInstruction WaitForRewind(this Tween t) => t == null ? null : new TweenWait(() => t.active && (!t.playedOnce || t.elapsed > 0));
-        public static CustomYieldInstruction WaitForKill(this Tween t) => t == null ? null : new TweenWait(() => t.active);
         public static CustomYieldInstruction WaitForPosition(this Tween t, float position) => t == null ? null : new TweenWait(() => t.active && t.elapsed < position);
 
         static bool Ok(Tween t) => t != null && t.Controllable;

@@ -48,7 +48,6 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform t, float endValue, float duration) => Make(t, () => t.localScale, v => t.localScale = v, Vector3.one * endValue, duration);
         public static Tweener DOScaleX(this Transform t, float endValue, float duration) => Axis(t, () => t.localScale, v => t.localScale = v, 0, endValue, duration, false);
         public static Tweener DOScaleY(this Transform t, float endValue, float duration) => Axis(t, () => t.localScale, v => t.localScale = v, 1, endValue, duration, false);
-        public static Tweener DOScaleZ(this Transform t, float endValue, float duration) => Axis(t, () => t.localScale, v => t.localScale = v, 2, endValue, duration, false);
 
         // ---- Material ----
         public static Tweener DOColor(this Material m, Color endValue, float duration) => Make(m, () => m.color, v => m.color = v, endValue, duration);
@@ -58,11 +57,7 @@ namespace DG.Tweening
         public static Tweener DOFloat(this Material m, float endValue, string property, float duration) => Make(m, () => m.GetFloat(property), v => m.SetFloat(property, v), endValue, duration);
 
         // ---- Light, Camera, AudioSource ----
-        public static Tweener DOIntensity(this Light l, float endValue, float duration) => Make(l, () => l.intensity, v => l.intensity = v, endValue, duration);
-        public static Tweener DOFieldOfView(this Camera c, float endValue, float duration) => Make(c, () => c.fieldOfView, v => c.fieldOfView = v, endValue, duration);
-        public static Tweener DOOrthoSize(this Camera c, float endValue, float duration) => Make(c, () => c.orthographicSize, v => c.orthographicSize = v, endValue, duration);
         public static Tweener DOFade(this AudioSource a, float endValue, float duration) => Make(a, () => a.volume, v => a.volume = v, Mathf.Clamp01(endValue), duration);
-        public static Tweener DOPitch(this AudioSource a, float endValue, float duration) => Make(a, () => a.pitch, v => a.pitch = v, endValue, duration);
 
         internal static Color WithAlpha(Color c, float a) { c.a = a; return c; }
     }

@@ -10,12 +10,5 @@ namespace DG.Tweening
         public static Tweener DOColor(this Graphic g, Color endValue, float duration) => ShortcutExtensions.Make(g, () => g.color, v => g.color = v, endValue, duration);
         public static Tweener DOFade(this Graphic g, float endValue, float duration) => ShortcutExtensions.Make(g, () => g.color.a, a => g.color = ShortcutExtensions.WithAlpha(g.color, a), endValue, duration);
         public static Tweener DOFade(this CanvasGroup c, float endValue, float duration) => ShortcutExtensions.Make(c, () => c.alpha, v => c.alpha = v, endValue, duration);
-
-        public static Tweener DOAnchorPos(this RectTransform r, Vector2 endValue, float duration, bool snapping = false) => ShortcutExtensions.Make(r, () => r.anchoredPosition, v => r.anchoredPosition = v, endValue, duration, snapping);
-        public static Tweener DOAnchorPosX(this RectTransform r, float endValue, float duration, bool snapping = false)
-            => ShortcutExtensions.Make(r, () => r.anchoredPosition.x, x => r.anchoredPosition = new Vector2(x, r.anchoredPosition.y), endValue, duration, snapping);
-        public static Tweener DOAnchorPosY(this RectTransform r, float endValue, float duration, bool snapping = false)
-            => ShortcutExtensions.Make(r, () => r.anchoredPosition.y, y => r.anchoredPosition = new Vector2(r.anchoredPosition.x, y), endValue, duration, snapping);
-        public static Tweener DOSizeDelta(this RectTransform r, Vector2 endValue, float duration, bool snapping = false) => ShortcutExtensions.Make(r, () => r.sizeDelta, v => r.sizeDelta = v, endValue, duration, snapping);
     }
 }

@@ -15,8 +15,6 @@ namespace SimpleJSON
 
         public string Value => node is JsonValue v ? (v.TryGetValue<string>(out var s) ? s : v.ToJsonString()) : "";
         public int AsInt => node is JsonValue v && v.TryGetValue<double>(out var d) ? (int)d : int.TryParse(Value, out var i) ? i : 0;
-        public float AsFloat => node is JsonValue v && v.TryGetValue<double>(out var d) ? (float)d : float.TryParse(Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : 0f;
-        public bool AsBool => node is JsonValue v && v.TryGetValue<bool>(out var b) ? b : Value == "true";
         public int Count => node is JsonObject o ? o.Count : node is JsonArray a ? a.Count : 0;
         public override string ToString() => node?.ToJsonString() ?? "";
     }

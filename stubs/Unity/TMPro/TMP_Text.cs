@@ -29,11 +29,9 @@ namespace TMPro
 
     public abstract class TMP_Asset : ScriptableObject
     {
-        public int hashCode;
         public Material material;
     }
     public class TMP_FontAsset : TMP_Asset { }
-    public class TMP_SpriteAsset : TMP_Asset { }
 
     public abstract class TMP_Text : MaskableGraphic
     {
@@ -44,45 +42,22 @@ namespace TMPro
         public void SetText(string sourceText, bool syncTextInputBox) => text = sourceText;
 
         public TMP_FontAsset font { get; set; }
-        public virtual Material fontSharedMaterial { get; set; }
         public float fontSize { get; set; } = 36;
-        public float fontSizeMin { get; set; } = 18;
-        public float fontSizeMax { get; set; } = 72;
-        public bool enableAutoSizing { get; set; }
-        public FontStyles fontStyle { get; set; } = FontStyles.Normal;
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-        public bool enableWordWrapping { get; set; } = true;
-        public TextOverflowModes overflowMode { get; set; } = TextOverflowModes.Overflow;
         public bool richText { get; set; } = true;
-        public bool isRightToLeftText { get; set; }
-        public float characterSpacing { get; set; }
-        public float wordSpacing { get; set; }
         public float lineSpacing { get; set; }
-        public float paragraphSpacing { get; set; }
         public virtual Vector4 margin { get; set; }
-        public int maxVisibleCharacters { get; set; } = 99999;
-        public int maxVisibleLines { get; set; } = 99999;
-        public int firstVisibleCharacter { get; set; }
-        public int pageToDisplay { get; set; } = 1;
         public float alpha { get => color.a; set { var c = color; c.a = value; color = c; } }
-
-        /// <summary>The text without its rich-text tags.</summary>
-        public string GetParsedText() => TextMeasure.Visible(m_text, richText);
 
         // Measured plainly: see TextMeasure (half an em per character, 1.2 em per line), plus the margins.
         float Width(string s) => TextMeasure.Width(s, fontSize, richText) + margin.x + margin.z;
         float Height(string s) => s == null || s.Length == 0 ? 0 : TextMeasure.Height(s, fontSize, richText, 1f + lineSpacing / 100f) + margin.y + margin.w;
         public float preferredWidth => Width(m_text);
         public float preferredHeight => Height(m_text);
-        public float renderedWidth => preferredWidth;
-        public float renderedHeight => preferredHeight;
         public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
         public Vector2 GetPreferredValues(string text) => new Vector2(Width(text), Height(text));
         public Vector2 GetPreferredValues(float width, float height) => GetPreferredValues();
         public Vector2 GetPreferredValues(string text, float width, float height) => GetPreferredValues(text);
-
-        public virtual void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) { }
-        public virtual void UpdateMeshPadding() { }
     }
 
     public class TextMeshProUGUI : TMP_Text { }

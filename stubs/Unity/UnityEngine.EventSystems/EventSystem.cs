@@ -27,11 +27,8 @@ namespace UnityEngine.EventSystems
         internal static EventSystem Existing() =>
             current_ != null && current_.isActiveAndEnabled ? current_ : Engine.FindObjects(typeof(EventSystem), false).Cast<EventSystem>().FirstOrDefault(e => e.enabled);
 
-        public GameObject firstSelectedGameObject { get; set; }
-        public bool sendNavigationEvents { get; set; } = true;
         public int pixelDragThreshold { get; set; } = 10;
         public bool alreadySelecting { get; private set; }
-        public bool isFocused => true;
         public GameObject currentSelectedGameObject => selected;
         public BaseInputModule currentInputModule =>
             gameObject == null ? null : gameObject.components.OfType<BaseInputModule>().FirstOrDefault(m => !m.destroyed && m.isActiveAndEnabled);
@@ -72,7 +69,6 @@ namespace UnityEngine.EventSystems
 
         public bool IsPointerOverGameObject() => IsPointerOverGameObject(PointerInputModule.kMouseLeftId);
         public bool IsPointerOverGameObject(int pointerId) => currentInputModule != null && currentInputModule.IsPointerOverGameObject(pointerId);
-        public void UpdateModules() { }
         public override string ToString() => "<b>Selected:</b>" + currentSelectedGameObject;
     }
 
@@ -100,14 +96,11 @@ namespace UnityEngine.EventSystems
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; } = MoveDirection.None;
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-        public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
 
         GameObject pointerPressObject;
 
@@ -117,7 +110,6 @@ namespace UnityEngine.EventSystems
         public GameObject lastPress { get; private set; }
         public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
-        public GameObject pointerClick { get; set; }
         public GameObject pointerPress
         {
             get => pointerPressObject;
@@ -140,8 +132,6 @@ namespace UnityEngine.EventSystems
         public Camera enterEventCamera => pointerCurrentRaycast.module == null ? null : pointerCurrentRaycast.module.eventCamera;
         public Camera pressEventCamera => pointerPressRaycast.module == null ? null : pointerPressRaycast.module.eventCamera;
 
-        public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
-        public bool IsScrolling() => scrollDelta.sqrMagnitude > 0f;
         public override string ToString() => "<b>Position</b>: " + position + "\n<b>delta</b>: " + delta + "\n<b>pointerEnter</b>: " + pointerEnter + "\n<b>pointerPress</b>: " + pointerPress;
     }
 
@@ -158,7 +148,6 @@ namespace UnityEngine.EventSystems
         public Vector3 worldPosition;
         public Vector3 worldNormal;
         public Vector2 screenPosition;
-        public int displayIndex;
         public bool isValid => module != null && gameObject != null;
         public void Clear() => this = default;
         public override string ToString() => isValid ? "Name: " + gameObject + "\nmodule: " + module + "\ndistance: " + distance + "\ndepth: " + depth : "";
@@ -170,8 +159,6 @@ namespace UnityEngine.EventSystems
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
         public abstract Camera eventCamera { get; }
         public virtual int sortOrderPriority => int.MinValue;
-        public virtual int renderOrderPriority => int.MinValue;
-        public BaseRaycaster rootRaycaster => this;
         public override string ToString() => "Name: " + gameObject + "\neventCamera: " + eventCamera;
     }
 }

@@ -21,11 +21,6 @@ namespace UnityEngine.EventSystems
 
         public abstract void Process();
         public virtual bool IsPointerOverGameObject(int pointerId) => false;
-        public virtual bool ShouldActivateModule() => enabled && gameObject.activeInHierarchy;
-        public virtual void ActivateModule() { }
-        public virtual void DeactivateModule() { }
-        public virtual void UpdateModule() { }
-        public virtual bool IsModuleSupported() => true;
     }
 
     public abstract class PointerInputModule : BaseInputModule
@@ -33,7 +28,6 @@ namespace UnityEngine.EventSystems
         public const int kMouseLeftId = -1;
         public const int kMouseRightId = -2;
         public const int kMouseMiddleId = -3;
-        public const int kFakeTouchesId = -4;
 
         protected Dictionary<int, PointerEventData> m_PointerData = new Dictionary<int, PointerEventData>();
 
@@ -69,14 +63,6 @@ namespace UnityEngine.EventSystems
 
     public class StandaloneInputModule : PointerInputModule
     {
-        public string horizontalAxis { get; set; } = "Horizontal";
-        public string verticalAxis { get; set; } = "Vertical";
-        public string submitButton { get; set; } = "Submit";
-        public string cancelButton { get; set; } = "Cancel";
-        public float inputActionsPerSecond { get; set; } = 10;
-        public float repeatDelay { get; set; } = 0.5f;
-        public bool forceModuleActive { get; set; }
-
         public override void Process()
         {
             var buttons = new[] { (kMouseLeftId, PointerEventData.InputButton.Left), (kMouseRightId, PointerEventData.InputButton.Right), (kMouseMiddleId, PointerEventData.InputButton.Middle) };

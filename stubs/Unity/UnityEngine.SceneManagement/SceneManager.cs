@@ -11,22 +11,16 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded => true;
-        public bool IsValid() => !string.IsNullOrEmpty(name);
-        public GameObject[] GetRootGameObjects() => System.Linq.Enumerable.ToArray(Engine.RootObjects());
     }
 
     public static class SceneManager
     {
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static event Action<Scene> sceneUnloaded;
-        public static int sceneCount => 1;
-        public static int sceneCountInBuildSettings => 1;
         /// <summary>The scene names by build index, as the player's build settings list them.</summary>
         public static string[] BuildScenes = { "SceneManager" };
 
         public static Scene GetActiveScene() => new Scene { name = Engine.ActiveScene, buildIndex = Array.IndexOf(BuildScenes, Engine.ActiveScene) };
-        public static Scene GetSceneAt(int index) => GetActiveScene();
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.AfterFrame(() => LoadNow(sceneName));
@@ -58,7 +52,6 @@ namespace UnityEngine.SceneManagement
             };
             return op;
         }
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => new AsyncOperation();
 
         internal static void RaiseLoaded(string name) => sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
     }

@@ -15,9 +15,7 @@ namespace UnityEngine.UI
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
-        public Vector4 raycastPadding { get; set; }
         public virtual Material material { get => m_Material; set => m_Material = value; }
-        public virtual Material materialForRendering => material;
         public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
         public int depth => -1;
@@ -35,13 +33,7 @@ namespace UnityEngine.UI
         public CanvasRenderer canvasRenderer =>
             (CanvasRenderer)gameObject.GetComponentNoAdd(typeof(CanvasRenderer)) ?? gameObject.AddComponent<CanvasRenderer>();
 
-        public virtual void SetAllDirty() { }
-        public virtual void SetLayoutDirty() { }
         public virtual void SetVerticesDirty() { }
-        public virtual void SetMaterialDirty() { }
-        public virtual void SetNativeSize() { }
-        public void GraphicUpdateComplete() { }
-        public void LayoutComplete() { }
 
         // Unity fades the canvas renderer's colour (not the graphic's); nothing is drawn, so it takes it at once.
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
@@ -75,21 +67,12 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
-        public bool isMaskingGraphic { get; set; }
-        public virtual void RecalculateClipping() { }
-        public virtual void RecalculateMasking() { }
     }
 
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum OriginHorizontal { Left, Right }
-        public enum OriginVertical { Bottom, Top }
-        public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
-        public enum Origin180 { Bottom, Left, Top, Right }
-        public enum Origin360 { Bottom, Right, Top, Left }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
@@ -98,17 +81,8 @@ namespace UnityEngine.UI
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set => m_OverrideSprite = value; }
         public Type type { get; set; } = Type.Simple;
-        public bool preserveAspect { get; set; }
-        public bool fillCenter { get; set; } = true;
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
         /// <summary>Clamped into [0, 1], as Unity does.</summary>
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool fillClockwise { get; set; } = true;
-        public int fillOrigin { get; set; }
-        public bool useSpriteMesh { get; set; }
-        public float alphaHitTestMinimumThreshold { get; set; }
-        public float pixelsPerUnitMultiplier { get; set; } = 1f;
-        public bool hasBorder => false;
 
         /// <summary>Sprite pixels per canvas unit: the sprite's pixels per unit over the canvas's reference.</summary>
         public float pixelsPerUnit
@@ -125,15 +99,6 @@ namespace UnityEngine.UI
         public virtual float preferredHeight => overrideSprite == null || pixelsPerUnit == 0 ? 0 : overrideSprite.rect.height / pixelsPerUnit;
         public virtual float minWidth => 0;
         public virtual float minHeight => 0;
-        public virtual float flexibleWidth => -1;
-        public virtual float flexibleHeight => -1;
-
-        public override void SetNativeSize()
-        {
-            if (overrideSprite == null) return;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = new Vector2(preferredWidth, preferredHeight);
-        }
     }
 
     public abstract class BaseMeshEffect : UIBehaviour
@@ -144,14 +109,12 @@ namespace UnityEngine.UI
     public class Shadow : BaseMeshEffect
     {
         Vector2 distance = new Vector2(1f, -1f);
-        public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
         /// <summary>Each axis clamped into [-600, 600], as Unity does.</summary>
         public Vector2 effectDistance
         {
             get => distance;
             set => distance = new Vector2(Mathf.Clamp(value.x, -600f, 600f), Mathf.Clamp(value.y, -600f, 600f));
         }
-        public bool useGraphicAlpha { get; set; } = true;
     }
 
     [RequireComponent(typeof(Canvas))]
@@ -160,7 +123,6 @@ namespace UnityEngine.UI
         public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
 
         public bool ignoreReversedGraphics { get; set; } = true;
-        public BlockingObjects blockingObjects { get; set; } = BlockingObjects.None;
 
         Canvas canvas => (Canvas)gameObject.GetComponentNoAdd(typeof(Canvas));
 

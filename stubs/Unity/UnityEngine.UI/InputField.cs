@@ -13,7 +13,6 @@ namespace UnityEngine.UI
         public enum CharacterValidation { None, Integer, Decimal, Alphanumeric, Name, EmailAddress }
         public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class EndEditEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] Text m_TextComponent;
@@ -23,27 +22,16 @@ namespace UnityEngine.UI
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         bool focused;
 
-        public Text textComponent { get => m_TextComponent; set { m_TextComponent = value; UpdateLabel(); } }
         public Graphic placeholder { get; set; }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public SubmitEvent onSubmit { get => m_OnSubmit; set => m_OnSubmit = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int characterLimit { get; set; }
         public ContentType contentType { get; set; } = ContentType.Standard;
         public InputType inputType { get; set; } = InputType.Standard;
-        public CharacterValidation characterValidation { get; set; } = CharacterValidation.None;
         public LineType lineType { get; set; } = LineType.SingleLine;
-        public bool multiLine => lineType != LineType.SingleLine;
-        public bool readOnly { get; set; }
-        public bool isFocused => focused;
-        public bool wasCanceled { get; private set; }
-        public float caretBlinkRate { get; set; } = 0.85f;
-        public int caretWidth { get; set; } = 1;
-        public Color selectionColor { get; set; } = new Color(168f / 255f, 206f / 255f, 255f / 255f, 192f / 255f);
 
         /// <summary>Null is empty; a single-line field drops line breaks and tabs; the character limit cuts it.</summary>
         public string text { get => m_Text; set => SetText(value, true); }
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
 
         void SetText(string value, bool sendCallback)
         {
@@ -72,7 +60,6 @@ namespace UnityEngine.UI
             focused = false;
             m_OnEndEdit.Invoke(m_Text);
         }
-        public void ForceLabelUpdate() => UpdateLabel();
 
         public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField(); }
         public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable() && !focused) ActivateInputField(); }

@@ -45,7 +45,6 @@ namespace UnityEngine.UI
 
         public Transition transition { get; set; } = Transition.ColorTint;
         public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
-        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
         public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
 
         public bool interactable
@@ -129,7 +128,6 @@ namespace UnityEngine.UI
         public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
-        public ToggleTransition toggleTransition = ToggleTransition.Fade;
         public Graphic graphic;
         [SerializeField] ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
@@ -251,16 +249,5 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() => Members.Any(t => t.isOn);
         public IEnumerable<Toggle> ActiveToggles() => Members.Where(t => t.isOn);
         public Toggle GetFirstActiveToggle() => ActiveToggles().FirstOrDefault();
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            try
-            {
-                foreach (var t in Members) if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            }
-            finally { m_AllowSwitchOff = old; }
-        }
     }
 }

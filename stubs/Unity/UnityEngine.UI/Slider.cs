@@ -21,8 +21,6 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public RectTransform fillRect { get => m_FillRect; set { m_FillRect = value; UpdateVisuals(); } }
-        public RectTransform handleRect { get => m_HandleRect; set { m_HandleRect = value; UpdateVisuals(); } }
         public Direction direction { get => m_Direction; set { m_Direction = value; UpdateVisuals(); } }
 
         // Changing a bound or wholeNumbers re-clamps the value (and fires if that changes it), as in Unity.
@@ -112,7 +110,6 @@ namespace UnityEngine.UI
         [SerializeField] int m_NumberOfSteps;
         [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
-        public RectTransform handleRect { get => m_HandleRect; set => m_HandleRect = value; }
         public Direction direction { get; set; } = Direction.LeftToRight;
         /// <summary>In [0, 1]; with more than one step, rounded to the nearest step.</summary>
         public float value
@@ -126,7 +123,6 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
         public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        public int numberOfSteps { get => m_NumberOfSteps; set { m_NumberOfSteps = value; Set(m_Value, true); } }
         public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
@@ -155,24 +151,14 @@ namespace UnityEngine.UI
         Vector2 position;
 
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public MovementType movementType { get; set; } = MovementType.Elastic;
-        public float elasticity { get; set; } = 0.1f;
         public bool inertia { get; set; } = true;
-        public float decelerationRate { get; set; } = 0.135f;
-        public float scrollSensitivity { get; set; } = 1f;
-        public ScrollbarVisibility horizontalScrollbarVisibility { get; set; }
-        public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
-        public float horizontalScrollbarSpacing { get; set; }
-        public float verticalScrollbarSpacing { get; set; }
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         // A scene's scroll rect holds its scrollbars: on a scene object a missing one is made as its child.
         public Scrollbar horizontalScrollbar { get => SceneBar(ref m_HorizontalScrollbar, "Scrollbar Horizontal", Scrollbar.Direction.LeftToRight); set => m_HorizontalScrollbar = value; }
-        public Scrollbar verticalScrollbar { get => SceneBar(ref m_VerticalScrollbar, "Scrollbar Vertical", Scrollbar.Direction.BottomToTop); set => m_VerticalScrollbar = value; }
 
         Scrollbar SceneBar(ref Scrollbar bar, string childName, Scrollbar.Direction dir)
         {
@@ -211,7 +197,6 @@ namespace UnityEngine.UI
             if (normalizedPosition != before) m_OnValueChanged.Invoke(normalizedPosition);
         }
 
-        public virtual void StopMovement() => velocity = Vector2.zero;
         public virtual void OnInitializePotentialDrag(PointerEventData eventData) => velocity = Vector2.zero;
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }

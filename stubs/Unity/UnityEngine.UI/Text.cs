@@ -30,25 +30,14 @@ namespace UnityEngine.UI
         public virtual string text { get => m_Text; set => m_Text = value ?? string.Empty; }
         public Font font { get; set; }
         public int fontSize { get; set; } = 14;
-        public FontStyle fontStyle { get; set; } = FontStyle.Normal;
         public float lineSpacing { get; set; } = 1f;
         public bool supportRichText { get; set; } = true;
         public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
-        public bool alignByGeometry { get; set; }
-        public bool resizeTextForBestFit { get; set; }
-        public int resizeTextMinSize { get; set; } = 10;
-        public int resizeTextMaxSize { get; set; } = 40;
-        public HorizontalWrapMode horizontalOverflow { get; set; } = HorizontalWrapMode.Wrap;
-        public VerticalWrapMode verticalOverflow { get; set; } = VerticalWrapMode.Truncate;
         public float pixelsPerUnit { get { var c = canvas; return c == null ? 1f : c.scaleFactor; } }
 
         public virtual float preferredWidth => TextMeasure.Width(m_Text, fontSize, supportRichText);
         public virtual float preferredHeight => TextMeasure.Height(m_Text, fontSize, supportRichText, lineSpacing);
         public virtual float minWidth => 0;
         public virtual float minHeight => 0;
-        public virtual float flexibleWidth => -1;
-        public virtual float flexibleHeight => -1;
-
-        public override void SetNativeSize() => rectTransform.sizeDelta = new Vector2(preferredWidth, preferredHeight);
     }
 }

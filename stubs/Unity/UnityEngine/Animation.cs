@@ -79,7 +79,6 @@ namespace UnityEngine
             Sync();
             return new AnimatorStateInfo { stateName = state, normalizedTime = stateTime / StateLength };
         }
-        internal string CurrentState => state;
     }
 
     /// <summary>A legacy animation's play state: its time runs with game time (× speed) while it plays; a clip

@@ -12,21 +12,12 @@ namespace UnityEngine
     public static class Application
     {
         public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static bool isFocused => true;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static int targetFrameRate { get; set; } = 50;
-        public static bool runInBackground { get; set; }
         public static string version => "1.0";
-        public static string productName => "Program";
-        public static string companyName => "PelmeLix";
         public static string identifier => "com.pelmelix.program";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string persistentDataPath => Dir("persistent");
         public static string temporaryCachePath => Dir("cache");
-        public static string streamingAssetsPath => Path.Combine(Paths.Source, "StreamingAssets");
-        public static string dataPath => Paths.Source;
         /// <summary>The address relative URLs are resolved against; the player points it at the asset-bundle server.</summary>
         public static string absoluteURL { get; set; } = "";
         public static bool QuitRequested { get; private set; }
@@ -49,13 +40,6 @@ namespace UnityEngine
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
         public static float dpi => 320f;
-        public static bool fullScreen { get; set; } = true;
-        public static bool autorotateToPortrait { get; set; }
-        public static bool autorotateToPortraitUpsideDown { get; set; }
-        public static bool autorotateToLandscapeLeft { get; set; }
-        public static bool autorotateToLandscapeRight { get; set; }
-        public static Rect safeArea => new Rect(0, 0, width, height);
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
     }
 
     public static class PlayerPrefs
@@ -64,12 +48,8 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => values[key] = value;
         public static void SetFloat(string key, float value) => values[key] = value;
         public static void SetString(string key, string value) => values[key] = value;
-        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
         public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static bool HasKey(string key) => values.ContainsKey(key);
-        public static void DeleteKey(string key) => values.Remove(key);
-        public static void DeleteAll() => values.Clear();
         public static void Save() { }
     }
 }

@@ -21,9 +21,6 @@ namespace UnityEngine
         public static Camera main =>
             Engine.AllGameObjects().Where(g => g.activeInHierarchy && g.tag == "MainCamera")
                 .SelectMany(g => g.components).OfType<Camera>().FirstOrDefault(c => !c.destroyed && c.enabled);
-        public static Camera[] allCameras =>
-            Engine.AllGameObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Camera>()
-                .Where(c => !c.destroyed && c.enabled).ToArray();
 
         // Camera space: x right, y up, z along the view (the transform's forward), in world units.
         Vector3 ToCamera(Vector3 world) => Quaternion.Inverse(transform.rotation) * (world - transform.position);

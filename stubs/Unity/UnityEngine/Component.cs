@@ -53,7 +53,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started, startQueued, onEnableCalled;
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -128,7 +127,6 @@ namespace UnityEngine
         public bool isDone => doneWhen == null || doneWhen();
         public float progress => isDone ? 1f : progressValue;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         public event Action<AsyncOperation> completed;
         internal void Complete() => completed?.Invoke(this);
     }

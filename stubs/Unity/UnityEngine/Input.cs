@@ -9,11 +9,9 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
-        public int tapCount { get; set; }
     }
 
     public static class Input
@@ -45,21 +43,11 @@ namespace UnityEngine
 
         public static Vector3 mousePosition => current.mousePosition;
         public static Vector2 mouseScrollDelta => new Vector2(0, current.scroll);
-        public static bool mousePresent => true;
-        public static bool touchSupported => false;
-        public static bool multiTouchEnabled { get; set; }
-        public static bool anyKey => current.key != KeyCode.None || current.held[0] || current.held[1];
-        public static bool anyKeyDown => current.key != KeyCode.None;
         public static bool GetMouseButton(int button) => current.held[button];
         public static bool GetMouseButtonDown(int button) => current.held[button] && !previous.held[button];
         public static bool GetMouseButtonUp(int button) => !current.held[button] && previous.held[button];
         public static bool GetKeyDown(KeyCode key) => current.key == key;
-        public static bool GetKey(KeyCode key) => current.key == key;
-        public static bool GetKeyUp(KeyCode key) => previous.key == key && current.key != key;
         public static bool GetKeyDown(string key) => current.key.ToString().ToLowerInvariant() == key.ToLowerInvariant();
-        public static bool GetKey(string key) => GetKeyDown(key);
-        public static bool GetButtonDown(string name) => false;
-        public static bool GetButton(string name) => false;
         public static float GetAxis(string axis)
         {
             switch (axis)
@@ -70,7 +58,6 @@ namespace UnityEngine
                 default: return 0f;
             }
         }
-        public static float GetAxisRaw(string axis) => GetAxis(axis);
         public static int touchCount => current.touches.Count;
         public static Touch GetTouch(int index) => current.touches[index];
         public static Touch[] touches => current.touches.ToArray();

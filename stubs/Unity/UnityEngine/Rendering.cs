@@ -108,12 +108,10 @@ namespace UnityEngine
         Vector2 GetTextureScale(int id) => TryGet(id, Kind.Scale, out var p) ? new Vector2(p.v.x, p.v.y) : Vector2.one;
 
         public Texture mainTexture { get => GetTexture(mainTexId); set => SetTexture(mainTexId, value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset(mainTexId); set => SetTextureOffset(mainTexId, value); }
         public Vector2 mainTextureScale { get => GetTextureScale(mainTexId); set => SetTextureScale(mainTexId, value); }
 
         public void EnableKeyword(string keyword) { if (!keywords.Contains(keyword)) keywords.Add(keyword); }
         public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 
     public class Texture : Object
@@ -212,7 +210,6 @@ namespace UnityEngine
             while (weights.Count <= index) weights.Add(0f);
             weights[index] = value;
         }
-        public float GetBlendShapeWeight(int index) => index >= 0 && index < weights.Count ? weights[index] : 0f;
     }
 
     public class SpriteRenderer : Renderer

@@ -51,9 +51,6 @@ namespace UnityEngine
         }
         static bool IsText(string f) => new[] { ".txt", ".json", ".csv", ".xml", ".bytes" }.Contains(Path.GetExtension(f));
         public static T[] LoadAll<T>(string path) where T : Object => new T[0];
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest { asset = Load<T>(path) };
-        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
-        public static void UnloadAsset(Object asset) { }
     }
 
     public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }

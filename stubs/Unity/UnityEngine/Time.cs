@@ -7,14 +7,9 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1f;
         public static float deltaTime => StandIn.Engine.FrameTime * timeScale;
         public static float unscaledDeltaTime => StandIn.Engine.FrameTime;
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = StandIn.Engine.FrameTime;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float time => scaledTime;
-        public static float fixedTime => scaledTime;
         public static float unscaledTime => realTime;
-        public static float realtimeSinceStartup => realTime;
-        public static float timeSinceLevelLoad => scaledTime - sceneStart;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt) { scaledTime += dt * timeScale; realTime += dt; frameCount++; }

@@ -17,13 +17,8 @@ namespace UnityEngine
 
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera { get; set; }
-        public float planeDistance { get; set; } = 100f;
-        public bool pixelPerfect { get; set; }
-        public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
         public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int targetDisplay { get; set; }
         public float referencePixelsPerUnit { get; set; } = 100f;
 
         /// <summary>The nearest enabled canvas above this one, if any.</summary>
@@ -43,7 +38,6 @@ namespace UnityEngine
             set => ownScaleFactor = value;
         }
         public Rect pixelRect => renderMode == RenderMode.ScreenSpaceCamera && worldCamera != null ? worldCamera.pixelRect : new Rect(0, 0, Screen.width, Screen.height);
-        public static void ForceUpdateCanvases() { }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -58,13 +52,9 @@ namespace UnityEngine
     public sealed class CanvasRenderer : Component
     {
         Color color = Color.white;
-        public bool cull { get; set; }
-        public bool cullTransparentMesh { get; set; }
-        public int absoluteDepth => -1;
         public void SetColor(Color c) => color = c;
         public Color GetColor() => color;
         public void SetAlpha(float a) { var c = color; c.a = a; color = c; }
-        public float GetAlpha() => color.a;
         public void Clear() { }
     }
 
@@ -75,8 +65,6 @@ namespace UnityEngine
         public int fontSize { get; set; }
         public bool dynamic => true;
         public Material material { get; set; }
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname) { fontSize = size };
-        public static string[] GetOSInstalledFontNames() => new string[0];
     }
 
     [System.Serializable]
@@ -122,7 +110,5 @@ namespace UnityEngine
             ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
 
         public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint) => cam == null ? (Vector2)worldPoint : (Vector2)cam.WorldToScreenPoint(worldPoint);
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform elementTransform, Canvas canvas) => point;
-        public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) => rectTransform.rect;
     }
 }

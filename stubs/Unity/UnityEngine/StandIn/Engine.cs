@@ -34,7 +34,6 @@ namespace UnityEngine.StandIn
         internal static bool Filling;
         internal static bool Loading;
         public static string ActiveScene { get; internal set; } = "";
-        public static int SceneIndex { get; internal set; }
         static int deferDepth;
 
         public static IReadOnlyList<string> Logs => logs;
