@@ -387,24 +387,6 @@ namespace DG.Tweening
             if (it.end > duration) duration = it.end;
         }
         internal void AddJoin(Tween t) => AddAt(lastInsert, t);
-        internal void AddFront(Tween t)
-        {
-            if (!CanAdd(t)) return;
-            Shift(t.delay + (t.loops == -1 ? t.duration : t.FullDuration));
-            AddAt(0, t);
-        }
-        internal void Shift(float by)
-        {
-            foreach (var it in items) { it.start += by; it.end += by; }
-            duration += by;
-        }
-        internal void AddInterval(float interval) { if (active && !startupDone) duration += Math.Max(0, interval); }
-        internal void AddCallback(float at, TweenCallback callback)
-        {
-            if (!active || startupDone || callback == null) return;
-            items.Add(new Item { callback = callback, start = at, end = at });
-            if (at > duration) duration = at;
-        }
 
         float StartOf(int loop) => loopType == LoopType.Yoyo && loop % 2 == 1 ? duration : 0;
         float EndOf(int loop) => loopType == LoopType.Yoyo && loop % 2 == 1 ? 0 : duration;

@@ -6,8 +6,6 @@ using UnityEngine.StandIn;
 
 namespace UnityEngine.EventSystems
 {
-    public enum MoveDirection { Left, Up, Right, Down, None }
-
     public class EventSystem : UIBehaviour
     {
         static EventSystem current_;
@@ -117,7 +115,6 @@ namespace UnityEngine.EventSystems
         }
         public RaycastResult pointerCurrentRaycast { get; set; }
         public RaycastResult pointerPressRaycast { get; set; }
-        public List<GameObject> hovered = new List<GameObject>();
         public bool eligibleForClick { get; set; }
         public int pointerId { get; set; } = -1;
         public Vector2 position { get; set; }

@@ -42,7 +42,6 @@ namespace UnityEngine.EventSystems
             }
             return false;
         }
-        protected void RemovePointerData(PointerEventData data) => m_PointerData.Remove(data.pointerId);
         protected PointerEventData GetLastPointerEventData(int id)
         {
             GetPointerData(id, out var data, false);
@@ -52,12 +51,6 @@ namespace UnityEngine.EventSystems
         {
             var last = GetLastPointerEventData(pointerId);
             return last != null && last.pointerEnter != null;
-        }
-        protected void ClearSelection()
-        {
-            foreach (var p in m_PointerData.Values) { p.pointerEnter = null; p.hovered.Clear(); }
-            m_PointerData.Clear();
-            eventSystem?.SetSelectedGameObject(null, new BaseEventData(eventSystem));
         }
     }
 

@@ -72,7 +72,6 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
 
         [SerializeField] Sprite m_Sprite;
         [SerializeField] float m_FillAmount = 1f;
@@ -120,8 +119,6 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : BaseRaycaster
     {
-        public enum BlockingObjects { None = 0, TwoD = 1, ThreeD = 2, All = 3 }
-
         public bool ignoreReversedGraphics { get; set; } = true;
 
         Canvas canvas => (Canvas)gameObject.GetComponentNoAdd(typeof(Canvas));

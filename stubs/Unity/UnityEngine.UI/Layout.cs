@@ -7,7 +7,6 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        [SerializeField] protected TextAnchor m_ChildAlignment = TextAnchor.UpperLeft;
         public RectOffset padding { get => m_Padding; set => m_Padding = value; }
         protected RectTransform rectTransform => transform as RectTransform;
     }

@@ -77,9 +77,6 @@ namespace UnityEngine.UI
             return true;
         }
 
-        protected bool IsHighlighted() => IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-        protected bool IsPressed() => IsActive() && IsInteractable() && isPointerDown;
-
         public virtual void Select()
         {
             var es = EventSystem.Existing();
@@ -125,7 +122,6 @@ namespace UnityEngine.UI
 
     public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
-        public enum ToggleTransition { None, Fade }
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
         public Graphic graphic;

@@ -156,6 +156,5 @@ namespace UnityEngine
             var root = new GameObject(parts[0]) { isSceneObject = true };
             return parts.Length == 1 ? root : root.transform.Find(string.Join("/", parts.Skip(1))).gameObject;
         }
-        public static GameObject FindGameObjectWithTag(string tag) => Engine.AllGameObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
     }
 }

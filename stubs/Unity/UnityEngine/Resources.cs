@@ -52,6 +52,4 @@ namespace UnityEngine
         static bool IsText(string f) => new[] { ".txt", ".json", ".csv", ".xml", ".bytes" }.Contains(Path.GetExtension(f));
         public static T[] LoadAll<T>(string path) where T : Object => new T[0];
     }
-
-    public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 }

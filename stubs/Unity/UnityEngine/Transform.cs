@@ -204,7 +204,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public enum Edge { Left, Right, Top, Bottom }
         public enum Axis { Horizontal, Vertical }
 
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
@@ -229,12 +228,6 @@ namespace UnityEngine
         }
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var s = sizeDelta;
-            if (axis == Axis.Horizontal) s.x = size; else s.y = size;
-            sizeDelta = s;
-        }
         public void GetLocalCorners(Vector3[] corners) => GetLocalCorners(corners, false);
         void GetLocalCorners(Vector3[] corners, bool world)
         {

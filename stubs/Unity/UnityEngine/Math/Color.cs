@@ -52,7 +52,6 @@ namespace UnityEngine
         public static Color clear { get { return new Color(0F, 0F, 0F, 0F); } }
 
         public Color linear { get { return new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a); } }
-        public Color gamma { get { return new Color(Mathf.LinearToGammaSpace(r), Mathf.LinearToGammaSpace(g), Mathf.LinearToGammaSpace(b), a); } }
 
         public static Color Lerp(Color a, Color b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 
@@ -73,33 +72,6 @@ namespace UnityEngine
 
         public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
         public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
-
-        private static void RGBToHSVHelper(float offset, float dominantcolor, float colorone, float colortwo, out float H, out float S, out float V)
-        {
-            V = dominantcolor;
-            if (V != 0)
-            {
-                float small = colorone > colortwo ? colortwo : colorone;
-                float diff = V - small;
-                if (diff != 0)
-                {
-                    S = diff / V;
-                    H = offset + ((colorone - colortwo) / diff);
-                }
-                else
-                {
-                    S = 0;
-                    H = offset + (colorone - colortwo);
-                }
-                H /= 6;
-                if (H < 0) H += 1.0f;
-            }
-            else
-            {
-                S = 0;
-                H = 0;
-            }
-        }
 
         public static Color HSVToRGB(float H, float S, float V) { return HSVToRGB(H, S, V, true); }
 
