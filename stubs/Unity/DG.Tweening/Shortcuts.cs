@@ -1,5 +1,5 @@
-// Stand-in for DOTween's shortcut extensions (Unity is not rebuilt here): DO* tweens of a Transform,
-// Material, SpriteRenderer, Light, Camera and AudioSource.
+// Stand-in for DOTween's shortcut extensions (Unity is not rebuilt here): DO* tweens of a Transform
+// and a Material.
 using System;
 using UnityEngine;
 
@@ -56,15 +56,6 @@ namespace DG.Tweening
         public static Tweener DOFade(this Material m, float endValue, string property, float duration) => Make(m, () => m.GetColor(property).a, a => m.SetColor(property, WithAlpha(m.GetColor(property), a)), endValue, duration);
         public static Tweener DOFloat(this Material m, float endValue, string property, float duration) => Make(m, () => m.GetFloat(property), v => m.SetFloat(property, v), endValue, duration);
 
-        // ---- Light, Camera, AudioSource ----
-        public static Tweener DOFade(this AudioSource a, float endValue, float duration) => Make(a, () => a.volume, v => a.volume = v, Mathf.Clamp01(endValue), duration);
-
         internal static Color WithAlpha(Color c, float a) { c.a = a; return c; }
-    }
-
-    public static class DOTweenModuleSprite
-    {
-        public static Tweener DOColor(this SpriteRenderer s, Color endValue, float duration) => ShortcutExtensions.Make(s, () => s.color, v => s.color = v, endValue, duration);
-        public static Tweener DOFade(this SpriteRenderer s, float endValue, float duration) => ShortcutExtensions.Make(s, () => s.color.a, a => s.color = ShortcutExtensions.WithAlpha(s.color, a), endValue, duration);
     }
 }

@@ -349,10 +349,10 @@ namespace DG.Tweening
         }
     }
 
-    /// <summary>A timeline of nested tweens, intervals and callbacks; nested tweens take their start values when first reached.</summary>
+    /// <summary>A timeline of nested tweens; nested tweens take their start values when first reached.</summary>
     public sealed class Sequence : Tween
     {
-        sealed class Item { public Tween tween; public TweenCallback callback; public float start, end; }
+        sealed class Item { public Tween tween; public float start, end; }
         readonly List<Item> items = new List<Item>();
         float lastInsert, shownPos;
         int shownLoop;
@@ -419,17 +419,12 @@ namespace DG.Tweening
 
         void Sweep(float from, float to, UpdateMode mode)
         {
-            bool callbacks = mode == UpdateMode.Update;
             if (to >= from)
             {
                 foreach (var it in items.ToArray())
                 {
                     if (!active) return;
-                    if (it.callback != null)
-                    {
-                        if (callbacks && (it.start > from || (it.start == 0 && from == 0)) && it.start <= to) Fire(it.callback);
-                    }
-                    else if (it.tween.active && it.start <= to && it.end >= from)
+                    if (it.tween.active && it.start <= to && it.end >= from)
                         it.tween.DoGoto(Math.Min(to - it.start, it.end - it.start), mode);
                 }
             }
@@ -439,11 +434,7 @@ namespace DG.Tweening
                 {
                     if (!active) return;
                     var it = items[i];
-                    if (it.callback != null)
-                    {
-                        if (callbacks && it.start >= to && it.start < from) Fire(it.callback);
-                    }
-                    else if (it.tween.active && it.start <= from && it.end >= to && (it.tween.startupDone || to > it.start))
+                    if (it.tween.active && it.start <= from && it.end >= to && (it.tween.startupDone || to > it.start))
                         it.tween.DoGoto(Math.Max(0, to - it.start), mode);
                 }
             }

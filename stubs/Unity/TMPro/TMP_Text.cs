@@ -1,5 +1,5 @@
 // Stand-in for TextMesh Pro's text components and assets (Unity is not rebuilt here): TMP_Text and its UI
-// (TextMeshProUGUI) and 3D (TextMeshPro) forms hold their text, colour, size, style and alignment; no glyphs
+// (TextMeshProUGUI) and 3D (TextMeshPro) forms hold their text, colour, size and alignment; no glyphs
 // are laid out, so the preferred size is measured plainly (text length times font size times a constant).
 using System;
 using UnityEngine;
@@ -16,13 +16,6 @@ namespace TMPro
         MidlineLeft = 4097, Midline = 4098, MidlineRight = 4100, MidlineJustified = 4104, MidlineFlush = 4112, MidlineGeoAligned = 4128,
         CaplineLeft = 8193, Capline = 8194, CaplineRight = 8196, CaplineJustified = 8200, CaplineFlush = 8208, CaplineGeoAligned = 8224,
         Converted = 65535
-    }
-
-    [Flags]
-    public enum FontStyles
-    {
-        Normal = 0, Bold = 1, Italic = 2, Underline = 4, LowerCase = 8, UpperCase = 16, SmallCaps = 32,
-        Strikethrough = 64, Superscript = 128, Subscript = 256, Highlight = 512
     }
 
     public abstract class TMP_Asset : ScriptableObject

@@ -41,7 +41,7 @@ namespace UnityEngine.UI
 
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
-        bool isPointerInside, isPointerDown, hasSelection;
+        bool isPointerInside, isPointerDown;
 
         public Transition transition { get; set; } = Transition.ColorTint;
         public ColorBlock colors { get; set; } = ColorBlock.defaultColorBlock;
@@ -86,7 +86,7 @@ namespace UnityEngine.UI
 
         protected override void OnDisable()
         {
-            isPointerDown = isPointerInside = hasSelection = false;
+            isPointerDown = isPointerInside = false;
             base.OnDisable();
         }
 
@@ -94,8 +94,8 @@ namespace UnityEngine.UI
         public virtual void OnPointerUp(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) isPointerDown = false; }
         public virtual void OnPointerEnter(PointerEventData eventData) => isPointerInside = true;
         public virtual void OnPointerExit(PointerEventData eventData) => isPointerInside = false;
-        public virtual void OnSelect(BaseEventData eventData) => hasSelection = true;
-        public virtual void OnDeselect(BaseEventData eventData) => hasSelection = false;
+        public virtual void OnSelect(BaseEventData eventData) { }
+        public virtual void OnDeselect(BaseEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler

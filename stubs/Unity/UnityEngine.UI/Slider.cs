@@ -104,7 +104,6 @@ namespace UnityEngine.UI
         public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
 
-        [SerializeField] RectTransform m_HandleRect;
         [SerializeField] float m_Value;
         [SerializeField] float m_Size = 0.2f;
         [SerializeField] int m_NumberOfSteps;

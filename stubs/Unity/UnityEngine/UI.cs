@@ -1,5 +1,5 @@
 // Stand-in for the UI parts of UnityEngine itself (Unity is not rebuilt here): Canvas, CanvasGroup,
-// CanvasRenderer, RectTransformUtility, fonts and the text enums. Nothing is drawn; components hold their values,
+// CanvasRenderer, RectTransformUtility, fonts and the text anchor enum. Nothing is drawn; components hold their values,
 // a nested canvas takes its root's scale factor, and screen points map onto rects with real maths.
 using System.Linq;
 
