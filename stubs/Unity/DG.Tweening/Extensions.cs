@@ -14,8 +14,6 @@ namespace DG.Tweening
         }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { if (t != null) t.isIndependentUpdate = isIndependentUpdate; return t; }
 
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStart = action; return t; }
-
         public static Sequence Append(this Sequence s, Tween t) { s?.AddAt(s.duration, t); return s; }
         public static Sequence Join(this Sequence s, Tween t) { s?.AddJoin(t); return s; }
         public static Sequence Insert(this Sequence s, float atPosition, Tween t) { s?.AddAt(atPosition, t); return s; }

@@ -97,7 +97,6 @@ namespace UnityEngine.UI
         public virtual float preferredWidth => overrideSprite == null || pixelsPerUnit == 0 ? 0 : overrideSprite.rect.width / pixelsPerUnit;
         public virtual float preferredHeight => overrideSprite == null || pixelsPerUnit == 0 ? 0 : overrideSprite.rect.height / pixelsPerUnit;
         public virtual float minWidth => 0;
-        public virtual float minHeight => 0;
     }
 
     public abstract class BaseMeshEffect : UIBehaviour

@@ -65,5 +65,4 @@ namespace UnityEngine.UI
         public virtual void OnUpdateSelected(BaseEventData eventData) { }
         public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }
     }
-
 }

@@ -4,12 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract class LayoutGroup : UIBehaviour
-    {
-        [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        public RectOffset padding { get => m_Padding; set => m_Padding = value; }
-        protected RectTransform rectTransform => transform as RectTransform;
-    }
+    public abstract class LayoutGroup : UIBehaviour { }
 
     public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
@@ -21,9 +16,7 @@ namespace UnityEngine.UI
     public class LayoutElement : UIBehaviour
     {
         public virtual float minWidth { get; set; } = -1;
-        public virtual float minHeight { get; set; } = -1;
         public virtual float preferredWidth { get; set; } = -1;
         public virtual float preferredHeight { get; set; } = -1;
     }
-
 }

@@ -147,9 +147,6 @@ namespace UnityEngine.UI
         [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         Vector2 position;
 
-        public RectTransform content { get; set; }
-        public bool horizontal { get; set; } = true;
-        public bool vertical { get; set; } = true;
         public bool inertia { get; set; } = true;
         public Vector2 velocity { get; set; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }

@@ -38,6 +38,5 @@ namespace UnityEngine.UI
         public virtual float preferredWidth => TextMeasure.Width(m_Text, fontSize, supportRichText);
         public virtual float preferredHeight => TextMeasure.Height(m_Text, fontSize, supportRichText, lineSpacing);
         public virtual float minWidth => 0;
-        public virtual float minHeight => 0;
     }
 }

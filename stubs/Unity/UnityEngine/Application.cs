@@ -14,7 +14,6 @@ namespace UnityEngine
         public static bool isPlaying => true;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string version => "1.0";
-        public static string identifier => "com.pelmelix.program";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string persistentDataPath => Dir("persistent");
         public static string temporaryCachePath => Dir("cache");

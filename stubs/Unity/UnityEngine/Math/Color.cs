@@ -42,7 +42,6 @@ namespace UnityEngine
         }
 
         public static Color red { get { return new Color(1F, 0F, 0F, 1F); } }
-        public static Color green { get { return new Color(0F, 1F, 0F, 1F); } }
         public static Color blue { get { return new Color(0F, 0F, 1F, 1F); } }
         public static Color white { get { return new Color(1F, 1F, 1F, 1F); } }
         public static Color black { get { return new Color(0F, 0F, 0F, 1F); } }
@@ -50,8 +49,6 @@ namespace UnityEngine
         public static Color gray { get { return new Color(.5F, .5F, .5F, 1F); } }
         public static Color grey { get { return new Color(.5F, .5F, .5F, 1F); } }
         public static Color clear { get { return new Color(0F, 0F, 0F, 0F); } }
-
-        public Color linear { get { return new Color(Mathf.GammaToLinearSpace(r), Mathf.GammaToLinearSpace(g), Mathf.GammaToLinearSpace(b), a); } }
 
         public static Color Lerp(Color a, Color b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 

@@ -223,8 +223,6 @@ namespace UnityEngine
             m_Distance = 0F - Vector3.Dot(m_Normal, a);
         }
 
-        public void Flip() { m_Normal = -m_Normal; m_Distance = -m_Distance; }
-
         public void Translate(Vector3 translation) { m_Distance += Vector3.Dot(m_Normal, translation); }
         public static Plane Translate(Plane plane, Vector3 translation) { return new Plane(plane.m_Normal, plane.m_Distance + Vector3.Dot(plane.m_Normal, translation)); }
 

@@ -76,8 +76,6 @@ namespace UnityEngine
 
         public static float Dot(Vector4 a, Vector4 b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-        public static Vector4 Project(Vector4 a, Vector4 b) { return b * (Dot(a, b) / Dot(b, b)); }
-
         public static float Distance(Vector4 a, Vector4 b) { return Magnitude(a - b); }
         public static float Magnitude(Vector4 a) { return (float)Math.Sqrt(Dot(a, a)); }
         public float magnitude { get { return (float)Math.Sqrt(Dot(this, this)); } }
