@@ -1,8 +1,7 @@
-// Stand-in for DOTween's DOTween class (Unity is not rebuilt here): the defaults, generic tweens,
-// sequences and the operations on every tween; and TweenRunner, which the engine's frame loop ticks.
+// Stand-in for DOTween's DOTween class (Unity is not rebuilt here): the defaults, sequences and the
+// operations on every tween; and TweenRunner, which the engine's frame loop ticks.
 using System;
 using System.Collections.Generic;
-using DG.Tweening.Core;
 using UnityEngine;
 
 namespace DG.Tweening
@@ -20,13 +19,6 @@ namespace DG.Tweening
         public static Ease defaultEaseType = Ease.OutQuad;
         public static LoopType defaultLoopType = LoopType.Restart;
         public static float timeScale = 1f;
-
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) => new TweenerCore<float>(() => getter(), v => setter(v), endValue, duration, null);
-        public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration) => new TweenerCore<int>(() => getter(), v => setter(v), endValue, duration, null);
-        public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) => new TweenerCore<Vector2>(() => getter(), v => setter(v), endValue, duration, null);
-        public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) => new TweenerCore<Vector3>(() => getter(), v => setter(v), endValue, duration, null);
-        public static Tweener To(DOGetter<Vector4> getter, DOSetter<Vector4> setter, Vector4 endValue, float duration) => new TweenerCore<Vector4>(() => getter(), v => setter(v), endValue, duration, null);
-        public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration) => new TweenerCore<Color>(() => getter(), v => setter(v), endValue, duration, null);
 
         public static Sequence Sequence() => new Sequence();
 

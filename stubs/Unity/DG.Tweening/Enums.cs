@@ -110,9 +110,3 @@ namespace DG.Tweening
         }
     }
 }
-
-namespace DG.Tweening.Core
-{
-    public delegate T DOGetter<out T>();
-    public delegate void DOSetter<in T>(T pNewValue);
-}
