@@ -790,7 +790,7 @@ public class GARNOVO081407_Electroplating : MonoBehaviour
         scr_plugKey.ResetKey();
         HideCurrent();
         anim_placeNegativePlate[currentTab][negativePlateId].Play();
-        Invoke("ShowNextButton", Utilities.GetAnimationLength(anim_placeNegativePlate[currentTab][negativePlateId], str_placeNegativePlate[currentTab][negativePlateId]));
+        Invoke("ShowResetButton", Utilities.GetAnimationLength(anim_placeNegativePlate[currentTab][negativePlateId], str_placeNegativePlate[currentTab][negativePlateId]));
         UIManager.ShowTip(1);
     }
 

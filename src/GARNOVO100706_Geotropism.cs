@@ -216,6 +216,14 @@ public class GARNOVO100706_Geotropism : MonoBehaviour
       
     }
 
+    /// <summary>
+    /// Disables the utility UI
+    /// </summary>
+    void DiasableStopWatch()
+    {
+        UIManager.HideStopWatch();
+    }
+
     void EnablePlantWiggling()
     {
         megawave_mainStem.animate = true;

@@ -127,7 +127,7 @@ public class GARNOVO090709_Reptilia : MonoBehaviour
     /// <param name="currentTab"></param>
     private void OnTabChange(int _previousTab, int _currentTab)
     {
-        if (_currentTab < tabs.Length + 2)
+        if (_currentTab < tabs.Length + 1)
         {
             //active model number
             tabs[currentTab].LoadSelectedModel(0, false, tr_cameraLocation);

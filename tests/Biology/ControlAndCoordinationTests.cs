@@ -72,6 +72,7 @@ namespace Tests.Biology
             Assert.Equal(45f, Driver.Find("GARNOVO100706_Geotropism/Setup/Stand_Clamp").transform.eulerAngles.x, 1);
             Assert.Equal(-225f, Field<GameObject>("go_plant").GetComponent<MegaBend>().angle, 1f);
             Assert.Equal(37.5f, Field<GameObject>("go_root").GetComponent<MegaBend>().angle, 1f);
+            Assert.DoesNotContain(Driver.Texts(), t => t.path.EndsWith("go_timer(Clone)"));   // the stop watch goes a second after the turn
         }
 
         [Fact]

@@ -45,6 +45,11 @@ namespace Tests.Grade8
             Driver.Start("GARNOVO081504_Seismograph");
             Driver.Press("earthQuake");
             Assert.True(Find("anim_shake").GetComponent<Animation>().isPlaying);
+            Driver.Wait(5);
+            Assert.True(Sim.Shown("reset"));   // after the shake, the reset leads on
+            Driver.Press("reset");
+            Driver.Wait(1);
+            Assert.True(Sim.Shown("earthQuake"));   // the scene is reloaded
         }
     }
 }

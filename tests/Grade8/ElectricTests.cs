@@ -46,5 +46,16 @@ namespace Tests.Grade8
             Assert.Equal(1f, wire.GetFloat("_IsCurrentFlowing"));
             Assert.True(Driver.Find("tr_electroPlating").transform.GetChild(1).localScale.x > 0.6f);   // copper deposits on it
         }
+
+        [Fact]
+        public void CoinTabLeadsOnToItsResetAfterTheMedal()
+        {
+            Driver.Start("GARNOVO081407_Electroplating", PelmeLix.SimulationType.NonGuided, "tr_electroPlating/1.localScale=0.6,0.6,1");
+            Driver.Tab(2);
+            Driver.Wait(1);
+            Driver.Press("plugKeyInTab2");
+            Driver.Wait(45);   // the medal at half of the 80 s deposit (12 V / 1.5 V)
+            Assert.True(Sim.Shown("resetInTab2"));
+        }
     }
 }

@@ -109,10 +109,13 @@ namespace Tests.Grade9
         [InlineData("GARNOVO090713_Mammalia")]
         public void Vertebrates_EachTabShowsItsModel(string scene)
         {
-            Driver.Start(scene);
+            Driver.Start(scene, PelmeLix.SimulationType.NonGuided, "tabs.Length=3");
             Driver.Tab(2);
             Assert.False(Driver.Find("tabs[0].Models[0]").activeSelf);
             Assert.True(Driver.Find("tabs[1].Models[0]").activeSelf);
+            Driver.Tab(4);   // the platform's description tab
+            Driver.Tab(1);
+            Assert.True(Driver.Find("tabs[0].Models[0]").activeSelf);
         }
     }
 }

@@ -81,7 +81,7 @@ public class GARNOVO081504_Seismograph : MonoBehaviour
     {
         HideButton(str_earthQuake);
         anim_shake.Play();
-        Invoke("AfterCompleteDeposition", Utilities.GetAnimationLength(anim_shake, str_shake));
+        Invoke("ShowResetButton", Utilities.GetAnimationLength(anim_shake, str_shake));
         Invoke("ShowTip2", 16f);
     }
 
