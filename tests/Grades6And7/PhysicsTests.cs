@@ -1,4 +1,3 @@
-using System.Reflection;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -60,17 +59,18 @@ namespace Tests.Grades6And7
         }
 
         [Fact]
-        public void CandleDragsAlongTheTableWithinItsBounds()
+        public void CandleDragsAlongTheTableWithinItsBoundsWhileTheCameraHoldsStill()
         {
-            Driver.Start("GARNOVO071503_CandleInPlaneMirror");
-            var sim = Driver.Simulation();
-            sim.GetType().GetField("maxPositionOfCandle", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sim, 0.5f);
-            Driver.Find("tr_candleSetup").AddComponent<BoxCollider>();
-            CameraManager.isManualRotationNeeded = false; // the camera holds still while the candle is dragged
+            Driver.Start("GARNOVO071503_CandleInPlaneMirror", PelmeLix.SimulationType.NonGuided,
+                "maxPositionOfCandle=0.5", "tr_candleSetup.collider=0.2,0.2,0.2", "go_chessboard.position=3,0,0");
+            var camera = Driver.Find("Main Camera").transform;
             Driver.Drag("tr_candleSetup", 400, 50);
             var p = Driver.Find("tr_candleSetup").transform.position;
             Assert.Equal(0.5f, p.x, 3);
             Assert.Equal(0f, p.y, 3);
+            Assert.Equal(new Vector3(0, 1, -10), camera.position);   // a drag that holds an object doesn't orbit
+            Driver.Drag("go_chessboard", 300, 0);   // on empty space
+            Assert.NotEqual(0f, camera.eulerAngles.y);
         }
 
         [Fact]

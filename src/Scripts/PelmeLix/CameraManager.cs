@@ -447,7 +447,8 @@ public class CameraManager : MonoBehaviour
         Vector2 _delta = _pointerData.screenPosition - vec2_lastPointerPosition;
         vec2_lastPointerPosition = _pointerData.screenPosition;
 
-        if (!isCameraManagerRequired || !isManualRotationNeeded || isChanging)
+        // A drag that holds an object moves that object, not the camera
+        if (!isCameraManagerRequired || !isManualRotationNeeded || isChanging || _pointerData.pressingObject != null)
         {
             vec2_orbitSpeed = Vector2.zero;
             return;
