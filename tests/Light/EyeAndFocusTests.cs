@@ -22,8 +22,8 @@ namespace Tests.Light
             Driver.Start("GARNOVO101002_FocalLengthOfConcaveMirror", PelmeLix.SimulationType.NonGuided, Sun.Concat(new[] { "tr_concaveMirrorSetup.position=3,0,0",
                 "tr_concaveMirrorSetup/1/4.localPosition=-2,0,0", "tr_concaveMirrorSetup/1/1.collider=0.05,3,3", "vec_minBoundForMirror=-3,0,0", "vec_maxBoundForMirror=6,0,0" }).ToArray());
             Assert.Equal("30.00 cm", Text(" cm"));
-            Driver.Drag("tr_screenSetup/Child1/Child0", 51, 0);
-            Assert.Equal("19.91 cm", Text(" cm"));
+            Driver.Drag("tr_screenSetup/Child1/Child0", 104, 0);
+            Assert.Equal("19.99 cm", Text(" cm"));
             var ray = Driver.Find("tr_points[0]").GetComponent<LineRenderer>();
             Assert.Equal(0f, ray.GetPosition(2).y, 1);
             Driver.Wait(18);
@@ -35,8 +35,8 @@ namespace Tests.Light
         {
             Driver.Start("GARNOVO101011_FocalLengthOfConvexLens", PelmeLix.SimulationType.NonGuided, Sun.Concat(new[] { "tr_screenSetup.position=4,0,0",
                 "tr_convexLensSetup/1/4.localPosition=2,0,0", "tr_convexLensSetup/1/0.collider=0.05,3,3", "vec_minBoundForLens=-3,0,0", "vec_maxBoundForLens=6,0,0" }).ToArray());
-            Driver.Drag("tr_screenSetup/Child1/Child0", -100, 0);
-            Assert.Equal("19.72 cm", Text(" cm"));
+            Driver.Drag("tr_screenSetup/Child1/Child0", -208, 0);
+            Assert.Equal("19.99 cm", Text(" cm"));
             Assert.Equal(0f, Driver.Find("tr_points[0]").GetComponent<LineRenderer>().GetPosition(2).y, 1);
         }
 

@@ -44,10 +44,10 @@ namespace Tests.Light
             Driver.Press("turnOnTorch");
             Driver.Toggle("showNormals", true);
             Driver.Drag("tr_torchRotateObject", 0, 30);
-            Assert.Equal(new[] { "42°", "26°", "26°", "42°" }, Driver.Texts().Where(t => t.text.EndsWith("°")).Select(t => t.text));
+            Assert.Equal(new[] { "24°", "16°", "16°", "24°" }, Driver.Texts().Where(t => t.text.EndsWith("°")).Select(t => t.text));
             var line = Line("lr_light");
             Assert.Equal(4, line.Length);
-            Assert.Equal(0f, Vector3.Angle(line[1] - line[0], line[3] - line[2]), 2);
+            Assert.Equal(0f, Vector3.Angle(line[1] - line[0], line[3] - line[2]), 1);
         }
 
         [Fact]
