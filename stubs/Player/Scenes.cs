@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
 using PelmeLix;
 using UnityEngine;
@@ -142,46 +143,60 @@ namespace Player
             foreach (var v in Values) SetValue(simulation, v);
         }
 
-        /// <summary>A scene-held value, NAME=VALUE. NAME is a serialized field of the simulation, and VALUE a number, a layer
-        /// mask's bits, true/false, an enum's name, text, x,y[,z] for a vector, r,g,b[,a] for a colour, or @PATH for the scene
-        /// object of that path; or NAME is OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT the object a
-        /// field (or FIELD[i], an element) points at, or else the scene object of that name, and CHILD a child's name or
-        /// index; or OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it; or OBJECT[/CHILD…].name|layer|active|childCount,
-        /// its name, layer (by name), active state or number of children; or OBJECT[/CHILD…].FIELD, a serialized field of a
-        /// component on it; or FIELD.SUB / FIELD[i].SUB, a field of the struct or class a field (or an element) holds; or
-        /// FIELD.Length=N, the array or list that many elements long.</summary>
+        /// <summary>A scene-held value, NAME=VALUE. NAME is a serialized field of the simulation, or FIELD[i], an element of its
+        /// array or list, and VALUE a number, a layer mask's bits, true/false, an enum's name, text, x,y[,z] for a vector,
+        /// r,g,b[,a] for a colour (0-255 for a Color32), or @PATH for the scene object of that path; or FIELD.SUB, FIELD[i].SUB,
+        /// FIELD[i].SUB[j]…, a field (or an element) of the struct or class a field (or an element) holds; or ….Length=N, the
+        /// array or list that many elements long; or NAME is OBJECT[/CHILD…].position|localPosition|localScale|eulerAngles, OBJECT
+        /// the object a field (or an element, at any depth) points at, or else the scene object of that name, and CHILD a child's
+        /// name or index; or OBJECT[/CHILD…].collider=x,y,z, a box collider of that size on it; or
+        /// OBJECT[/CHILD…].name|layer|active|childCount|parent, its name, layer (by name), active state, number of children or
+        /// holder (the scene object of that name); or OBJECT[/CHILD…].FIELD, a serialized field of a component on it.</summary>
         public static void SetValue(Component sim, string assignment)
         {
             int eq = assignment.IndexOf('=');
             string name = assignment.Substring(0, eq), value = assignment.Substring(eq + 1);
-            const System.Reflection.BindingFlags Any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-            int dot = name.LastIndexOf('.');
-            string[] path = (dot < 0 ? name : name.Substring(0, dot)).Split('/');
-            int bracket = path[0].IndexOf('[');
-            string fieldName = bracket < 0 ? path[0] : path[0].Substring(0, bracket);
-            System.Reflection.FieldInfo field = null;
-            for (var t = sim.GetType(); field == null && t != null; t = t.BaseType) field = t.GetField(fieldName, Any | System.Reflection.BindingFlags.DeclaredOnly);
-            if (field == null && dot < 0) throw new ArgumentException("no field " + path[0] + " on " + sim.GetType().Name);
-            if (dot < 0) { field.SetValue(sim, Parse(value, field.FieldType)); return; }
-            if (name.EndsWith(".Length") && field != null) { Resize(sim, field, int.Parse(value)); return; }
-            var target = field == null ? GameObject.Find(path[0])
-                : bracket < 0 ? field.GetValue(sim) : ((System.Collections.IList)field.GetValue(sim))[int.Parse(path[0].Substring(bracket + 1).TrimEnd(']'))];
-            if (!(target is UnityEngine.Object))
-            {   // FIELD.SUB or FIELD[i].SUB: a member of a [Serializable] value (a struct is boxed, set and put back)
-                var sub = target.GetType().GetField(name.Substring(dot + 1), Any);
-                sub.SetValue(target, Parse(value, sub.FieldType));
-                if (bracket < 0) field.SetValue(sim, target);
-                else ((System.Collections.IList)field.GetValue(sim))[int.Parse(path[0].Substring(bracket + 1).TrimEnd(']'))] = target;
-                return;
-            }
+            if (SetMember(sim, name, value)) return;
+            int cut = name.Contains('/') ? name.IndexOf('/') : name.LastIndexOf('.');
+            if (cut < 0) throw new ArgumentException("no field " + name + " on " + sim.GetType().Name);
+            SetOnObject(GameObject.Find(name.Substring(0, cut)), name.Substring(cut + 1), value);
+        }
+
+        const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+        /// <summary>FIELD[i][.REST|/REST] on the simulation or a value it holds (a struct is boxed, set and put back); false
+        /// where FIELD is none of its fields.</summary>
+        static bool SetMember(object holder, string path, string value)
+        {
+            var m = Regex.Match(path, @"^(\w+)(?:\[(\d+)\])?(?:[./](.+))?$");
+            FieldInfo field = null;
+            for (var t = holder.GetType(); m.Success && field == null && t != null; t = t.BaseType) field = t.GetField(m.Groups[1].Value, Any | BindingFlags.DeclaredOnly);
+            if (field == null) return false;
+            var list = field.GetValue(holder) as System.Collections.IList;
+            int i = m.Groups[2].Success ? int.Parse(m.Groups[2].Value) : -1;
+            object v = i < 0 ? field.GetValue(holder) : list[i];
+            string rest = m.Groups[3].Value;
+            if (rest == "Length" && i < 0 && list != null) { Resize(holder, field, int.Parse(value)); return true; }
+            if (rest == "") v = Parse(value, i < 0 ? field.FieldType : field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType.GetGenericArguments()[0]);
+            else if (v is UnityEngine.Object o) SetOnObject(o, rest, value);
+            else if (!SetMember(v, rest, value)) throw new ArgumentException("no scene value " + path);
+            if (i < 0) field.SetValue(holder, v); else list[i] = v;
+            return true;
+        }
+
+        /// <summary>[CHILD/…/CHILD.]MEMBER of a scene object (see SetValue).</summary>
+        static void SetOnObject(UnityEngine.Object target, string name, string value)
+        {
             var tr = target as Transform ?? (target as GameObject)?.transform ?? ((Component)target).transform;
-            foreach (var child in path.Skip(1)) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
+            int dot = name.LastIndexOf('.');
+            if (dot >= 0) foreach (var child in name.Substring(0, dot).Split('/')) tr = int.TryParse(child, out int i) ? tr.GetChild(i) : tr.Find(child);
             switch (name.Substring(dot + 1))
             {
                 case "name": tr.name = value; return;
                 case "layer": tr.gameObject.layer = LayerMask.NameToLayer(value); return;
                 case "active": tr.gameObject.SetActive(value == "true"); return;
                 case "childCount": if (int.Parse(value) > 0) tr.GetChild(int.Parse(value) - 1); tr.sceneChildren = false; return;
+                case "parent": tr.SetParent((Transform)Parse("@" + value, typeof(Transform)), false); return;
             }
             // OBJECT.FIELD: a serialized field (or a value the inspector shows) of a component on that object
             var placements = new[] { "position", "localPosition", "localScale", "eulerAngles", "collider" };
@@ -206,7 +221,7 @@ namespace Player
         }
 
         /// <summary>FIELD.Length=N: the scene held N elements of the array or list that the scene rule filled with 12.</summary>
-        public static void Resize(Component sim, System.Reflection.FieldInfo field, int n)
+        public static void Resize(object sim, System.Reflection.FieldInfo field, int n)
         {
             var list = (System.Collections.IList)field.GetValue(sim);
             if (field.FieldType.IsArray)
@@ -231,7 +246,8 @@ namespace Player
             var n = s.Split(',').Select(x => float.Parse(x, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             if (t == typeof(Vector3)) return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0);
             if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
-            if (t == typeof(Color) || t == typeof(Color32)) { var c = new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1); return t == typeof(Color) ? c : (object)(Color32)c; }
+            if (t == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1);
+            if (t == typeof(Color32)) return new Color32((byte)n[0], (byte)n[1], (byte)n[2], (byte)(n.Length > 3 ? n[3] : 255));
             if (t == typeof(LayerMask)) return (LayerMask)(int)n[0];
             return System.Convert.ChangeType(n[0], t, System.Globalization.CultureInfo.InvariantCulture);
         }

@@ -71,6 +71,16 @@ namespace Tests.Chemistry10
         }
 
         [Fact]
+        public void PHStripReadsTheSolutionsLevelThatTheSceneHeld()
+        {
+            Driver.Start("GARNOVO100211_pHTestOfDifferentSolutions", PelmeLix.SimulationType.NonGuided, "pHLevels[2]=3.5");
+            Driver.Tab(3);
+            Driver.Press("testPH3");
+            Driver.Wait(15);
+            Assert.True(Sim.Shown("pH 3.5"));
+        }
+
+        [Fact]
         public void AWorldSpaceButtonNotShownYetIgnoresATouch()
         {
             Play("GARNOVO100205_MetalCarbonatesReactWithAcids", "press addDilHClInTab1;press addDilHClInTab1;wait 6");

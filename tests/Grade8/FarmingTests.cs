@@ -59,14 +59,11 @@ namespace Tests.Grade8
         [Fact]
         public void ChosenOrganismIsShownAlone()
         {
-            Driver.Start("GARNOVO080201_Microorganisms");
-            GameObject spiral = Find("go_showcase[0]"), rod = Find("go_showcase[1]");
-            spiral.name = "spiral"; rod.name = "rodShaped"; // as the scene names them, under their tab's holder
-            spiral.transform.SetParent(new GameObject("bacteria").transform);
-            rod.transform.SetParent(spiral.transform.parent);
+            Driver.Start("GARNOVO080201_Microorganisms", PelmeLix.SimulationType.NonGuided, // as the scene names them, under their tab's holder
+                "go_showcase[0].name=spiral", "go_showcase[0].parent=bacteria", "go_showcase[1].name=rodShaped", "go_showcase[1].parent=bacteria");
             Driver.Group("selectBacteria", 1);
-            Assert.True(rod.activeSelf);
-            Assert.False(spiral.activeSelf);
+            Assert.True(Find("rodShaped").activeSelf);
+            Assert.False(Find("spiral").activeSelf);
         }
         [Fact]
         public void FillStartEndSetterFollowsItsEndMarker()

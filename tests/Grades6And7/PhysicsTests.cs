@@ -155,13 +155,13 @@ namespace Tests.Grades6And7
         }
 
         [Fact]
-        public void TwelveVoltsTurnTheNeedleNinetyDegrees()
+        public void SixVoltsDeflectTheNeedleThreeSeventhsOfNinetyDegrees()
         {
-            Driver.Start("GARNOVO071405_EffectOfCurrentOnACompassNeedle");
+            Driver.Start("GARNOVO071405_EffectOfCurrentOnACompassNeedle", PelmeLix.SimulationType.NonGuided, "scr_compass.interactionType=NeedleDeflection");
             Driver.Press("plugKey");
-            Driver.Slider("voltage", 12);
+            Driver.Slider("voltage", 6);
             Driver.Wait(6);
-            Assert.Equal(270f, Driver.Find("scr_compass").transform.Find("Needle").eulerAngles.y, 1);
+            Assert.Equal(360f - 90f * 3 / 7, Driver.Find("scr_compass").transform.Find("Needle").eulerAngles.y, 1);
         }
 
         [Fact]
