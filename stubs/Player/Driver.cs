@@ -35,10 +35,11 @@ namespace Player
 
         static ParameterData Parameters => UIManager.GetParameterData();
 
+        /// <summary>A touch that moves the slider to <paramref name="value"/>: a hidden or not interactable slider ignores it.</summary>
         public static void Slider(string key, float value)
         {
-            var s = Keyed(Parameters.slider, key);
-            ((Slider)typeof(Sliders).GetField("slider", Any).GetValue(s)).value = value;
+            var slider = (Slider)typeof(Sliders).GetField("slider", Any).GetValue(Keyed(Parameters.slider, key));
+            if (slider.IsActive() && slider.IsInteractable()) slider.value = value;
             Frame();
         }
 
@@ -50,10 +51,11 @@ namespace Player
             Frame();
         }
 
+        /// <summary>A touch on the group's <paramref name="index"/>-th toggle: a hidden or not interactable group ignores it.</summary>
         public static void Group(string key, int index)
         {
-            var group = Keyed(Parameters.toggleGroup, key);
-            ToggleOf(group.toggles.Values.ElementAt(index)).isOn = true;
+            var toggle = ToggleOf(Keyed(Parameters.toggleGroup, key).toggles.Values.ElementAt(index));
+            if (!toggle.isOn) toggle.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
             Frame();
         }
 
@@ -89,11 +91,11 @@ namespace Player
             Frame();
         }
 
-        /// <summary>What a scene's UI button does: calls a public method of the simulation; or what an event of an
-        /// animation clip (art, not here) does, which calls a method by name, a private one too.</summary>
+        /// <summary>What a scene's UI button does: calls a public method of the simulation (in the launcher's scene, of
+        /// AssetBundleTrial); or what an event of an animation clip (art, not here) does, which calls a method by name, a private one too.</summary>
         public static object Call(string method, string arg = null)
         {
-            var sim = Simulation();
+            var sim = Engine.ActiveScene == Scenes.Launcher ? UnityEngine.Object.FindObjectOfType(Scenes.ProjectType("AssetBundleTrial")) : Simulation();
             var m = sim.GetType().GetMethods(Any).OrderBy(x => !x.IsPublic)
                 .Where(x => x.Name == method && x.GetParameters().Length == (arg == null ? 0 : 1)).FirstOrDefault()
                 ?? throw new ArgumentException("no method " + method + " on " + sim.GetType().Name);
@@ -119,7 +121,7 @@ namespace Player
         }
 
         public static GameObject Find(string name) =>
-            Engine.FindGameObject(name) ?? Engine.AllGameObjects().FirstOrDefault(g => g.name == name)
+            Engine.FindGameObject(name) ?? Engine.AllGameObjects().FirstOrDefault(g => ("/" + Path(g.transform)).EndsWith("/" + name))
             ?? throw new ArgumentException("no object named " + name);
 
         static Vector3 ScreenPoint(GameObject go)
@@ -128,11 +130,12 @@ namespace Player
             return new Vector3(p.x, p.y, 0);
         }
 
-        /// <summary>Mouse input: press on the object, move by (dx, dy) pixels over several frames, release.</summary>
+        /// <summary>Mouse input: the pointer reaches the object unpressed, presses, moves by (dx, dy) pixels over several frames, releases.</summary>
         public static void Drag(string name, float dx, float dy)
         {
             var p = ScreenPoint(Find(name));
             const int steps = 10;
+            Input.Enqueue(new Input.Frame { mousePosition = p });
             Input.Enqueue(new Input.Frame { mousePosition = p, held = new[] { true, false, false } });
             for (int i = 1; i <= steps; i++)
                 Input.Enqueue(new Input.Frame { mousePosition = p + new Vector3(dx, dy) * i / steps, held = new[] { true, false, false } });
@@ -144,6 +147,7 @@ namespace Player
         public static void Tap(string name)
         {
             var p = ScreenPoint(Find(name));
+            Input.Enqueue(new Input.Frame { mousePosition = p });   // the pointer reaches the point unpressed: no movement counted on the press
             Input.Enqueue(new Input.Frame { mousePosition = p, held = new[] { true, false, false } });
             Input.Enqueue(new Input.Frame { mousePosition = p });
             while (Input.PendingFrames > 0) Frame();
@@ -234,7 +238,7 @@ namespace Player
             if (line != null) sb.AppendLine("  line " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => line.GetPosition(i).ToString())));
             var liquid = go.GetComponents<Component>().OfType<LiquidVolumeAnimator>().FirstOrDefault();
             if (liquid != null) sb.AppendLine("  liquid level " + liquid.level.ToString("0.00"));
-            foreach (var a in go.GetComponents<Component>().OfType<AudioSource>().Where(a => a.isPlaying)) sb.AppendLine("  playing " + a.clip.name);
+            foreach (var a in go.GetComponents<Component>().OfType<AudioSource>().Where(a => a.isPlaying)) sb.AppendLine("  playing " + (a.clip?.name ?? "a one-shot"));
             return sb.ToString();
         }
 

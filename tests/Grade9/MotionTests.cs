@@ -121,6 +121,22 @@ namespace Tests.Grade9
         }
 
         [Fact]
+        public void FreeFall_DropAfterResetFallsAsTheFirst()
+        {
+            Driver.Start("GARNOVO091003_MotionofObjectUnderInfluenceofGravitation");
+            var stone = Driver.Find("rb_stone").transform;
+            Driver.Press("drop1");
+            Driver.Wait(0.5f);
+            float first = stone.position.y;
+            Driver.Wait(2);
+            Driver.Press("reset1");   // made kinematic: it rests again
+            Driver.Wait(1);
+            Driver.Press("drop1");
+            Driver.Wait(0.5f);
+            Assert.Equal(first, stone.position.y, 2);
+        }
+
+        [Fact]
         public void Buoyancy_DroppedCorkFloatsAtTheWater()
         {
             // Scene-held: three objects (iron, cork, bottle) and, on the cork, a float height of 1 m

@@ -51,9 +51,12 @@ namespace Tests.Light
         }
 
         [Fact]
-        public void NearerObjectMovesTheTree()
+        public void NearerObjectMovesTheTreeOnceTheSliderIsFree()
         {
             Driver.Start("GARNOVO101102_PowerOfAccommodation");
+            Driver.Slider("sliderName", 0.5f);   // locked for the rays' first 2 s: the touch is ignored
+            Assert.Equal(8f, PelmeLix.UIManager.GetParameterData().slider["sliderName"].value);
+            Driver.Wait(1);
             Driver.Slider("sliderName", 0.5f);
             Assert.Equal(1.356f, Driver.Find("Tree").transform.position.x, 2);
         }

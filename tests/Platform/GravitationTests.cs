@@ -21,6 +21,7 @@ namespace Tests.Platform
         public void SlidersSetTheForceAndMoveTheSpheres(SimulationType mode)
         {
             Assert.True(Driver.Start(Scene, mode));
+            Driver.Wait(1);   // Guided shows its sliders after the intro
             Driver.Slider("massOfA", 10);
             Driver.Slider("massOfB", 10);
             Driver.Slider("distance", 1);

@@ -23,16 +23,17 @@ namespace UnityEngine
         internal Vector3 force, acceleration, impulse, velocityChange, torque, angularImpulse;
 
         // A scene's body rests where the scene put it (on the scene's floor and tables, which are not held here)
-        // until the code moves it: a force, a velocity, or turning its gravity or kinematic state.
+        // until the code moves it: a force, a velocity or spin, or turning its gravity or kinematic state.
         internal bool awake;
-        Vector3 m_Velocity;
+        Vector3 m_Velocity, m_AngularVelocity;
         bool m_UseGravity = true, m_IsKinematic;
         public Vector3 velocity { get => m_Velocity; set { m_Velocity = value; awake = true; } }
-        public Vector3 angularVelocity { get; set; }
+        public Vector3 angularVelocity { get => m_AngularVelocity; set { m_AngularVelocity = value; awake = true; } }
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public bool useGravity { get => m_UseGravity; set { m_UseGravity = value; awake = true; } }
-        public bool isKinematic { get => m_IsKinematic; set { m_IsKinematic = value; awake = true; } }
+        // A body made kinematic stops: released again, it starts from rest, as in Unity.
+        public bool isKinematic { get => m_IsKinematic; set { m_IsKinematic = value; awake = true; if (value) m_Velocity = m_AngularVelocity = Vector3.zero; } }
         public RigidbodyConstraints constraints { get; set; }
         internal const float angularDrag = 0.05f, maxAngularVelocity = 7f;
         public Vector3 position { get => transform.position; set => transform.position = value; }
