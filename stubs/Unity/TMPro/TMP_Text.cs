@@ -45,10 +45,6 @@ namespace TMPro
         float Height(string s) => s == null || s.Length == 0 ? 0 : TextMeasure.Height(s, fontSize, richText, 1f + lineSpacing / 100f) + margin.y + margin.w;
         public float preferredWidth => Width(m_text);
         public float preferredHeight => Height(m_text);
-        public Vector2 GetPreferredValues() => new Vector2(preferredWidth, preferredHeight);
-        public Vector2 GetPreferredValues(string text) => new Vector2(Width(text), Height(text));
-        public Vector2 GetPreferredValues(float width, float height) => GetPreferredValues();
-        public Vector2 GetPreferredValues(string text, float width, float height) => GetPreferredValues(text);
     }
 
     public class TextMeshProUGUI : TMP_Text { }

@@ -36,14 +36,6 @@ namespace UnityEngine.UI
         public virtual void SetVerticesDirty() { }
 
         // Unity fades the canvas renderer's colour (not the graphic's); nothing is drawn, so it takes it at once.
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
-        public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB)
-        {
-            var c = canvasRenderer.GetColor();
-            if (useRGB) { c.r = targetColor.r; c.g = targetColor.g; c.b = targetColor.b; }
-            if (useAlpha) c.a = targetColor.a;
-            canvasRenderer.SetColor(c);
-        }
         public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
 
         /// <summary>Whether a raycast at the point may hit this graphic: no CanvasGroup above blocks raycasts.</summary>

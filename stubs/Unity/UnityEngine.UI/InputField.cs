@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI's InputField (Unity is not rebuilt here): an input field holds its text (shown in
-// its text component) and fires onValueChanged when it changes, onEndEdit when editing ends.
+// its text component) and fires onValueChanged when it changes.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -11,18 +11,14 @@ namespace UnityEngine.UI
         public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
         public enum InputType { Standard, AutoCorrect, Password }
         public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
 
         [SerializeField] Text m_TextComponent;
         [SerializeField] protected string m_Text = string.Empty;
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] SubmitEvent m_OnSubmit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         bool focused;
 
         public Graphic placeholder { get; set; }
-        public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
         public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public int characterLimit { get; set; }
         public ContentType contentType { get; set; } = ContentType.Standard;
@@ -52,12 +48,10 @@ namespace UnityEngine.UI
         }
 
         public void ActivateInputField() { if (IsActive() && IsInteractable()) focused = true; }
-        /// <summary>Ends editing: onEndEdit gets the text.</summary>
         public void DeactivateInputField()
         {
             if (!focused) return;
             focused = false;
-            m_OnEndEdit.Invoke(m_Text);
         }
 
         public virtual void OnPointerClick(PointerEventData eventData) { if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField(); }

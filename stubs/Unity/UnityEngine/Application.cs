@@ -30,7 +30,6 @@ namespace UnityEngine
         }
         public static void Quit() { QuitRequested = true; Engine.Log("log: Application.Quit"); quitting?.Invoke(); }
         public static void Quit(int exitCode) => Quit();
-        public static void OpenURL(string url) => Engine.Log("log: OpenURL " + url);
         internal static void ResetQuit() => QuitRequested = false;
     }
 

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Debug (Unity is not rebuilt here): log lines go to the player's output.
-using System;
 using UnityEngine.StandIn;
 
 namespace UnityEngine
@@ -12,7 +11,5 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Engine.Log("error: " + message);
         public static void LogError(object message, Object context) => LogError(message);
-        public static void LogException(Exception exception) => Engine.Report(exception, "Debug.LogException");
-        public static void LogException(Exception exception, Object context) => LogException(exception);
     }
 }

@@ -43,8 +43,6 @@ namespace UnityEngine
         public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
 
-        public Matrix4x4 localToWorldMatrix => parentTransform == null ? Matrix4x4.TRS(localPos, localRot, localScl) : parentTransform.localToWorldMatrix * Matrix4x4.TRS(localPos, localRot, localScl);
-
         public Vector3 TransformPoint(Vector3 p)
         {
             var v = localPos + localRot * Vector3.Scale(localScl, p);
@@ -228,7 +226,6 @@ namespace UnityEngine
         }
         public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
 
-        public void GetLocalCorners(Vector3[] corners) => GetLocalCorners(corners, false);
         void GetLocalCorners(Vector3[] corners, bool world)
         {
             var r = rect;

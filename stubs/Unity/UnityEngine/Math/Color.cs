@@ -15,32 +15,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; this.a = 1.0F; }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return r;
-                    case 1: return g;
-                    case 2: return b;
-                    case 3: return a;
-                    default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: r = value; break;
-                    case 1: g = value; break;
-                    case 2: b = value; break;
-                    case 3: a = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Color index(" + index + ")!");
-                }
-            }
-        }
-
         public static Color red { get { return new Color(1F, 0F, 0F, 1F); } }
         public static Color blue { get { return new Color(0F, 0F, 1F, 1F); } }
         public static Color white { get { return new Color(1F, 1F, 1F, 1F); } }
@@ -70,49 +44,6 @@ namespace UnityEngine
         public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
         public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
 
-        public static Color HSVToRGB(float H, float S, float V) { return HSVToRGB(H, S, V, true); }
-
-        public static Color HSVToRGB(float H, float S, float V, bool hdr)
-        {
-            Color retval = white;
-            if (S == 0)
-            {
-                retval.r = V; retval.g = V; retval.b = V;
-            }
-            else if (V == 0)
-            {
-                retval.r = 0; retval.g = 0; retval.b = 0;
-            }
-            else
-            {
-                retval.r = 0; retval.g = 0; retval.b = 0;
-                float hToFloor = H * 6.0f;
-                int temp = (int)Math.Floor(hToFloor);
-                float t = hToFloor - temp;
-                float var1 = V * (1 - S);
-                float var2 = V * (1 - S * t);
-                float var3 = V * (1 - S * (1 - t));
-                switch (temp)
-                {
-                    case 0: retval.r = V; retval.g = var3; retval.b = var1; break;
-                    case 1: retval.r = var2; retval.g = V; retval.b = var1; break;
-                    case 2: retval.r = var1; retval.g = V; retval.b = var3; break;
-                    case 3: retval.r = var1; retval.g = var2; retval.b = V; break;
-                    case 4: retval.r = var3; retval.g = var1; retval.b = V; break;
-                    case 5: retval.r = V; retval.g = var1; retval.b = var2; break;
-                    case 6: retval.r = V; retval.g = var3; retval.b = var1; break;
-                    case -1: retval.r = V; retval.g = var1; retval.b = var2; break;
-                }
-                if (!hdr)
-                {
-                    retval.r = Mathf.Clamp01(retval.r);
-                    retval.g = Mathf.Clamp01(retval.g);
-                    retval.b = Mathf.Clamp01(retval.b);
-                }
-            }
-            return retval;
-        }
-
         public override bool Equals(object other) { return other is Color c && Equals(c); }
         public bool Equals(Color other) { return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a); }
         public override int GetHashCode() { return ((Vector4)this).GetHashCode(); }
@@ -136,32 +67,6 @@ namespace UnityEngine
         public byte a;
 
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-
-        public byte this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return r;
-                    case 1: return g;
-                    case 2: return b;
-                    case 3: return a;
-                    default: throw new IndexOutOfRangeException("Invalid Color32 index(" + index + ")!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: r = value; break;
-                    case 1: g = value; break;
-                    case 2: b = value; break;
-                    case 3: a = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Color32 index(" + index + ")!");
-                }
-            }
-        }
 
         private static byte ToByte(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
 

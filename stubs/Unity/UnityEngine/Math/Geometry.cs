@@ -106,14 +106,6 @@ namespace UnityEngine
             center = min + extents;
         }
 
-        public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.center - bounds.extents);
-            Encapsulate(bounds.center + bounds.extents);
-        }
-
         public bool Contains(Vector3 point)
         {
             Vector3 mn = min, mx = max;
@@ -126,37 +118,7 @@ namespace UnityEngine
             return new Vector3(Mathf.Clamp(point.x, mn.x, mx.x), Mathf.Clamp(point.y, mn.y, mx.y), Mathf.Clamp(point.z, mn.z, mx.z));
         }
 
-        public bool IntersectRay(Ray ray)
-        {
-            float distance;
-            return IntersectRay(ray, out distance);
-        }
-
         // Slab method; distance is where the ray enters the box (negative when the origin is inside).
-        public bool IntersectRay(Ray ray, out float distance)
-        {
-            Vector3 o = ray.origin, d = ray.direction, mn = min, mx = max;
-            float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            for (int i = 0; i < 3; i++)
-            {
-                if (Math.Abs(d[i]) < 1e-12F)
-                {
-                    if (o[i] < mn[i] || o[i] > mx[i]) { distance = 0F; return false; }
-                }
-                else
-                {
-                    float inv = 1F / d[i];
-                    float t1 = (mn[i] - o[i]) * inv, t2 = (mx[i] - o[i]) * inv;
-                    if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-                    if (t1 > tmin) tmin = t1;
-                    if (t2 < tmax) tmax = t2;
-                    if (tmin > tmax) { distance = 0F; return false; }
-                }
-            }
-            if (tmax < 0F) { distance = 0F; return false; }
-            distance = float.IsNegativeInfinity(tmin) ? 0F : tmin;
-            return true;
-        }
 
         public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
         public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }

@@ -7,20 +7,6 @@ namespace UnityEngine
     {
         private const int DefaultSeed = 12345;
         private static System.Random rng = new System.Random(DefaultSeed);
-        private static int seedValue = DefaultSeed;
-
-        public static void InitState(int seed)
-        {
-            seedValue = seed;
-            rng = new System.Random(seed);
-        }
-
-        [Obsolete("Deprecated. Use InitState() function or Random.state property instead.")]
-        public static int seed
-        {
-            get { return seedValue; }
-            set { InitState(value); }
-        }
 
         // Uniform in [0, 1], both ends inclusive, like Unity.
         public static float value { get { return rng.Next(0, (1 << 24) + 1) / (float)(1 << 24); } }
@@ -87,24 +73,5 @@ namespace UnityEngine
             }
         }
 
-        public static Color ColorHSV() { return ColorHSV(0f, 1f, 0f, 1f, 0f, 1f, 1f, 1f); }
-        public static Color ColorHSV(float hueMin, float hueMax) { return ColorHSV(hueMin, hueMax, 0f, 1f, 0f, 1f, 1f, 1f); }
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax)
-        {
-            return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, 0f, 1f, 1f, 1f);
-        }
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax)
-        {
-            return ColorHSV(hueMin, hueMax, saturationMin, saturationMax, valueMin, valueMax, 1f, 1f);
-        }
-        public static Color ColorHSV(float hueMin, float hueMax, float saturationMin, float saturationMax, float valueMin, float valueMax, float alphaMin, float alphaMax)
-        {
-            float h = Mathf.Lerp(hueMin, hueMax, value);
-            float s = Mathf.Lerp(saturationMin, saturationMax, value);
-            float v = Mathf.Lerp(valueMin, valueMax, value);
-            Color result = Color.HSVToRGB(h, s, v, true);
-            result.a = Mathf.Lerp(alphaMin, alphaMax, value);
-            return result;
-        }
     }
 }

@@ -140,35 +140,6 @@ namespace UnityEngine
 
         public static float Dot(Vector3 lhs, Vector3 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z; }
 
-        public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-        {
-            float sqrMag = Dot(planeNormal, planeNormal);
-            if (sqrMag < Mathf.Epsilon) return vector;
-            float dot = Dot(vector, planeNormal);
-            return new Vector3(vector.x - planeNormal.x * dot / sqrMag, vector.y - planeNormal.y * dot / sqrMag, vector.z - planeNormal.z * dot / sqrMag);
-        }
-
-        public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent)
-        {
-            normal = Normalize(normal);
-            if (normal == zero) normal = forward;
-            tangent = Normalize(ProjectOnPlane(tangent, normal));
-            if (tangent == zero)
-            {
-                tangent = Cross(normal, right);
-                if (tangent.sqrMagnitude < kEpsilon) tangent = Cross(normal, up);
-                tangent = Normalize(tangent);
-            }
-        }
-
-        public static void OrthoNormalize(ref Vector3 normal, ref Vector3 tangent, ref Vector3 binormal)
-        {
-            OrthoNormalize(ref normal, ref tangent);
-            Vector3 b = ProjectOnPlane(ProjectOnPlane(binormal, normal), tangent);
-            b = Normalize(b);
-            binormal = b == zero ? Cross(normal, tangent) : b;
-        }
-
         public static float Angle(Vector3 from, Vector3 to)
         {
             float denominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
