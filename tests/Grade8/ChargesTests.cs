@@ -10,7 +10,7 @@ namespace Tests.Grade8
         static GameObject Find(string name) => Driver.Find(name);
 
         [Fact]
-        public void RubbedRefillPullsOnlyAsManyPapersAsTheRubTimeAllows()
+        public void RubbedRefillPullsOnlyAsManyPapersAsTheRubTimeAllowsAgainAfterAReset()
         {
             Driver.Start("GARNOVO081501_ChargingbyRubbing");
             Driver.Slider("rubTime1", 1);
@@ -19,6 +19,15 @@ namespace Tests.Grade8
             Assert.Equal(new Vector3(2.2f, 0.15f, 0), Find("col_bodies[0]").transform.parent.position);
             Assert.True(Find("rb_papers[1]").GetComponent<Rigidbody>().velocity.x > 0);
             Assert.Equal(0f, Find("rb_papers[2]").GetComponent<Rigidbody>().velocity.x);
+            // the reset lays the papers down again: a second rub brings them where the first did
+            var paper = Find("rb_papers[0]").transform;
+            Driver.Wait(1.5f);
+            Vector3 first = paper.position;
+            Driver.Press("reset1");
+            Driver.Wait(0.5f);
+            Driver.Press("rub1");
+            Driver.Wait(6);
+            Assert.Equal(first.y, paper.position.y, 2);
         }
 
         [Fact]

@@ -121,18 +121,26 @@ namespace Tests.Grade9
         }
 
         [Fact]
-        public void FreeFall_DropAfterResetFallsAsTheFirst()
+        public void FreeFall_DropAfterResetAndSlowMotionDropFallAsTheFirst()
         {
             Driver.Start("GARNOVO091003_MotionofObjectUnderInfluenceofGravitation");
             var stone = Driver.Find("rb_stone").transform;
             Driver.Press("drop1");
             Driver.Wait(0.5f);
             float first = stone.position.y;
+            string timer = Text("text_timerStone");
             Driver.Wait(2);
             Driver.Press("reset1");   // made kinematic: it rests again
             Driver.Wait(1);
             Driver.Press("drop1");
             Driver.Wait(0.5f);
+            Assert.Equal(first, stone.position.y, 2);
+            Driver.Wait(2);
+            Driver.Press("reset1");
+            Driver.Wait(1);
+            Driver.Press("slomoDrop1");   // time scale 0.2: the same fall, five times slower
+            Driver.Wait(2.6f);
+            Assert.Equal(timer, Text("text_timerStone"));
             Assert.Equal(first, stone.position.y, 2);
         }
 

@@ -32,8 +32,10 @@ namespace UnityEngine
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
         public bool useGravity { get => m_UseGravity; set { m_UseGravity = value; awake = true; } }
-        // A body made kinematic stops: released again, it starts from rest, as in Unity.
-        public bool isKinematic { get => m_IsKinematic; set { m_IsKinematic = value; awake = true; if (value) m_Velocity = m_AngularVelocity = Vector3.zero; } }
+        // A body made kinematic stops: released in a later frame, it starts from rest, as in Unity; released in the
+        // same frame (Unity's way of clearing its motion), it rests again as the scene held it.
+        int kinematicFrame = -1;
+        public bool isKinematic { get => m_IsKinematic; set { m_IsKinematic = value; if (value) { m_Velocity = m_AngularVelocity = Vector3.zero; kinematicFrame = Time.frameCount; } awake = kinematicFrame != Time.frameCount; } }
         public RigidbodyConstraints constraints { get; set; }
         internal const float angularDrag = 0.05f, maxAngularVelocity = 7f;
         public Vector3 position { get => transform.position; set => transform.position = value; }

@@ -127,14 +127,19 @@ namespace UnityEngine.StandIn
         }
 
         // ---- frame ----
+        static float fixedTime;
         public static void Step()
         {
             Time.Advance(FrameTime);
             try { BeforeFrame?.Invoke(); } catch (Exception e) { Report(e, "input"); }
             Input.BeginFrame();
             RunStarts();
-            ForEachBehaviour("FixedUpdate");
-            try { PhysicsTick?.Invoke(Time.fixedDeltaTime); } catch (Exception e) { Report(e, "physics"); }
+            // As Unity's fixed loop: a FixedUpdate and a physics step for each fixedDeltaTime of game time.
+            for (fixedTime += Time.deltaTime; fixedTime >= Time.fixedDeltaTime - 1e-6f; fixedTime -= Time.fixedDeltaTime)
+            {
+                ForEachBehaviour("FixedUpdate");
+                try { PhysicsTick?.Invoke(Time.fixedDeltaTime); } catch (Exception e) { Report(e, "physics"); }
+            }
             RunStarts();
             ForEachBehaviour("Update");
             StepCoroutines(false);
