@@ -72,6 +72,11 @@ public class GARNOVO101307_CircConducMagntField : MonoBehaviour {
 		}
 	}
 
+	void OnDestroy ()
+	{
+		UIManager.OnParametersChange -= OnParameterChange;
+	}
+
 	private void OnTabChange(int _prevTab, int _currentTab)
 	{
 		StopAllCoroutines ();
