@@ -109,6 +109,17 @@ namespace Tests.Grade10
         }
 
         [Fact]
+        public void GeneratorLeftPausedCanBePausedAgainOnReturn()
+        {
+            Driver.Start("GARNOVO101312_ElectricACGenerator");
+            Driver.Tab(2);
+            Driver.Press("pause");
+            Driver.Tab(1);
+            Driver.Tab(2);
+            Assert.True(Sim.Shown("pause"));
+        }
+
+        [Fact]
         public void FlippingTheMagnetTurnsIt()
         {
             Driver.Start("GARNOVO101310_ElectroMagneticInductionMagnet");

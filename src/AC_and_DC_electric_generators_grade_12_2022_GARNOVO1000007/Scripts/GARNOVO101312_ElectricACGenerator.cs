@@ -68,6 +68,7 @@ public class GARNOVO101312_ElectricACGenerator : MonoBehaviour
         parameter.slider[key_MagneticStrength].value = 1;
         parameter.slider[key_coilTurnes].value = 3;
         parameter.worldSpaceButton["play"].Disable();
+        parameter.worldSpaceButton["pause"].Enable();
         OnMagnetChange();
         OnCoilChange();
         OnSpeedChange();
