@@ -209,6 +209,7 @@ public class GARNOVO100409_ReactionOfEthanoicAcidWithBases : MonoBehaviour
     private void SetInitialParameters()
     {
         initialFadeOfLiquidInReactionTestube = mr_liquidInReactionTestTube.sharedMaterial.GetFloat(volumeFade);
+        col_initialLiquidInTestTube = mr_liquidInReactionTestTube.sharedMaterial.color;
         vec_initialScaleOfSolute = tr_solute.localScale;
         vec_finalScaleOfSolute = new Vector3(0f, 0f, 0f);
         vec_initialPositionOfDropper = tr_dropper.localPosition;
