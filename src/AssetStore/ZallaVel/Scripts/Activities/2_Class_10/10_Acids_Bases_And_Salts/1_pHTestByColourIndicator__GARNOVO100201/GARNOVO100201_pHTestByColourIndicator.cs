@@ -227,6 +227,7 @@ public class GARNOVO100201_pHTestByColourIndicator : MonoBehaviour
 		StopAllParticleSystems();
 
 		StopAllCoroutines();
+		CancelInvoke("ChangeLiquidLevelInstantly");
 		
 		currentTest = -1;
 		
