@@ -42,6 +42,7 @@ public class AssetBundleHandler : MonoBehaviour {
                 }
             }
         }
+        StartCoroutine(DownloadAssetBundle());
     }
 
     IEnumerator DownloadAssetBundle() {
