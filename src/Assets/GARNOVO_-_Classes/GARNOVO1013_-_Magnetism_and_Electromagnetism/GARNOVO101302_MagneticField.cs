@@ -105,7 +105,8 @@ public class GARNOVO101302_MagneticField : MonoBehaviour
     #region POUR IRON DUST
     void OnPointerDown(PointerData _ptrData)
     {
-        if (_ptrData.pressingObject != null && _ptrData.pressingObject.name == "BottleIron")
+        if (_ptrData.pressingObject != null && _ptrData.pressingObject.name == "BottleIron"
+            && tr_bottleIron.Find("IronFilingLabel").gameObject.activeSelf)
             PerformTask();
     }
 
