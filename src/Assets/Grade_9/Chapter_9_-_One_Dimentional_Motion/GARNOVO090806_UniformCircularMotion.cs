@@ -141,7 +141,7 @@ public class GARNOVO090806_UniformCircularMotion : MonoBehaviour
         tr_stonePivot.position = vec_initialPositionOfStonePivot;
         tr_stonePivot.localRotation = Quaternion.identity;
 
-        tr_stone.position = vec_initialPositionOfStone;
+        tr_stone.localPosition = vec_initialPositionOfStone;
         tr_stone.localRotation = Quaternion.identity;
         
         isStoneReleased = false;
