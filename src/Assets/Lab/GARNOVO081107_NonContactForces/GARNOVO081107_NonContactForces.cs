@@ -486,7 +486,7 @@ public class GARNOVO081107_NonContactForces : MonoBehaviour
 
     if(_dist < 1.8f && _dist > _thresholdMin)
     {
-      col_magnet1.attachedRigidbody.AddForce( Vector3.right * magForce / _dist);
+      col_magnet1.attachedRigidbody.AddForce( Vector3.right * magForce / _dist * Time.deltaTime, ForceMode.Impulse);
     }
 
 
@@ -520,7 +520,7 @@ public class GARNOVO081107_NonContactForces : MonoBehaviour
     
     RaycastHit _hit;
     //Send ray to check for collider
-    if(Physics.Raycast(_ray, out _hit) && Input.GetMouseButtonDown(0))
+    if(Physics.Raycast(_ray, out _hit) && _hit.collider == col_magnet2 && Input.GetMouseButtonDown(0))
     {
       isDragging = true;
       SignifierControl(false);
@@ -648,6 +648,7 @@ public class GARNOVO081107_NonContactForces : MonoBehaviour
     col_pencil1.transform.rotation = tr_pen1Spawn.rotation;
     col_pencil2.transform.rotation = tr_pen2Spawn.rotation;
     col_pencil3.transform.rotation = tr_pen3Spawn.rotation;
+    col_magnet1.attachedRigidbody.isKinematic = false;
     col_magnet1.attachedRigidbody.velocity = Vector3.zero;
     col_pencil1.attachedRigidbody.velocity = Vector3.zero;
     col_pencil2.attachedRigidbody.velocity = Vector3.zero;
@@ -866,7 +867,7 @@ public class GARNOVO081107_NonContactForces : MonoBehaviour
   //Method to add continuous gravitational force
   void GravForces()
   {
-    rb_bodies[parameter.toggleGroup[str_toggleObject3].selected].AddForce(Vector3.up * -9.8f * parameter.slider[str_gravForce].value * parameter.slider[str_gravForce].value);
+    rb_bodies[parameter.toggleGroup[str_toggleObject3].selected].AddForce(Vector3.up * -9.8f * parameter.slider[str_gravForce].value * parameter.slider[str_gravForce].value * Time.deltaTime, ForceMode.Impulse);
   }
 
 
