@@ -103,6 +103,7 @@ public class GARNOVO090803_Car : MonoBehaviour {
 		numberOfRearWheels = tr_rearwheels.Length;
 
 		vec_initialPosition = transform.position;
+		vec_previousPosition = vec_initialPosition;
 		vec_intialPostionOfDistanceCoveredText = tr_distanceCoveredText.position;
 	}
 
