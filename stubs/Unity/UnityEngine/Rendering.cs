@@ -116,7 +116,7 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public Texture() { }
+        protected Texture() { }
     }
 
     public class Texture2D : Texture

@@ -40,11 +40,12 @@ public class GARNOVO100603_Chest : MonoBehaviour
 
     void RemoveTextureForRightLung()
     {
-        mr_rightLung.material.mainTexture = new Texture();
+        mr_rightLung.material.mainTexture = null;
     }
 
     public void Enable()
     {
+        CancelInvoke(nameof(DisableSupprtingGameObjects));
         Utilities.CancelExecution(cr_fadeInOut);
         cr_fadeInOut = Utilities.MakeOpaque(mr_objectsToFadeInOut, 1f);
         ControlCameraAndViewCube();
