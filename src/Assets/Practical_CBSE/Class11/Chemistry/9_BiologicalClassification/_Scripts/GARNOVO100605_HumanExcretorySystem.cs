@@ -146,7 +146,7 @@ public class GARNOVO100605_HumanExcretorySystem : MonoBehaviour
                             mr_toTransparent.Add(mr_tab1[i]);
                         }
                     }
-                    mr_toTransparent.Add(mr_tab1[4]);
+                    mr_toOpaque.Add(mr_tab1[4]);
                     mr_toTransparent.Add(mr_tab1[5]);
                     break;
             }
