@@ -275,7 +275,8 @@ public class GARNOVO100311_ChemicalPropertyMetalSalts : MonoBehaviour {
 
     private void ResetSimulation() {
         tr_nail.position = vec3_initialNailPos;
-        tr_nail.eulerAngles = tr_copper.eulerAngles = vec3_initialNailRotate;
+        tr_nail.eulerAngles = vec3_initialNailRotate;
+        tr_copper.eulerAngles = vec3_initialCopperRotate;
         tr_copper.position = vec3_initialCopperPos;
 
         // Set liquid color.
