@@ -34,6 +34,16 @@ namespace Tests.Grade9
         }
 
         [Fact]
+        public void BoilingPoint_ResetShowsOnceTheWaterHasBoiledAway()
+        {
+            Driver.Start("GARNOVO090112_BoilingPointOfWaterAndMeltingPointOfIce");
+            Driver.Press("heat");
+            Driver.Wait(190);
+            Assert.Contains("waterMessage2", Texts());
+            Assert.Contains("reset", Texts());
+        }
+
+        [Fact]
         public void Sublimation_HeatingShrinksTheSalt()
         {
             Driver.Start("GARNOVO090113_Sublimation");

@@ -367,6 +367,7 @@ public class GARNOVO090112_BoilingPointOfWaterAndMeltingPointOfIce : MonoBehavio
 				ps_smoke.Stop();
 
 				UIManager.ShowTip(4);
+				ShowButton(str_reset);
 			}
 		}
 	}
