@@ -154,7 +154,7 @@ public class GARNOVO080103_Sowing : MonoBehaviour
         //tracSow rotation
         tw_tracSowLift = go_tracConnector.transform.DOLocalRotate(new Vector3(0, 35f, 0f), 1f);
         //tractor vibration
-        tw_chassisVibration = tr_chassis.DOLocalMoveZ(0.5f, 0.1f).SetLoops(-1, LoopType.Incremental).Play();
+        tw_chassisVibration = tr_chassis.DOLocalMoveZ(0.5f, 0.1f).SetLoops(-1, LoopType.Yoyo).Play();
         tw_wheelTurn[0] = tr_frontWheelShafts[0].DOLocalRotate(new Vector3(0, 0, -60), 0.5f);
         tw_wheelTurn[1] = tr_frontWheelShafts[1].DOLocalRotate(new Vector3(0, 0, -60), 0.5f);
         //to fill .ploughed area
