@@ -50,6 +50,11 @@ public class FloatingWindow : Parameters
 
     public void SetImage(Sprite _image)
     {
+        if (imageSize.x <= 0f)
+        {
+            SetInitialImage(_image);
+            return;
+        }
         transform.GetComponent<Image>().sprite = _image;
         Vector2 size = new Vector2(transform.GetComponent<Image>().preferredWidth, transform.GetComponent<Image>().preferredHeight);
 
