@@ -51,7 +51,7 @@ public class Cell : MonoBehaviour
         yield return new WaitForSeconds(0.3f);
 
         Quaternion _startRotation = tr_battery.localRotation;
-        Quaternion _endRotation = tr_battery.localEulerAngles.x == 90? Quaternion.Euler(270, -90, -90) : Quaternion.Euler(90, -90, -90);
+        Quaternion _endRotation = Quaternion.Angle(_startRotation, Quaternion.Euler(90, -90, -90)) < Quaternion.Angle(_startRotation, Quaternion.Euler(270, -90, -90))? Quaternion.Euler(270, -90, -90) : Quaternion.Euler(90, -90, -90);
 
         isBatteryRotate = !isBatteryRotate; //changed here so that we can get the opposite value on calling RotateBattery because of delay in coroutine
         float _t = 0f;
@@ -78,7 +78,7 @@ public class Cell : MonoBehaviour
         transform.GetChild(0).GetComponent<Renderer>().enabled = false;  
         transform.GetChild(1).GetComponent<Renderer>().enabled = false;
 
-        if(transform.GetChild(2) != null)
+        if(transform.childCount > 2)
         {
             transform.GetChild(2).GetComponent<Renderer>().enabled = false;
         }
@@ -89,7 +89,7 @@ public class Cell : MonoBehaviour
         transform.GetChild(0).GetComponent<Renderer>().enabled = true;  
         transform.GetChild(1).GetComponent<Renderer>().enabled = true;
 
-        if(transform.GetChild(2) != null)
+        if(transform.childCount > 2)
         {
             transform.GetChild(2).GetComponent<Renderer>().enabled = true;
         }
