@@ -8,15 +8,16 @@ namespace Tests.Grades6And7
     public class ChemistryTests
     {
         [Fact]
-        public void LitmusTestColoursTheBlueStripAsTheRedOne()
+        public void LitmusTestShowsEachStripInItsOwnColour()
         {
             Driver.Start("GARNOVO070501_LitmusTest");
             var strips = Sim.Field<MeshRenderer[]>("mr_Litmuses");
             strips[0].materials[1].color = new Color(1, 0, 0, 0);
+            strips[1].materials[1].color = new Color(0, 0, 1, 0);
             Driver.Press("test");
             Driver.Wait(4);
             Assert.Equal(new Color(1, 0, 0, 1), strips[0].materials[1].color);
-            Assert.Equal(new Color(1, 0, 0, 1), strips[1].materials[1].color);
+            Assert.Equal(new Color(0, 0, 1, 1), strips[1].materials[1].color);
         }
 
         [Fact]

@@ -91,7 +91,7 @@ public class GARNOVO070501_LitmusTest : MonoBehaviour
     // 变为蓝色的石蕊试纸
     void ChangeBlueLitmus()
     {
-        mr_Litmuses[1].materials[1].color = new Color(mr_Litmuses[0].materials[1].color.r, mr_Litmuses[0].materials[1].color.g, mr_Litmuses[0].materials[1].color.b, 1);
+        mr_Litmuses[1].materials[1].color = new Color(mr_Litmuses[1].materials[1].color.r, mr_Litmuses[1].materials[1].color.g, mr_Litmuses[1].materials[1].color.b, 1);
     }
 
     // 显示提示面板
