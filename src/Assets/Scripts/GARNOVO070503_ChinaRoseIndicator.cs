@@ -172,6 +172,7 @@ public class GARNOVO070503_ChinaRoseIndicator : MonoBehaviour
     private void Reset()
     {
         StopAllCoroutines();
+        CancelInvoke();
         ResetUI();
         ResetBeaker();
         ResetDropper();
