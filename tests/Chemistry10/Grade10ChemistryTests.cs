@@ -81,6 +81,20 @@ namespace Tests.Chemistry10
         }
 
         [Fact]
+        public void ChangingTabRestoresTheReactionTubesLiquidColour()
+        {
+            Driver.Start("GARNOVO100205_MetalCarbonatesReactWithAcids");
+            var liquid = Sim.Field<MeshRenderer>("mr_liquidInReactionTestTube").sharedMaterial;
+            var colour = liquid.color;
+            Driver.Wait(1);
+            Driver.Press("addDilHClInTab1");
+            Driver.Wait(16);
+            Driver.Tab(2);
+            Driver.Wait(1);
+            Assert.Equal(colour, liquid.color);
+        }
+
+        [Fact]
         public void AWorldSpaceButtonNotShownYetIgnoresATouch()
         {
             Play("GARNOVO100205_MetalCarbonatesReactWithAcids", "press addDilHClInTab1;press addDilHClInTab1;wait 6");

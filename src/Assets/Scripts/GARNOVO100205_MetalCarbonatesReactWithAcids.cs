@@ -174,6 +174,7 @@ public class GARNOVO100205_MetalCarbonatesReactWithAcids : MonoBehaviour
 	private void SetInitialParameters ()
 	{
 		initialFadeOfLiquidInReactionTestube = mr_liquidInReactionTestTube.sharedMaterial.GetFloat (volumeFade);
+		col_initialLiquidInTestTube = mr_liquidInReactionTestTube.sharedMaterial.color;
 		vec_initialScaleOfSolute = tr_solute.localScale;
 		vec_finalScaleOfSolute = new Vector3 (0f, 0f, 0f);
 
