@@ -397,6 +397,8 @@ public class GARNOVO100302_PhysicalPropertyHardness : MonoBehaviour
     private void UnsubscribeEvents()
 	{
 		UIManager.OnParametersChange -= OnParameterChange;
+
+		UIManager.OnTabChange -= OnTabChange;
 	}
 
 	/// <summary>
