@@ -523,6 +523,8 @@ public class GARNOVO100303_PhysicalPropertyMalleability : MonoBehaviour
     private void UnsubscribeEvents()
 	{
 		UIManager.OnParametersChange -= OnParameterChange;
+
+		UIManager.OnTabChange -= OnTabChange;
 	}
 
 	/// <summary>
