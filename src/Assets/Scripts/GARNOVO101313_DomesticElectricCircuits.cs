@@ -144,7 +144,7 @@ public class GARNOVO101313_DomesticElectricCircuits : MonoBehaviour {
     void ResetTab(int _tabId) {
         switch (_tabId) {
             case 1:
-                parameterData.toggle[key_showCurrentInHome].isOn = true;
+                parameterData.toggle[key_showCurrentInHome].isOn = false;
                 break;
             case 2:
                 parameterData.toggle[key_openFuse].isOn = false;
