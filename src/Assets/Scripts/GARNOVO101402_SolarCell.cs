@@ -415,6 +415,7 @@ public class GARNOVO101402_SolarCell : MonoBehaviour
 	private void OnDestroy()
 	{
 		PelmeLix.UIManager.OnParametersChange -= OnParameterChange;
+		PelmeLix.UIManager.OnTabChange -= OnTabChange;
 	}
 	#endregion
 
