@@ -177,16 +177,27 @@ namespace PelmeLix
 				// atleast one button or parameter has played
 				totalPlayed--;
 
-				if (ls_playedButtons.Contains(_currentPlayingClip))
+				string buttonKey = _currentPlayingClip;
+				if (!ls_playedButtons.Contains(buttonKey) && numberOfPlayedButtons > 0 && ls_playedButtons.Count >= numberOfPlayedButtons
+					&& buttonClips[numberOfPlayedButtons - 1] != null && buttonClips[numberOfPlayedButtons - 1].name == _currentPlayingClip)
+					buttonKey = ls_playedButtons[numberOfPlayedButtons - 1];
+
+				string parameterKey = _currentPlayingClip;
+				foreach (string _parameter in ls_playedParameters)
+					if (!ls_playedParameters.Contains(_currentPlayingClip) && parameterClips.ContainsKey(_parameter)
+						&& parameterClips[_parameter] != null && parameterClips[_parameter].name == _currentPlayingClip)
+						parameterKey = _parameter;
+
+				if (ls_playedButtons.Contains(buttonKey))
 				{
-					ls_playedButtons.Remove (_currentPlayingClip);
+					ls_playedButtons.Remove (buttonKey);
 					numberOfPlayedButtons--;
-					PlayButton (_currentPlayingClip);
+					PlayButton (buttonKey);
 				}
-				else if (ls_playedParameters.Contains(_currentPlayingClip))
+				else if (ls_playedParameters.Contains(parameterKey))
 				{
-					ls_playedParameters.Remove (_currentPlayingClip);
-					PlayParameter (_currentPlayingClip);
+					ls_playedParameters.Remove (parameterKey);
+					PlayParameter (parameterKey);
 				}
 			}
 		}
