@@ -65,6 +65,7 @@ public class GARNOVO1011020304_Rays : MonoBehaviour
 
 		yield return new WaitForSeconds (0.5f * _time);
 
+		line_ray.positionCount = tr_points.Length;
 		updateRayPoints = true;
 	}
 
