@@ -84,6 +84,13 @@ public class GARNOVO101402_HydroPowerPlants : MonoBehaviour {
 
     private void OnTabChange (int _prevScene, int _currentScene) {
         StopAllCoroutines ();
+        if (!isControlGateOpen) {
+            SetWaterFlowMaterialXSpeed (-1f);
+            StopWaterParticle (0);
+            StopWaterParticle (1);
+            StopWaterParticle (2);
+            isWaterFlowing = false;
+        }
         parameters.worldSpaceButton[key_controlGateButton].Disable ();
         StartCoroutine (SetupTabCoroutine (_currentScene));
     }
