@@ -126,10 +126,13 @@ public class AssetBundleTrial : MonoBehaviour
 			simulationNameIndex = simulationNames.simulationNamesData.Keys.IndexOf (sceneNameToLoad);
 		} catch {
 			_sceneName = _simulationName;
+			simulationNameIndex = -1;
 		}
 
 		if (shouldLoadFromAssetBundle) {
-			_sceneName = _sceneName.Substring (0, 13);
+			if (_sceneName.Length > 13) {
+				_sceneName = _sceneName.Substring (0, 13);
+			}
 			StartCoroutine (LoadSceneInternal (_sceneName));
 		} else {
 			StartCoroutine (LoadSceneWithoutAssetBundles (_sceneName));
@@ -515,7 +518,7 @@ public class AssetBundleTrial : MonoBehaviour
 	private IEnumerator LoadSceneAsync (string _sceneName)
 	{
 		MasterScript.tabToSwitchFirst = tabToSwitchFirst;
-		SceneController.currentExperiment = simulationNames.simulationNamesData.GetKeyAt (simulationNameIndex);
+		SceneController.currentExperiment = simulationNameIndex >= 0 ? simulationNames.simulationNamesData.GetKeyAt (simulationNameIndex) : sceneNameToLoad;
 
 		go_loadingScreen.SetActive (true);
 		AsyncOperation _request = SceneManager.LoadSceneAsync (_sceneName);
@@ -563,7 +566,7 @@ public class AssetBundleTrial : MonoBehaviour
 	private IEnumerator LoadSceneWithoutAssetBundles (string _sceneName)
 	{
 		MasterScript.tabToSwitchFirst = tabToSwitchFirst;
-		SceneController.currentExperiment = simulationNames.simulationNamesData.GetKeyAt (simulationNameIndex);
+		SceneController.currentExperiment = simulationNameIndex >= 0 ? simulationNames.simulationNamesData.GetKeyAt (simulationNameIndex) : sceneNameToLoad;
 
 		go_loadingScreen.SetActive (true);
 		AsyncOperation _request = SceneManager.LoadSceneAsync (_sceneName);
