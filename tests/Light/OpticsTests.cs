@@ -62,8 +62,8 @@ namespace Tests.Light
             string violet = Driver.Texts().Single(t => t.text.StartsWith("angleOfDeviation")).text;
             Driver.Slider("typeOfLight", 6);
             Driver.Wait(0.1f);
-            Assert.Equal("angleOfDeviation = 41.4 °", violet);
-            Assert.Contains(Driver.Texts(), t => t.text == "angleOfDeviation = 39.3 °");
+            Assert.Equal("angleOfDeviation = 42.0 °", violet);
+            Assert.Contains(Driver.Texts(), t => t.text == "angleOfDeviation = 39.9 °");
         }
 
         static float[] WhiteLightSlopes(string scene, string light, string[] values, params string[] lightValues)

@@ -442,7 +442,7 @@ public class GARNOVO101105_Light : MonoBehaviour
     {
         lr_undeviatedLight.positionCount = 2;
         lr_undeviatedLight.SetPosition(0, lr_light.GetPosition(1));
-        lr_undeviatedLight.SetPosition(1, tr_torchDragObject.up * 100);
+        lr_undeviatedLight.SetPosition(1, lr_light.GetPosition(1) + tr_torchDragObject.up * 100);
     }
 
     private void ShowDeviationAngle()
