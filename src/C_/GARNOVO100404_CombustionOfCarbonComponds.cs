@@ -152,6 +152,7 @@ public class GARNOVO100404_CombustionOfCarbonComponds : MonoBehaviour
             tr_setup.GetComponent<Animation>().Stop("GARNOVO100404_Spoon");
         }
 
+        tr_soot.gameObject.SetActive(false);
         parameterData.worldSpaceButton[str_next].Disable();
         parameterData.worldSpaceButton[str_reset].Disable();
         parameterData.worldSpaceButton[str_Burn].Enable();
