@@ -212,6 +212,7 @@ public class GARNOVO101205_ElectricalResistance : MonoBehaviour
 	{
 		go_resistorCoil.SetActive(true);
 		resistance									= 250.0f;
+		FindCircuitCurrent();
 		scr_nichromeCoilGlow.GlowTheObject(currentInCircuit, 20.0f, 2.0f);
 	}
 
