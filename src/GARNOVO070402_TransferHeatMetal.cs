@@ -436,7 +436,7 @@ public class GARNOVO070402_TransferHeatMetal : MonoBehaviour {
             mr_blackenedSurface.material.color = new Color(0.15f, 0.15f, 0.15f, 0f);
         }
 
-        if (currentSubstance == 2) {
+        if (currentSubstance == 3) {
             go_substances[currentSubstance].transform.GetChild(2).localPosition = new Vector3(1.64f, 0f, 0f);
         }
 
