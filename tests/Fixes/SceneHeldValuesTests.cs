@@ -64,6 +64,16 @@ namespace Tests.Fixes
             Assert.True(Vector3.Distance(new Vector3(5, 0, -5.66f), light.GetPosition(2)) < 0.05f);   // reflected at 30° the other side of the normal
         }
 
+        [Fact]
+        public void TorchLightThatMissesTheMirrorRunsOnUnreflected()
+        {
+            Driver.Start("GARNOVO081601_LawsOfReflection", PelmeLix.SimulationType.NonGuided, "tr_mirrorSetup.position=0,0,3", "tr_mirrorSetup.collider=10,1,0",
+                "tr_mirrorSetup/1/0.localPosition=0,0,-1", "tr_torchSetup.position=-1.732,0,0", "tr_torchSetup.eulerAngles=0,210,0", "lm_mirror=1");
+            Driver.Press("torchOnOffInTab1");
+            Assert.Empty(UnityEngine.StandIn.Engine.Exceptions);
+            Assert.Equal(2, Driver.Find("tr_torchSetup").transform.GetChild(2).GetComponent<LineRenderer>().positionCount);
+        }
+
         [Theory]   // the scene held each body's days to rotate and revolve and its place on the orbit's long axis
         [InlineData("GARNOVO081706_Planet", 365f, 150f, 9.125f)]
         [InlineData("GARNOVO081706_Moon", 40f, 10f, 1f)]

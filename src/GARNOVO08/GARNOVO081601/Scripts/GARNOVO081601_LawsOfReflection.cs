@@ -319,7 +319,7 @@ public class GARNOVO081601_LawsOfReflection : MonoBehaviour
 
 	private void DrawAngles()
 	{
-		if (ls_points.Count < 2)
+		if (ls_points.Count < 3)
 		{
 			return;
 		}
@@ -416,6 +416,11 @@ public class GARNOVO081601_LawsOfReflection : MonoBehaviour
 		tr_arrows[numberOfArrowsUsed].rotation = _rotation;
 		numberOfArrowsUsed++;
 
+		if (_length < 3)
+		{
+			return;
+		}
+
 		// Placing arrows for reflection angle.
 		_from = ls_points[1];
 		_to = ls_points[2];
@@ -434,8 +439,8 @@ public class GARNOVO081601_LawsOfReflection : MonoBehaviour
 			return;
 		}
 
-		tr_incidentRay.gameObject.SetActive(isTorchOnInTab1);
-		tr_reflectedRay.gameObject.SetActive(isTorchOnInTab1);
+		tr_incidentRay.gameObject.SetActive(currentTab == 1 ? isTorchOnInTab1 : isTorchOnInTab2);
+		tr_reflectedRay.gameObject.SetActive(currentTab == 1 ? isTorchOnInTab1 : isTorchOnInTab2);
 		tr_incidentRay.position = Vector3.Lerp(ls_points[0], ls_points[1], 0.5f);
 		tr_reflectedRay.position = Vector3.Lerp(ls_points[1], ls_points[2], 0.15f);
 	}
@@ -511,6 +516,7 @@ public class GARNOVO081601_LawsOfReflection : MonoBehaviour
 
 		currentTab = (short)_currentTab;
 		StopAllCoroutines();
+		CancelInvoke();
 		CameraManager.ChangeCameraWindow(tr_cameraLocation, tr_cameraTarget, 0.5f, true);
 		Invoke("SwitchTab", 0.1f);
 	}
