@@ -448,6 +448,7 @@ public class GARNOVO081407_Electroplating : MonoBehaviour
         go_cuSO4SolutionInBeakerLabel.SetActive(false);
         go_cuSO4H2SO4SolutionInBeakerLabel.SetActive(false);
         go_waterLabel.SetActive(currentTab == 0);
+        tr_cuSO4PivotInBeaker.localScale = new Vector3(0f, 0f, 0f);
     }
 
     private void ResetPlugKey()
