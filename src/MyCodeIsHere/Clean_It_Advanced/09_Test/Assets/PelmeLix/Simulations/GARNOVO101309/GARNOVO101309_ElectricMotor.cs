@@ -78,6 +78,7 @@ public class GARNOVO101309_ElectricMotor : MonoBehaviour
         ShowCurrent();
         OnCoilChange();
 
+        parameter.worldSpaceButton["pause"].Enable();
         parameter.worldSpaceButton["play"].Disable();
 
         Invoke("ShowTipForTab1", 1);
