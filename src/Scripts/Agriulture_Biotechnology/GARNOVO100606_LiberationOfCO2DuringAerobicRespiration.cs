@@ -197,6 +197,8 @@ public class GARNOVO100606_LiberationOfCO2DuringAerobicRespiration : MonoBehavio
     }
     void OnReset()
     {
+        StopAllCoroutines();
+
         DOTween.RewindAll(true);
 
         PelmeLix.UIManager.HideStopWatch();
