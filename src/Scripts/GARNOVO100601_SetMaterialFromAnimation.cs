@@ -71,12 +71,12 @@ public class GARNOVO100601_SetMaterialFromAnimation : MonoBehaviour
     }
 
     /// <summary>
-    /// Waits half a second, then sets the game object active.
+    /// Waits half a second, then sets the game object inactive.
     /// </summary>
     private IEnumerator DisableSelf()
     {
         yield return new WaitForSeconds(0.5f);
 
-        gameObject.SetActive(true);
+        gameObject.SetActive(false);
     }
 }
