@@ -25,6 +25,7 @@ public class GARNOVO100603_AlveolarSacs : MonoBehaviour
     public void Enable()
     {
         Utilities.CancelExecution(cr_fadeInOut);
+        CancelInvoke("DisableSupprtingGameObjects");
         cr_fadeInOut = Utilities.MakeOpaque(mr_objectsToFadeInOut, 1f, 0.5f);
         ControlCameraAndViewCube();
         EnableSupportingGameObjects();
