@@ -9,6 +9,6 @@ public class LookAtCam : MonoBehaviour {
     }
 
     void Update() {
-        transform.LookAt(transform.position - Camera.main.transform.position);
+        transform.LookAt(transform.position + (transform.position - Camera.main.transform.position));
     }
 }

@@ -12,8 +12,8 @@ namespace Tests.Grades6And7
         {
             Driver.Start("GARNOVO071303_SimplePendulum");
             Driver.Add("tr_bob", "LookAtCam");
-            var camera = Camera.main.transform.position;
-            Assert.True(Vector3.Angle(-camera, Driver.Find("tr_bob").transform.forward) < 0.5f);
+            var bob = Driver.Find("tr_bob").transform;
+            Assert.True(Vector3.Angle(bob.position - Camera.main.transform.position, bob.forward) < 0.5f);
         }
 
         [Fact]
