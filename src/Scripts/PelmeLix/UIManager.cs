@@ -127,6 +127,7 @@ namespace PelmeLix
         {
             OnTabChange = null;
             OnParametersChange = null;
+            OnParametersChangeDetailed = null;
             OnShowLabels = null;
         }
 
