@@ -14,6 +14,7 @@ public class RatchetMotion : MonoBehaviour {
     public Material mat_object;
     public CircularRotateOnSwipe scr_rotate;
     bool isTopReached;
+    bool isWaitingForPawl;
     public float maxTurns;
     public bool isDropNeeded = true;
 
@@ -31,6 +32,9 @@ public class RatchetMotion : MonoBehaviour {
         scr_rotate.OnSwipeEnd.AddListener(OnSwipeEnd);
         scr_rotate.OnClockwiseRotate.AddListener(OnClockwiseRotate);
         scr_rotate.OnAntiClockwiseRotate.AddListener(OnAntiClockwiseRotate);
+        if (isWaitingForPawl) {
+            InputManager.OnObjectSelect += OnSelect;
+        }
     }
 
     void Start() {
@@ -41,6 +45,7 @@ public class RatchetMotion : MonoBehaviour {
         scr_rotate.OnSwipeEnd.RemoveAllListeners();
         scr_rotate.OnClockwiseRotate.RemoveAllListeners();
         scr_rotate.OnAntiClockwiseRotate.RemoveAllListeners();
+        InputManager.OnObjectSelect -= OnSelect;
     }
 
     public void OnAntiClockwiseRotate(float _turns) {
@@ -106,6 +111,7 @@ public class RatchetMotion : MonoBehaviour {
             if(isDropNeeded) {
 
                 InputManager.OnObjectSelect += OnSelect;
+                isWaitingForPawl = true;
                 Utilities.SignifierTouch(true);
                 tr_pawl.GetComponent<MeshRenderer>().material = mat_highlight;
             } else {
@@ -117,6 +123,7 @@ public class RatchetMotion : MonoBehaviour {
     void OnSelect(PointerData _pointerData) {
         if(_pointerData.pressingObject.name == "Pawl") {
             InputManager.OnObjectSelect -= OnSelect;
+            isWaitingForPawl = false;
             
             Utilities.SignifierTouch(false);
             tr_pawl.GetComponent<MeshRenderer>().material = mat_object;
@@ -148,6 +155,8 @@ public class RatchetMotion : MonoBehaviour {
 
     public void Reset() {
         isTopReached = false;
+        isWaitingForPawl = false;
+        InputManager.OnObjectSelect -= OnSelect;
         turns = 0;
 
         tr_pawl.GetComponent<Rigidbody>().constraints = RigidbodyConstraints.None;
