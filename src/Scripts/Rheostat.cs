@@ -17,8 +17,7 @@ public class Rheostat : MonoBehaviour {
     void Awake() {
         tr_knob = transform.Find("rheostat_rider");
 
-        if(transform.eulerAngles.y == 270 || transform.eulerAngles.y == 90 || 
-            transform.eulerAngles.y == -90) {
+        if(Mathf.Approximately(Mathf.Abs(Mathf.DeltaAngle(0f, transform.eulerAngles.y)), 90f)) {
             isHorizontallyPlaced = true;
         }
         
