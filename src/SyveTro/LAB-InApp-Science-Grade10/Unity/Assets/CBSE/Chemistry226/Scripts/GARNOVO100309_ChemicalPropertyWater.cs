@@ -550,7 +550,8 @@ public class GARNOVO100309_ChemicalPropertyWater : MonoBehaviour
     //Change liquid fade value
     IEnumerator ChangeLiquidFade(float _targetFade, float _time = 15)
     {
-        Material _liquidMaterial = tr_coldWaterSetup.Find("Liquid").GetComponent<MeshRenderer>().material;
+        Transform _setup = currentTest == TestSetup.HotWater ? tr_hotWaterSetup : tr_coldWaterSetup;
+        Material _liquidMaterial = _setup.Find("Liquid").GetComponent<MeshRenderer>().material;
 
         float _t = 0;
 
@@ -614,8 +615,6 @@ public class GARNOVO100309_ChemicalPropertyWater : MonoBehaviour
             parameters.temperatureBubble[str_temperatureBubble].Enable(22); //Initial temperature
         }
 
-        currentTest = TestSetup.ColdWater;
-
         tr_coldWaterSetup.gameObject.SetActive(true);
         tr_hotWaterSetup.gameObject.SetActive(false);
 
@@ -623,6 +622,8 @@ public class GARNOVO100309_ChemicalPropertyWater : MonoBehaviour
 
         //Reset liquid fade to default value
         StartCoroutine(ChangeLiquidFade(0.2f, 0.01f));
+
+        currentTest = TestSetup.ColdWater;
         
         //Reset liquid color to default water color
         StartCoroutine(ChangeLiquidColor(new Color(0.13725491f, 0.19215687f, 0.23529412f), 1f));
