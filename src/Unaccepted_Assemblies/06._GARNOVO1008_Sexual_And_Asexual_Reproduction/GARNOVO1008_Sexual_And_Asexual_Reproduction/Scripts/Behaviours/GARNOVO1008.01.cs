@@ -166,6 +166,7 @@ public class GARNOVO100802_FemaleReproductionSystem : MonoBehaviour
 
                 tr_femaleReproductiveSystemAnimation.gameObject.SetActive(true);
 
+                ChangeReproductiveSystemAnimationAlphaToOne();
                 CrossSectionAnimation();
                 yield return new WaitForSeconds(2.5f);
                 ChangeReproductiveSystemAnimationAlphaToZero();
