@@ -224,6 +224,7 @@ public class GARNOVO100803_VegetativePropagation : MonoBehaviour
     void StopCoroutines()
     {
         StopAllCoroutines();
+        CancelInvoke("DecrementLevelInDropper");
         Utilities.CancelExecution(cr_changeLiquidLevelOfReagentBottle);
         Utilities.CancelExecution(cr_changeLiquidLevelOfDropper);
         Utilities.CancelExecution(cr_changeMaterialColorOfCotton);
