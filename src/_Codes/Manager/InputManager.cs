@@ -71,7 +71,7 @@ namespace PelmeLix
             remove
             {
                 OnBlowingCustom -= value;
-                isBlowWanted = false;
+                isBlowWanted = OnBlowingCustom != null;
             }
         }
 
