@@ -206,7 +206,7 @@ public class GARNOVO090902_NewtonsFirstLaw : MonoBehaviour
         {
             Vector3 forceDirection = new Vector3 (-1, 0, 0);
             float a = Mathf.Lerp (0.5f, 0.0f, (currentForce - minForce) / (maxForce - minForce));
-            float b = Mathf.Lerp (1f, 0f, i / (numberOfCoins - 1));
+            float b = Mathf.Lerp (1f, 0f, numberOfCoins > 1 ? (float)i / (numberOfCoins - 1) : 0f);
             float netForce = currentForce * a * b;
 
             tr_coins [i].GetComponent<Rigidbody> ().AddForce (forceDirection * netForce, ForceMode.Impulse);
