@@ -63,6 +63,12 @@ public class GARNOVO101302_MagneticField : MonoBehaviour
         InputManager.OnPrimaryInputDown += OnPointerDown;
     }
 
+    void OnDestroy()
+    {
+        UIManager.OnParametersChange -= OnParameterChange;
+        InputManager.OnPrimaryInputDown -= OnPointerDown;
+    }
+
     void Update()
     {
         if (pouringDust)

@@ -46,6 +46,11 @@ public class GARNOVO101303_BarMagnetFieldLines : MonoBehaviour
         tr_compassSignifier.gameObject.SetActive(true);
     }
 
+    void OnDestroy()
+    {
+        UIManager.OnParametersChange -= OnParameterChange;
+    }
+
     // Update is called once per frame
     void Update()
     {

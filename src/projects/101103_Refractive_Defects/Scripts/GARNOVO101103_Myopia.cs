@@ -96,6 +96,12 @@ public class GARNOVO101103_Myopia : MonoBehaviour
         UIManager.OnTabChange += OnTabChange;
     }
 
+    private void OnDestroy()
+    {
+        UIManager.OnParametersChange -= OnParameterChange;
+        UIManager.OnTabChange -= OnTabChange;
+    }
+
     private void OnTabChange(int _previousScene, int _currentScene)
     {
         CancelInvoke();

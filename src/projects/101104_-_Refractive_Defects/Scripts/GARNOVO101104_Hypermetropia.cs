@@ -95,6 +95,12 @@ public class GARNOVO101104_Hypermetropia : MonoBehaviour
         UIManager.OnTabChange += OnTabChange;
     }
 
+    private void OnDestroy()
+    {
+        UIManager.OnParametersChange -= OnParameterChange;
+        UIManager.OnTabChange -= OnTabChange;
+    }
+
     private void OnTabChange(int _previousScene, int _currentScene)
     {
         if (_currentScene == currentTab) return;

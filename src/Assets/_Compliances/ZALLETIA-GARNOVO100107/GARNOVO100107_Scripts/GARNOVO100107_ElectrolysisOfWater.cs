@@ -62,6 +62,10 @@ public class GARNOVO100107_ElectrolysisOfWater : MonoBehaviour {
         UIManager.OnParametersChange += OnParameterChange;
     }
 
+    private void OnDestroy() {
+        UIManager.OnParametersChange -= OnParameterChange;
+    }
+
     private void OnParameterChange(string _parameter) {
         if (_parameter == str_placeKey)
             PlaceRemoveKey();

@@ -74,6 +74,11 @@ public class GARNOVO101102_PowerOfAccommodation : MonoBehaviour
         PelmeLix.UIManager.OnParametersChange += OnParameterChange;
     }
 
+    private void OnDestroy()
+    {
+        PelmeLix.UIManager.OnParametersChange -= OnParameterChange;
+    }
+
     private IEnumerator RaysAnimation()
     {
         for (int i = 0; i < tr_rays.childCount; i++)
