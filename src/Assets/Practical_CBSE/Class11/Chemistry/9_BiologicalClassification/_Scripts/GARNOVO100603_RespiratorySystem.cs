@@ -17,6 +17,7 @@ public class GARNOVO100603_RespiratorySystem : MonoBehaviour
 
     public void Enable()
     {
+        CancelInvoke(nameof(DisableSupprtingGameObjects));
         Utilities.CancelExecution(cr_fadeInOut);
         cr_fadeInOut = Utilities.MakeOpaque(mr_objectsToFadeInOut, 0.09f);
         ControlCameraAndViewCube();
