@@ -177,27 +177,24 @@ namespace PelmeLix
 				// atleast one button or parameter has played
 				totalPlayed--;
 
-				string buttonKey = _currentPlayingClip;
-				if (!ls_playedButtons.Contains(buttonKey) && numberOfPlayedButtons > 0 && ls_playedButtons.Count >= numberOfPlayedButtons
-					&& buttonClips[numberOfPlayedButtons - 1] != null && buttonClips[numberOfPlayedButtons - 1].name == _currentPlayingClip)
-					buttonKey = ls_playedButtons[numberOfPlayedButtons - 1];
-
-				string parameterKey = _currentPlayingClip;
+				// the played lists hold button keys and parameter names: the one whose clip is playing
+				string _key = _currentPlayingClip;
+				if (numberOfPlayedButtons > 0 && buttonClips[numberOfPlayedButtons - 1] != null && buttonClips[numberOfPlayedButtons - 1].name == _currentPlayingClip)
+					_key = ls_playedButtons[numberOfPlayedButtons - 1];
 				foreach (string _parameter in ls_playedParameters)
-					if (!ls_playedParameters.Contains(_currentPlayingClip) && parameterClips.ContainsKey(_parameter)
-						&& parameterClips[_parameter] != null && parameterClips[_parameter].name == _currentPlayingClip)
-						parameterKey = _parameter;
+					if (parameterClips.ContainsKey(_parameter) && parameterClips[_parameter].name == _currentPlayingClip)
+						_key = _parameter;
 
-				if (ls_playedButtons.Contains(buttonKey))
+				if (ls_playedButtons.Contains(_key))
 				{
-					ls_playedButtons.Remove (buttonKey);
+					ls_playedButtons.Remove (_key);
 					numberOfPlayedButtons--;
-					PlayButton (buttonKey);
+					PlayButton (_key);
 				}
-				else if (ls_playedParameters.Contains(parameterKey))
+				else if (ls_playedParameters.Contains(_key))
 				{
-					ls_playedParameters.Remove (parameterKey);
-					PlayParameter (parameterKey);
+					ls_playedParameters.Remove (_key);
+					PlayParameter (_key);
 				}
 			}
 		}
