@@ -61,7 +61,7 @@ namespace PelmeLix
             interactable = true;
 
             parameter.key = nameKey;
-            parameter.type = ParameterType.Sliders;
+            parameter.type = ParameterType.ToggleGroups;
             parameter.toggleGroup = this;
         }
 
