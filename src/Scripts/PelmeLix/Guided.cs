@@ -133,8 +133,8 @@ namespace PelmeLix{
 		}
 		private void OnProceedClicked(){
 			ShowProceedButton(false);
-			MasterScript.instance.StartCoroutine(SwitchTabCoroutine(previousTab+1));
 			SetTitleName(previousTab+1);
+			MasterScript.instance.StartCoroutine(SwitchTabCoroutine(previousTab+1));
 		}
 		private IEnumerator SwitchTabCoroutine(int _currentTab){
 			isUserInteracted = false;
