@@ -47,6 +47,12 @@ namespace PelmeLix
 			buttonClipsDelay.Add(_delay);
 		}
 
+		public void SetButtonClip(int _index, AudioClip _clip, float _delay)
+		{
+			buttonClips[_index] = _clip;
+			buttonClipsDelay[_index] = _delay;
+		}
+
 		public int GetButtonClipsLength()
 		{
 			return buttonClips.Count;

@@ -218,6 +218,10 @@ namespace PelmeLix
 					{
 						currVoiceOver.AddButtonClip (clip, GetDelayFromClipName(clipname));
 					}
+					else if (buttonAudioOrder <= currVoiceOver.GetButtonClipsLength())
+					{
+						currVoiceOver.SetButtonClip ((int)buttonAudioOrder - 1, clip, GetDelayFromClipName(clipname));
+					}
 					else
 					{
 						for (int j = 0;j < buttonAudioOrder - currVoiceOver.GetButtonClipsLength() - 1;j++)
