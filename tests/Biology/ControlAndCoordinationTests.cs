@@ -22,6 +22,18 @@ namespace Tests.Biology
         }
 
         [Fact]
+        public void LeavingTheClusterTabResetsTheFiredGroups()
+        {
+            Driver.Start("GARNOVO100701_Neuron");
+            Driver.Find("GARNOVO100701_Neuron/CameraSetup/CameraLocationNeuronClusterOne").transform.position = new Vector3(0, 0, -5);
+            Driver.Tab(2);
+            Driver.Add("GARNOVO100701_Neuron/Setup/Neuron Cluster/group1/Head", "BoxCollider");
+            Driver.Tap("GARNOVO100701_Neuron/Setup/Neuron Cluster/group1/Head");
+            Driver.Tab(1);
+            Assert.True(Driver.Find("GARNOVO100701_Neuron/Setup/Neuron Cluster/group1").GetComponent<Animation>().IsPlaying("GARNOVO100701_ResetGroupOne_Impulse"));
+        }
+
+        [Fact]
         public void PrickingTheHandTriggersTheReflex()
         {
             Driver.Start("GARNOVO100702_ReflexArc");

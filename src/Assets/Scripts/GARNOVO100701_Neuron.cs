@@ -201,7 +201,6 @@ public class GARNOVO100701_Neuron : MonoBehaviour
 	void Reset()
 	{
 		tr_neuron.gameObject.SetActive (false);
-		tr_neuronCluster.gameObject.SetActive (false);
 		tr_neuronCluster2.gameObject.SetActive (false);
 		tr_neuroMuscularJunction.gameObject.SetActive (false);
 		tr_neuronCluster.GetChild (0).GetComponent<Animation> ().Play ("GARNOVO100701_ResetGroupOne_Impulse");
@@ -211,6 +210,7 @@ public class GARNOVO100701_Neuron : MonoBehaviour
 		tr_neuronCluster.GetChild (4).GetComponent<Animation> ().Play ("GARNOVO100701_ResetGroupFive_Impulse");
 		tr_neuronCluster.GetChild (5).GetComponent<Animation> ().Play ("GARNOVO100701_ResetGroupSix_Impulse");
 		tr_neuronCluster.GetChild (6).GetComponent<Animation> ().Play ("GARNOVO100701_ResetGroupSeven_Impulse");
+		tr_neuronCluster.gameObject.SetActive (false);
 	}
 
 	private void OnObjectSelect(PointerData _pointerData)

@@ -136,9 +136,10 @@ namespace UnityEngine
         public bool IsPlaying(string name) { var s = Find(name); return s != null && s.Playing; }
 
         public bool Play() => Play(DefaultClip);
-        /// <summary>Plays from the state's present time (a stopped state was rewound), stopping the others.</summary>
+        /// <summary>Plays from the state's present time (a stopped state was rewound), stopping the others; on an inactive object, nothing.</summary>
         public bool Play(string animation)
         {
+            if (!gameObject.activeInHierarchy) return false;
             var s = State(animation);
             foreach (var o in states) if (o != s) StopState(o);
             s.Playing = true;
