@@ -59,7 +59,12 @@ public class AssetBundleHandler : MonoBehaviour {
                 AssetBundle bundle = uwr.assetBundle;
                 LoadAsset(bundle, assetName);
 
-                SaveAssetBundleToDisk(uwr);
+                using (WWW download = new WWW(assetBundleName)) {
+                    yield return download;
+                    if (download.error == null) {
+                        SaveAssetBundleToDisk(download);
+                    }
+                }
                 yield break;
             }
         }
